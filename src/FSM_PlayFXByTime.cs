@@ -1,0 +1,66 @@
+/*
+ * Waits for a delay that is counted down each frame, then publishes a PlayFXCmd through the Entity
+ * found on go when the state was entered, and finishes. The effect is placed at fxPosition, or at
+ * the entity's own position when that vector is zero.
+ */
+using HutongGames.PlayMaker;
+using GartaLin.Components;
+using UnityEngine;
+using GartaLin;
+using GartaLin.Services;
+
+/// <summary>
+/// Custom actions
+/// </summary>
+[UIHint(UIHint.Description)]
+[Tooltip("Custom actions")]
+public class FSM_PlayFXByTime : FsmStateAction
+{
+    public FsmGameObject go = new FsmGameObject();
+    public FsmFloat time = new FsmFloat();
+    public FsmString fxName = new FsmString();
+    public FsmVector3 fxPosition = new FsmVector3();
+
+    /// <summary>
+    /// Cached in OnEnter. While it is null, OnUpdate returns early, so the countdown never starts
+    /// and the action never finishes.
+    /// </summary>
+    private Entity entity;
+
+    public override void Reset()
+    {
+        base.Reset();
+        go.Value = null;
+        time.Value = 0;
+        fxName.Value = null;
+    }
+
+    public override void OnUpdate()
+    {
+        if (entity == null)
+            return;
+
+        // The FsmFloat itself is decremented, so a variable shared with the FSM ends up slightly
+        // below zero.
+        time.Value -= Time.deltaTime;
+
+        if (time.Value < 0f)
+        {
+            Vector3 fx = fxPosition.Value.sqrMagnitude > 0 ? fxPosition.Value : entity.transform.position;
+            entity.Publish(new PlayFXCmd()
+            {
+                owner = entity,
+                fxName = fxName.Value,
+                position = fx
+            });
+
+            Finish();
+        }
+    }
+
+    public override void OnEnter()
+    {
+        if (go.Value != null)
+            entity = go.Value.GetComponent<Entity>();
+    }
+}

@@ -1,0 +1,34 @@
+using HutongGames.PlayMaker;
+using GartaLin.Classes;
+using UnityEngine;
+
+[UIHint(UIHint.Variable)]
+[Tooltip("Custom actions")]
+public class Fsm_ChangeStateByTime : FsmStateAction
+{
+	public FsmGameObject go 	= new FsmGameObject();
+	public FsmFloat      time 	= new FsmFloat();
+    public FsmInt        idx    = new FsmInt();
+
+	public override void Reset()
+	{
+		base.Reset();
+
+		go.Value    = null;
+		time.Value  = 0f;
+        idx.Value   = 0;
+	}
+	
+	public override void OnUpdate()
+	{	
+		if (this.go.Value == null) return;
+		
+		time.Value -= Time.deltaTime;
+		
+		if (this.time.Value < 0)
+		{
+			this.go.Value.SendMessage("SendMessageSetState", this.idx.Value, SendMessageOptions.DontRequireReceiver);
+			this.Finish();
+		}
+	}
+}

@@ -1,0 +1,93 @@
+using UnityEngine;
+using GartaLin.Services;
+namespace GartaLin.Classes.CharacterActions {
+	public class CharacterInteractionTask : BrainTask {
+	
+		float currentInteractCount;
+		Task task;
+		float timeout;
+		float maxTimeout;
+
+		SpellService spellService;
+
+		MapEntity.eVirtualSortingLayer defaultVirtualSortingLayer;
+
+		public override bool Update ()
+		{
+			task.target.OnTaskProgress(1 - timeout / maxTimeout);
+			timeout -= Time.deltaTime * character.GetInteractionSpeed();
+			return timeout <= 0;
+		}
+		public override void Start ()
+		{
+			base.Start();
+			defaultVirtualSortingLayer = character.sortingLayer;
+			task = character.GetCurrentTask();
+			currentInteractCount = task.target.GetInteractCount();
+			timeout = currentInteractCount;	
+			maxTimeout = timeout;
+			character.GetComponent<Animator>().SetFloat("action_idx", task.target.GetInteractAction());
+			character.GetComponent<Animator>().SetBool("action", true);
+			character.mover.LookAt(task.target.GetPosition());
+			if (task.slotIndex == 0) {
+				var soundKey = task.target.GetInteractSoundKey();
+				var soundMode = task.target.GetInteractSoundMode();
+				if (!string.IsNullOrEmpty(soundKey)) {
+					SoundManager.GetInstance().PlaySound(task.target.GetPosition(), soundKey, soundMode == eSoundMode.LOOP, soundMode == eSoundMode.SINGLE ? timeout : -1);
+				}
+			}
+			spellService = uFrame.Kernel.uFrameKernel.Container.Resolve<SpellService>();
+			if (task.target is MineBuilding && (task.target as MineBuilding).isInvisibleInteract) {
+				
+				var spriteRenderers = character.GetComponentsInChildren<SpriteRenderer>(true);
+
+				foreach(var spriteRenderer in spriteRenderers)
+				{
+					spriteRenderer.enabled = false;
+				}
+			}
+		}
+
+		public override void SendEvent (string ev)
+		{
+			base.SendEvent(ev);
+			if (task != null) {
+				task.target.OnWorkerAnimatorEvent(ev);
+			}
+		}
+		
+		public override void Stop ()
+		{
+			base.Stop();
+			character.sortingLayer = defaultVirtualSortingLayer;
+			if (task.slotIndex == 0 && !(task.target is BaseBuilding)) {
+				var produce = task.target.GetProduce();
+				var one = new Resource[produce.Length];
+				for (var i = 0; i < one.Length; i++) {
+					one[i] = produce[i].Clone();
+				}
+				if (spellService.IsSpellRunning(GartaLin.Services.eSpellType.BAG_BONUS)) {
+					for (var i = 0; i < one.Length; i++) {
+						if (one[i].Type == Resource.eType.FOOD || one[i].Type == Resource.eType.GOLD || one[i].Type == Resource.eType.MATERIALS) {
+							one[i].Count += ConfigDatabase.instance.GetSection("globalsettings","global").GetInt("spell.bag_bonus.count", 1);
+						}
+					}
+				}
+				if (one != null && one.Length > 0 && character is WorkerEntity) {
+					(character as WorkerEntity).SetCarrying(one);
+				}
+			}
+			character.GetComponent<Animator>().SetBool("action", false);
+
+			if (task.target is MineBuilding && (task.target as MineBuilding).isInvisibleInteract) {
+				
+				var spriteRenderers = character.GetComponentsInChildren<SpriteRenderer>(true);
+
+				foreach(var spriteRenderer in spriteRenderers)
+				{
+					spriteRenderer.enabled = true;
+				}
+			}
+		}
+	}
+}

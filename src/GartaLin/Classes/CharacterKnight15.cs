@@ -1,0 +1,124 @@
+using System.Collections.Generic;
+using GartaLin.Classes.CharacterActions;
+using GartaLin.Services;
+using UniRx;
+using UnityEngine;
+
+namespace GartaLin.Classes
+{
+	public class CharacterKnight15 : CharacterEntity
+	{
+		public GameObject[] targets;
+		//---------
+		public GameObject cap;
+		//---
+		private ITaskTarget currentTask;
+		bool isWaiting = true;
+		public override void Awake()
+		{
+			base.Awake();
+			this.OnEvent<EventPathLoaded>().Subscribe(x =>
+			{
+				OnPathLoaded();
+			});
+		}
+
+		//---
+		public override void OnAnimatorEvent(string ev)
+		{
+			base.OnAnimatorEvent(ev);
+			currentTask.OnWorkerAnimatorEvent(ev);
+		}
+
+		public void Hit()
+		{
+			SoundManager.GetInstance().PlaySound("explosion_3");
+			PlayFXCmd cmd = new PlayFXCmd()
+			{
+				position = cap.transform.position,
+				fxName = "fx-barrier-big-hit"
+			};
+			Publish(cmd);
+			cap.gameObject.SetActive(false);
+			iTween.ShakePosition(Camera.main.gameObject, Vector3.one * 0.2f, 0.3f);
+		}
+
+		public void OnPathLoaded()
+		{
+			mover.LookAt(transform.position + Vector3.down);
+			brain.PushTask(new CharacterTaskTimeout(0.8f));
+			brain.PushTask(new CharacterFunctionTask(x1 =>
+			{
+				GetComponent<Animator>().SetBool("action", true);
+			}));
+			brain.PushTask(new CharacterTaskTimeout(1.0f));
+			brain.PushTask(new CharacterFunctionTask(x1 =>
+			{
+				Hit();
+			}));
+			brain.PushTask(new CharacterTaskTimeout(0.3f));
+			brain.PushTask(new CharacterFunctionTask(x1 =>
+			{
+				GetComponent<Animator>().SetBool("action", false);
+			}));
+
+			for (int i = 0; i < targets.Length; i++)
+			{
+				var aa = new PathRequestEvent()
+				{
+					from = gameObject,
+					to = targets[i]
+				};
+				Publish(aa);
+				if (aa.result != null && aa.result.IsValid())
+				{
+					List<GameObject> objectsList = aa.result.GetAllBlockerObjects();
+					for (int j = 0; j < objectsList.Count; j++)
+					{
+						GameObject obstacle = objectsList[j];
+						if (obstacle != null)
+						{
+							var target = obstacle.GetComponent<ITaskTarget>();
+							brain.PushTask(new CharacterTaskMoveTo(obstacle, 0));
+							brain.PushTask(new CharacterFunctionTask(x2 =>
+							{
+								isWaiting = true;
+								currentTask = target as ITaskTarget;
+							}));
+							brain.PushTask(new CharacterFunctionTask(x2 =>
+							{
+								this.GetComponent<Animator>().SetBool("action", true);
+
+							}));
+							brain.PushTask(new CharacterTaskWaitCondition(x2 =>
+							{
+								return !isWaiting;
+							}));
+							brain.PushTask(new CharacterFunctionTask(x2 =>
+							{
+								this.GetComponent<Animator>().SetBool("action", false);
+							}));
+							brain.PushTask(new CharacterFunctionTask(x2 =>
+							{
+								((target as ResourceMapEntity)).SimulateTaskComplete();
+
+							}));
+						}
+					}
+				}
+				brain.PushTask(new CharacterTaskMoveTo(targets[i], 0));
+			}
+		}
+
+		public void Skip()
+		{
+			isWaiting = false;
+		}
+
+		public override void KernelLoaded()
+		{
+			base.KernelLoaded();
+		}
+
+	}
+}

@@ -1,0 +1,5 @@
+namespace GartaLin.Classes {
+    public class EnableThiefCmd {
+        public bool state;
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace GartaLin.Classes {
+    public class JigsawPartSlot : MonoBehaviour {
+        public JigsawPart slotObject;
+    }
+}

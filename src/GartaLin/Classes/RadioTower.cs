@@ -1,0 +1,292 @@
+using UnityEngine;
+using GartaLin.Services;
+using System.Linq;
+using UniRx;
+
+namespace GartaLin.Classes
+{
+    public class RadioTower : BaseBuilding
+    {
+        private SimplebarService simplebarService;
+        public string specialSound;
+
+        public Vector3 fxSpellPisionon;
+
+        public Foundation foundation;
+
+        public GartaLin.Services.SpellService spellService;
+
+        [HideInInspector]
+        public Vector3 producePoint;
+
+        private enum eState
+        {
+            BROKEN,
+            PRODUCING,
+            WAITING,
+            WAITING_COMMAND
+        }
+
+        private TaskService taskService;
+        private Transform blockIcon;
+
+        eState state;
+
+        private float currentTime;
+
+        private float sendEventTimeout;
+
+        private bool _lockByPath = false;
+
+        private float fastResourcesOutputMultiplier = 1;
+
+        public override void Awake()
+        {
+            base.Awake();
+
+            blockIcon = transform.Find("block-icon");
+            if (blockIcon != null)
+            {
+                blockIcon.gameObject.SetActive(false);
+            }
+
+            if (foundation == null)
+            {
+                var f = GameObject.FindGameObjectsWithTag("Foundation").OrderBy(x => Vector3.Distance(x.transform.position, transform.position)).FirstOrDefault();
+
+                if (f != null)
+                {
+
+                    foundation = f.GetComponent<Foundation>();
+                }
+
+
+            }
+        }
+
+        protected override void OnPathChanged(EventPathChanged ev)
+        {
+            base.OnPathChanged(ev);
+            if (_lockByPath && CheckPathForTarget())
+            {
+                _lockByPath = false;
+                if (blockIcon != null)
+                {
+                    blockIcon.gameObject.SetActive(false);
+                }
+                StartProducing();
+            }
+        }
+
+        public override void OnSceneLoaded()
+        {
+            base.OnSceneLoaded();
+
+            if (level > 0)
+            {
+
+                if (CheckPathForTarget())
+                {
+                    this.StartProducing();
+                }
+                else
+                {
+                    _lockByPath = true;
+                    if (blockIcon != null)
+                    {
+                        blockIcon.gameObject.SetActive(true);
+                    }
+                }
+            }
+
+
+
+            this.taskService = uFrame.Kernel.uFrameKernel.Container.Resolve<TaskService>((string)null, false, new object[0]);
+        }
+
+        public override void KernelLoaded()
+        {
+            base.KernelLoaded();
+            this.simplebarService = uFrame.Kernel.uFrameKernel.Container.Resolve<GartaLin.Services.SimplebarService>((string)null, false, new object[0]);
+            this.spellService = uFrame.Kernel.uFrameKernel.Container.Resolve<GartaLin.Services.SpellService>((string)null, false, new object[0]);
+
+            fastResourcesOutputMultiplier = ConfigDatabase.instance.GetSection("globalsettings", "global").GetFloat("spell.fast_resources_output.multiplier", 1.0f);
+
+            this.OnEvent<GartaLin.Services.OnSpellStartedEvent>().Subscribe(mEvent =>
+            {
+
+                if (mEvent.spellType == GartaLin.Services.eSpellType.FAST_RESOURCES_OUTPUT)
+                {
+
+                    Publish(new GartaLin.Services.PlayFXCmd()
+                    {
+                        fxName = "fx-resources-fast",
+                        position = transform.position + (fxSpellPisionon.sqrMagnitude < 0.01f ? Vector3.up / 2.0f : fxSpellPisionon),
+                        owner = this,//Owner (who send/own this fx event)
+                        timeout = 0
+                    });
+                }
+            });
+
+            this.OnEvent<GartaLin.Services.OnSpellStoppedEvent>().Subscribe(mEvent =>
+            {
+                if (mEvent.spellType == GartaLin.Services.eSpellType.FAST_RESOURCES_OUTPUT)
+                {
+                    Publish(new GartaLin.Services.StopFxCmd()
+                    {
+                        owner = this//Owner (who send/own this fx event)
+                    });
+                }
+            });
+
+        }
+
+        public override void OnLevelIncrease()
+        {
+            base.OnLevelIncrease();
+
+            if (state == eState.BROKEN)
+            {
+                this.StartProducing();
+            }
+        }
+
+        public virtual void StartProducing()
+        {
+            this.state = eState.PRODUCING;
+            simplebarService.Show(this);
+
+        }
+
+        public override void LevelUp()
+        {
+            base.LevelUp();
+        }
+
+        public override void OnInputDown()
+        {
+            base.OnInputDown();
+        }
+
+        public override Resource[] GetWillProduce()
+        {
+            return new Resource[0];
+        }
+
+        public override Resource[] GetProduce()
+        {
+            return new Resource[0];
+        }
+
+        public virtual void Produce(Resource.eType resourceType)
+        {
+
+            if (foundation != null && produce != null && produce.Length > 0)
+            {
+                if (!string.IsNullOrEmpty(specialSound))
+                {
+                    GartaLin.Services.SoundManager.GetInstance().PlaySound(transform.position, specialSound);
+                }
+
+                state = eState.WAITING;
+                foundation.Spawn(resourceType, produce[0].Count);
+
+                foundation.SetState(0.0f);
+
+            }
+            else
+            {
+                currentTime = restoreTime;
+            }
+        }
+
+        public void OnCommand(Resource.eType resourceType)
+        {
+            if (state == eState.WAITING_COMMAND)
+            {
+                Publish(new InputHitObjectEvent { gameObject = this.gameObject, inputType = GartaLin.eInputType.NORMAL });
+                this.Produce(resourceType);
+                Publish(new GartaLin.Services.HideUIRadioCmd { target = this });
+                state = eState.WAITING;
+                SetState(2);
+
+                UserProfile profile = UserProfileManager.GetInstance().GetCurrentProfile();
+                profile.storage[resourceType.ToString()] = true;
+
+                if(profile.GetStorageBool(Resource.eType.FOOD.ToString()))
+                {
+                    if (profile.GetStorageBool(Resource.eType.MATERIALS.ToString()))
+                    {
+                        if (profile.GetStorageBool(Resource.eType.GOLD.ToString()))
+                        {
+                            Publish(new GartaLin.Services.AchievementCounterEvent { ev = "RADIO_TOWER_USE_ALL_RESOURCES", count = 1 });
+                        }
+                    }
+                }
+
+                Publish(new GartaLin.Services.AchievementCounterEvent { ev = "RADIO_TOWER_USE", count = 1 });
+            }
+        }
+
+        public override void OnUpdate()
+        {
+            base.OnUpdate();
+            sendEventTimeout += Time.deltaTime;
+
+            if (sendEventTimeout > 1.0f)
+            {
+                sendEventTimeout = 0.0f;
+
+                if (fsm != null)
+                {
+                    if (state == eState.PRODUCING)
+                    {
+                        fsm.SendEvent("CAN_PRODUCE");
+                    }
+                }
+            }
+
+            if (state == eState.PRODUCING)
+            {
+                if (taskService.GetTaskForTarget(this) == null)
+                {
+                    if (spellService != null && spellService.IsSpellRunning(GartaLin.Services.eSpellType.FAST_RESOURCES_OUTPUT))
+                    {
+                        currentTime -= Time.deltaTime * fastResourcesOutputMultiplier;
+
+                    }
+                    else
+                    {
+                        currentTime -= Time.deltaTime;
+                    }
+
+
+                    //Update state. Process line
+                    simplebarService.UpdateProgress(this, 1.0f - (currentTime / restoreTime));
+                    foundation.SetState(1.0f - (currentTime / restoreTime));
+
+                    if (currentTime <= 0.0f)
+                    {
+                        Publish(new GartaLin.Services.ShowUIRadioCmd() { target = this });
+                        state = eState.WAITING_COMMAND;
+                        Publish(new HideSimplebarCmd { target = this });
+                        SetState(1);
+                        GartaLin.Services.SoundManager.GetInstance().PlaySound("radio_tower_ready");
+                    }
+                }
+            }
+
+            if (state == eState.WAITING)
+            {
+                if (foundation.isEmpty())
+                {
+                    currentTime = restoreTime;
+                    this.StartProducing();
+                    foundation.toggleFx(false);
+                }
+            }
+
+        }
+
+    }
+}

@@ -1,0 +1,32 @@
+using UnityEngine;
+using Invert.IOC;
+using GartaLin.Services;
+using UnityEngine.UI;
+using GartaLin.Interfaces;
+
+namespace GartaLin.Classes
+{
+    public class SimplebarEntity : Entity
+    {
+        public IHintable target;
+
+        Image fill;
+        public override void Awake()
+        {
+            base.Awake();
+            fill = transform.Find("fill").GetComponent<Image>();
+        }
+
+        public void UpdateProgress(float progress)
+        {
+            fill.fillAmount = Mathf.Clamp01(progress);
+        }
+
+        public void SetTarget(IHintable target)
+        {
+            this.target = target;
+            GetComponent<RectTransform>().localScale = Vector3.one;
+            transform.GetComponent<RectTransform>().position = target.GetProgressBarPosition();
+        }
+    }
+}

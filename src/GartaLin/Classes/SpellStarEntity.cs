@@ -1,0 +1,90 @@
+using System.Collections;
+using GartaLin.Components;
+using GartaLin.Services;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace GartaLin.Classes
+{
+    public class SpellStarEntity : MapEntity
+    {
+        public int points;
+        public FXEntity trail;
+        public void Run()
+        {
+            StartCoroutine(_Move());
+        }
+
+        IEnumerator _Move()
+        {
+            trail.StartEmission();
+
+            Image manaBarImage = GameObject.FindObjectOfType<UISpellPanel>().fillImage;
+
+            Vector3[] v = new Vector3[4];
+            manaBarImage.rectTransform.GetWorldCorners(v);
+
+            for (int i = 0; i < v.Length; i++)
+            {
+                v[i].z = 1;
+            }
+
+            float distance = Vector2.Distance(v[1], v[3]);
+
+            float w = Mathf.Lerp(0, distance, manaBarImage.fillAmount);
+
+            Vector3 mpos = new Vector3(v[0].x + w, (v[0].y + v[1].y) / 2f, 0f);
+
+            Vector3 position = mpos;
+
+
+            Vector3 beginPosition = trail.transform.position;
+
+            bool moving = true;
+
+            float timeout = 0;
+
+            while (moving)
+            {
+                timeout += Time.deltaTime;
+                trail.transform.position = Vector3.Lerp(beginPosition, position, timeout);
+                yield return null;
+
+                if ((trail.transform.position - position).sqrMagnitude < 0.05f)
+                {
+                    Publish(new PushPointsEvent()
+                    {
+                        points = points
+                    });
+
+                    moving = false;
+
+                    trail.StopEmission();
+
+                    Publish(new PlayFXCmd
+                    {
+                        fxName = "fx-gold-fish-ui",
+                        owner = this,
+                        timeout = 0f,
+                        position = trail.transform.position
+                    });
+
+                    yield return new WaitForSeconds(1);
+
+                    trail.transform.position = transform.position;
+                }
+            }
+        }
+
+        public override void OnPoolFetch()
+        {
+            base.OnPoolFetch();
+            trail.StopEmission();
+        }
+
+        public override void OnPoolRelease()
+        {
+            base.OnPoolRelease();
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using UnityEngine;
+
+namespace GartaLin.Classes
+{
+    public class TaskMarkerNoEntity : TaskMarkerEntity
+    {
+        float timeout = 0f;
+
+        public override void OnPoolFetch()
+        {
+            base.OnPoolFetch();
+
+            timeout = 1f;
+        }
+
+        public override void Update()
+        {
+            timeout -= Time.deltaTime;
+        }
+
+        public bool IsNeedRelease()
+        {
+            return timeout < 0f;
+        }
+    }
+}

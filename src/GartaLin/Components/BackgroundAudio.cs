@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GartaLin.Components
+{
+    public class BackgroundAudio : MonoBehaviour
+    {
+        public string audioName;
+    }
+}

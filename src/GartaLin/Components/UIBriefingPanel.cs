@@ -1,0 +1,75 @@
+using UnityEngine;
+using UnityEngine.UI;
+using GartaLin.Services;
+using uFrame.Kernel;
+using System;
+
+namespace GartaLin.Components
+{
+	public class BriefingEndEvent {}
+
+	public class UIBriefingPanel : BaseWindow
+	{
+		private InputService inputService;
+
+		private Action closeCallback;
+
+		public override void Awake ()
+		{
+			base.Awake();
+		}
+
+		public override void KernelLoaded ()
+		{
+			base.KernelLoaded();
+			inputService = uFrameKernel.Container.Resolve<InputService>();
+			base.gameObject.SetActive(false);
+		}
+
+		public override void Show ()
+		{
+			base.gameObject.SetActive(true);
+			group.alpha = 0f;
+			iTween.ValueTo(gameObject,iTween.Hash("from",0,"to",1,"onupdate","OnAlphaUpdate","time",0.2f));
+			group.interactable = true;
+			group.blocksRaycasts = true;
+			inputService.Push("ui-briefing");
+		}
+
+		public void ShowWithCallback(Action callback, string header, string description, string[] goals){
+			closeCallback = callback;
+			base.transform.Find("main_container/header_text").GetComponentInChildren<Text>().text = header;
+			base.transform.Find("main_container/container/discription").GetComponentInChildren<Text>().text = description;
+			Transform transform = base.transform.Find("main_container/container/goals");
+			for (int i = 0; i < transform.childCount; i++)
+			{
+				if(i < goals.Length){
+					transform.GetChild(i).GetComponentInChildren<Text>().text = goals[i];
+				}
+				else{
+					transform.GetChild(i).gameObject.SetActive(false);
+				}
+			}
+			Show();
+		}
+
+		public override void Hide ()
+		{
+			iTween.Stop(gameObject);
+			group.alpha = 0f;
+			group.interactable = false;
+			this.group.blocksRaycasts = false;
+			inputService.Pop();
+		}
+
+		public void Close(){
+			Publish(new BriefingEndEvent());
+			SoundManager.GetInstance().PlaySound("assign");
+			Hide();
+			if(this.closeCallback != null){
+				this.closeCallback();
+				this.closeCallback = null;
+			}
+		}
+	}
+}

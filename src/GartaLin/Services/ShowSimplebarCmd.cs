@@ -1,0 +1,10 @@
+using GartaLin.Interfaces;
+
+namespace GartaLin.Services
+{
+    public class ShowSimplebarCmd
+    {
+        public IHintable target;
+
+    }
+}

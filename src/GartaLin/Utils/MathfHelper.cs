@@ -1,0 +1,27 @@
+using UnityEngine;
+
+namespace GartaLin.Utils {
+    public class MathfHelper {
+        public MathfHelper () {
+        }
+
+        /// - makes a chance, percent is in [0,100]
+        public static bool Chance(float percent) {
+		    return (Random.Range(0f, 100f) < percent);
+	    }
+
+        public static int SelectIndexByPriorities(float[] priorities) {
+		    float duration = 0;
+		    for (int i = 0; i < priorities.Length; i++) {
+			    duration += priorities[i];
+		    }
+		    duration = Random.Range(0f, duration);
+		    int index = 0;
+		    while (duration > 0) {
+			    duration -= priorities[index];
+			    index++;
+		    }
+		    return index - 1;
+	    }
+    }
+}

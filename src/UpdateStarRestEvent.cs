@@ -1,0 +1,8 @@
+public class UpdateStarRestEvent
+{
+	public int rest;
+
+	public UpdateStarRestEvent()
+	{
+	}
+}
