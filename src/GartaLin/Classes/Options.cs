@@ -3,7 +3,7 @@ using GartaLin.Services;
 using System.Reflection;
 using UnityEngine;
 using System.Collections.Generic;
-using GartaLin.Extensions;
+using static GartaLin.Extensions;
 
 namespace GartaLin.Classes
 {
@@ -169,6 +169,31 @@ namespace GartaLin.Classes
 		public override void PostApply(PropertyInfo info, object obj)
 		{
 			info.SetValue(obj, int.Parse(GetCurrentValue(info, obj)), null);
+		}
+	}
+
+	public class ResolutionOption : BaseOption
+	{
+		public ResolutionOption(string tag, string name) : base(tag, name)
+		{
+			this.delayFlag = true;
+		}
+
+		public override string[] GetPossibleValues()
+		{
+			List<string> result = new List<string>();
+			foreach(Resolution resolution in Screen.resolutions)
+			{
+				result.Add(resolution.width + "x" + resolution.height);
+			}
+			return result.ToArray();
+		}
+
+		public override void SetStringValue(PropertyInfo info, object obj, string value)
+		{
+			base.SetStringValue(info, obj, value);
+
+			info.SetValue(obj, value, null);
 		}
 	}
 

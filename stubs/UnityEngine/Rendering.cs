@@ -1,0 +1,604 @@
+// Stand-in for Unity's rendering types: Camera (screen and world points are the same), Renderer, SpriteRenderer, Sprite, Texture2D (PNG read and write), Material, Shader, TextMesh, ParticleSystem; they hold values, nothing is drawn.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public sealed class Camera : Behaviour
+    {
+        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
+        public float orthographicSize = 5f;
+        public bool orthographic = true;
+        public float nearClipPlane = 0.3f, farClipPlane = 1000f;
+        public float depth;
+        public int cullingMask = -1;
+        public DepthTextureMode depthTextureMode;
+
+        static Camera cachedMain;
+        static int cachedFrame = -1;
+
+        // An active camera tagged MainCamera, else the first active camera.
+        public static Camera main
+        {
+            get
+            {
+                if (cachedFrame == Time.frameCount && cachedMain != null && cachedMain.isActiveAndEnabled) return cachedMain;
+                Camera[] all = allCameras;
+                cachedMain = all.FirstOrDefault(c => c.gameObject.CompareTag("MainCamera")) ?? all.FirstOrDefault();
+                cachedFrame = Time.frameCount;
+                return cachedMain;
+            }
+        }
+        public static Camera[] allCameras { get { return FindObjectsOfType<Camera>().Where(c => c.isActiveAndEnabled).ToArray(); } }
+        public static int allCamerasCount { get { return allCameras.Length; } }
+
+        public int pixelWidth { get { return Screen.width; } }
+        public int pixelHeight { get { return Screen.height; } }
+        public float aspect { get { return Screen.height == 0 ? 1f : (float)Screen.width / Screen.height; } }
+
+        public Vector3 ScreenToWorldPoint(Vector3 position) { return position; }
+        public Vector3 WorldToScreenPoint(Vector3 position) { return position; }
+        public Vector3 WorldToViewportPoint(Vector3 position) { return ScreenToViewportPoint(position); }
+        public Vector3 ViewportToWorldPoint(Vector3 position) { return ViewportToScreenPoint(position); }
+        public Vector3 ScreenToViewportPoint(Vector3 position) { return new Vector3(position.x / Screen.width, position.y / Screen.height, position.z); }
+        public Vector3 ViewportToScreenPoint(Vector3 position) { return new Vector3(position.x * Screen.width, position.y * Screen.height, position.z); }
+    }
+
+    public class Renderer : Component
+    {
+        [SerializeField] bool m_Enabled = true;
+        [SerializeField] Material m_Material;
+        [SerializeField] int m_SortingLayerID;
+        [SerializeField] int m_SortingOrder;
+        Material instance;
+        int ownerId;
+        protected Renderer() { ownerId = GetInstanceID(); }
+
+        // A copy made by Instantiate shares the original's material as its shared one and makes its own instance when asked.
+        void Own() { if (ownerId != GetInstanceID()) { ownerId = GetInstanceID(); instance = null; } }
+
+        public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+        public bool isVisible { get { return m_Enabled && gameObject != null && gameObject.activeInHierarchy; } }
+        protected virtual Material DefaultMaterial { get { return null; } }
+        public Material sharedMaterial { get { return m_Material != null ? m_Material : DefaultMaterial; } set { Own(); m_Material = value; instance = null; } }
+        public Material material
+        {
+            get
+            {
+                Own();
+                if (instance == null)
+                {
+                    Material source = sharedMaterial;
+                    instance = source != null ? new Material(source) : new Material((Shader)null);
+                    instance.name = (source != null ? source.name : "Default-Material") + " (Instance)";
+                    m_Material = instance;
+                }
+                return instance;
+            }
+            set { Own(); m_Material = value; instance = value; }
+        }
+        public Material[] sharedMaterials { get { Material m = sharedMaterial; return m == null ? new Material[0] : new[] { m }; } }
+        public Material[] materials { get { return new[] { material }; } }
+        public int sortingLayerID { get { return m_SortingLayerID; } set { m_SortingLayerID = value; } }
+        public string sortingLayerName { get { return SortingLayer.IDToName(m_SortingLayerID); } set { m_SortingLayerID = SortingLayer.NameToID(value ?? "Default"); } }
+        public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
+        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+    }
+
+    public sealed class SpriteRenderer : Renderer
+    {
+        static Material s_Default;
+        [SerializeField] Sprite m_Sprite;
+        [SerializeField] Color m_Color = Color.white;
+        [SerializeField] bool m_FlipX, m_FlipY;
+        SpriteRenderer() { }
+
+        protected override Material DefaultMaterial { get { return s_Default ?? (s_Default = new Material((Shader)null) { name = "Sprites-Default" }); } }
+        public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
+        public Color color { get { return m_Color; } set { m_Color = value; } }
+        public bool flipX { get { return m_FlipX; } set { m_FlipX = value; } }
+        public bool flipY { get { return m_FlipY; } set { m_FlipY = value; } }
+
+        // The sprite's bounds (flipped as drawn) carried through the transform into world space.
+        public override Bounds bounds
+        {
+            get
+            {
+                if (m_Sprite == null) return new Bounds(transform.position, Vector3.zero);
+                Bounds b = m_Sprite.bounds;
+                Vector3 min = b.min, max = b.max;
+                if (m_FlipX) { float t = -min.x; min.x = -max.x; max.x = t; }
+                if (m_FlipY) { float t = -min.y; min.y = -max.y; max.y = t; }
+                var result = new Bounds(transform.TransformPoint(min), Vector3.zero);
+                result.Encapsulate(transform.TransformPoint(new Vector3(max.x, min.y, 0)));
+                result.Encapsulate(transform.TransformPoint(new Vector3(min.x, max.y, 0)));
+                result.Encapsulate(transform.TransformPoint(max));
+                return result;
+            }
+        }
+    }
+
+    public sealed class Sprite : Object
+    {
+        Texture2D m_Texture;
+        Rect m_Rect = new Rect(0, 0, 100, 100);
+        Vector2 m_Pivot = new Vector2(50, 50);
+        float m_PixelsPerUnit = 100f;
+        Sprite() { }
+
+        // pivot is given relative to the rect (0..1), as in Unity; Sprite.pivot reads back in pixels.
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
+        {
+            return new Sprite
+            {
+                m_Texture = texture,
+                m_Rect = rect,
+                m_Pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
+                m_PixelsPerUnit = pixelsPerUnit <= 0 ? 100f : pixelsPerUnit,
+                name = texture != null ? texture.name : ""
+            };
+        }
+
+        public Texture2D texture
+        {
+            get
+            {
+                if (m_Texture == null) { m_Texture = new Texture2D(Mathf.Max(1, (int)m_Rect.width), Mathf.Max(1, (int)m_Rect.height)); m_Texture.name = name; }
+                return m_Texture;
+            }
+        }
+        public Rect rect { get { return m_Rect; } }
+        public Rect textureRect { get { return m_Rect; } }
+        public Vector2 pivot { get { return m_Pivot; } }
+        public float pixelsPerUnit { get { return m_PixelsPerUnit; } }
+        public Bounds bounds
+        {
+            get
+            {
+                Vector2 size = m_Rect.size / m_PixelsPerUnit;
+                Vector2 center = (m_Rect.size * 0.5f - m_Pivot) / m_PixelsPerUnit;
+                return new Bounds(new Vector3(center.x, center.y, 0), new Vector3(size.x, size.y, 0.2f));
+            }
+        }
+    }
+
+    public class Texture : Object
+    {
+        protected int m_Width = 100, m_Height = 100;
+        public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
+        public int anisoLevel = 1;
+        public virtual int width { get { return m_Width; } set { m_Width = value; } }
+        public virtual int height { get { return m_Height; } set { m_Height = value; } }
+    }
+
+    public sealed class Texture2D : Texture
+    {
+        Color32[] pixels;
+        public TextureFormat format { get; private set; }
+        public int mipmapCount { get; private set; }
+
+        Texture2D() : this(100, 100) { }
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+        {
+            m_Width = Math.Max(1, width); m_Height = Math.Max(1, height);
+            format = textureFormat; mipmapCount = mipChain ? 2 : 1;
+        }
+
+        Color32[] Pixels { get { if (pixels == null || pixels.Length != m_Width * m_Height) pixels = new Color32[m_Width * m_Height]; return pixels; } }
+
+        int Wrap(int v, int size)
+        {
+            if (wrapMode == TextureWrapMode.Clamp) return Math.Min(Math.Max(v, 0), size - 1);
+            v %= size; return v < 0 ? v + size : v;
+        }
+
+        // (0,0) is the bottom-left pixel, as in Unity.
+        public Color GetPixel(int x, int y) { return Pixels[Wrap(y, m_Height) * m_Width + Wrap(x, m_Width)]; }
+        public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < m_Width && y < m_Height) Pixels[y * m_Width + x] = color; }
+        public Color[] GetPixels() { return Pixels.Select(p => (Color)p).ToArray(); }
+        public Color32[] GetPixels32() { return (Color32[])Pixels.Clone(); }
+        public void SetPixels(Color[] colors) { for (int i = 0; i < Math.Min(colors.Length, Pixels.Length); i++) Pixels[i] = colors[i]; }
+        public void SetPixels32(Color32[] colors) { Array.Copy(colors, Pixels, Math.Min(colors.Length, Pixels.Length)); }
+        public void Apply() { }
+        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
+        public bool Resize(int width, int height) { m_Width = Math.Max(1, width); m_Height = Math.Max(1, height); pixels = null; return true; }
+
+        // There is no screen to read: the area is filled with the main camera's background colour.
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+            Camera cam = Camera.main;
+            Color32 c = cam != null ? (Color32)cam.backgroundColor : new Color32(0, 0, 0, 255);
+            for (int y = 0; y < (int)source.height; y++)
+                for (int x = 0; x < (int)source.width; x++) SetPixel(destX + x, destY + y, c);
+        }
+
+        public bool LoadImage(byte[] data) { return LoadImage(data, false); }
+        public bool LoadImage(byte[] data, bool markNonReadable)
+        {
+            if (!Png.Decode(data, out int w, out int h, out Color32[] decoded)) return false;
+            m_Width = w; m_Height = h; pixels = decoded ?? new Color32[w * h];
+            return true;
+        }
+
+        public byte[] EncodeToPNG() { return Png.Encode(m_Width, m_Height, Pixels); }
+    }
+
+    // PNG reading (8-bit and lower grey/palette, 8/16-bit grey, RGB, grey+alpha, RGBA; non-interlaced) and writing (RGBA8).
+    static class Png
+    {
+        static readonly byte[] Signature = { 137, 80, 78, 71, 13, 10, 26, 10 };
+
+        public static bool Decode(byte[] data, out int width, out int height, out Color32[] pixels)
+        {
+            width = height = 0; pixels = null;
+            if (data == null || data.Length < 33 || !data.Take(8).SequenceEqual(Signature)) return false;
+            int depth = 0, colorType = 0, interlace = 0, pos = 8;
+            byte[] palette = null, trns = null;
+            var idat = new MemoryStream();
+            while (pos + 8 <= data.Length)
+            {
+                int len = BigEndian(data, pos);
+                string type = System.Text.Encoding.ASCII.GetString(data, pos + 4, 4);
+                int start = pos + 8;
+                if (len < 0 || start + len > data.Length) break;
+                if (type == "IHDR") { width = BigEndian(data, start); height = BigEndian(data, start + 4); depth = data[start + 8]; colorType = data[start + 9]; interlace = data[start + 12]; }
+                else if (type == "PLTE") palette = data.Skip(start).Take(len).ToArray();
+                else if (type == "tRNS") trns = data.Skip(start).Take(len).ToArray();
+                else if (type == "IDAT") idat.Write(data, start, len);
+                else if (type == "IEND") break;
+                pos = start + len + 4;
+            }
+            if (width <= 0 || height <= 0) return false;
+            int channels = colorType switch { 0 => 1, 2 => 3, 3 => 1, 4 => 2, 6 => 4, _ => 0 };
+            if (channels == 0 || interlace != 0 || !(depth == 8 || depth == 16 || (depth < 8 && (colorType == 0 || colorType == 3))))
+            {
+                Debug.LogWarning("PNG format not decoded (colour type " + colorType + ", depth " + depth + ", interlace " + interlace + "): size only");
+                return true;
+            }
+            byte[] raw;
+            try
+            {
+                idat.Position = 0;
+                using var z = new ZLibStream(idat, CompressionMode.Decompress);
+                using var outStream = new MemoryStream();
+                z.CopyTo(outStream);
+                raw = outStream.ToArray();
+            }
+            catch (InvalidDataException) { return false; }
+            int bitsPerPixel = channels * depth, bpp = Math.Max(1, bitsPerPixel / 8), stride = (width * bitsPerPixel + 7) / 8;
+            if (raw.Length < height * (stride + 1)) return false;
+            var prev = new byte[stride];
+            var cur = new byte[stride];
+            pixels = new Color32[width * height];
+            for (int row = 0; row < height; row++)
+            {
+                int filter = raw[row * (stride + 1)];
+                Array.Copy(raw, row * (stride + 1) + 1, cur, 0, stride);
+                for (int i = 0; i < stride; i++)
+                {
+                    int a = i >= bpp ? cur[i - bpp] : 0, b = prev[i], c = i >= bpp ? prev[i - bpp] : 0;
+                    cur[i] = (byte)(cur[i] + filter switch { 1 => a, 2 => b, 3 => (a + b) / 2, 4 => Paeth(a, b, c), _ => 0 });
+                }
+                int y = height - 1 - row;
+                for (int x = 0; x < width; x++) pixels[y * width + x] = Pixel(cur, x, colorType, depth, channels, palette, trns);
+                (prev, cur) = (cur, prev);
+            }
+            return true;
+        }
+
+        static Color32 Pixel(byte[] row, int x, int colorType, int depth, int channels, byte[] palette, byte[] trns)
+        {
+            int Sample(int ch)
+            {
+                if (depth == 8) return row[x * channels + ch];
+                if (depth == 16) return row[(x * channels + ch) * 2];
+                int bitIndex = x * depth, v = (row[bitIndex / 8] >> (8 - depth - bitIndex % 8)) & ((1 << depth) - 1);
+                return colorType == 3 ? v : v * 255 / ((1 << depth) - 1);
+            }
+            switch (colorType)
+            {
+                case 0:
+                    { byte g = (byte)Sample(0); return new Color32(g, g, g, (byte)(trns != null && trns.Length >= 2 && depth <= 8 && g == trns[1] ? 0 : 255)); }
+                case 2:
+                    return new Color32((byte)Sample(0), (byte)Sample(1), (byte)Sample(2), 255);
+                case 3:
+                    {
+                        int i = Sample(0);
+                        if (palette == null || i * 3 + 2 >= palette.Length) return new Color32(0, 0, 0, 255);
+                        return new Color32(palette[i * 3], palette[i * 3 + 1], palette[i * 3 + 2], trns != null && i < trns.Length ? trns[i] : (byte)255);
+                    }
+                case 4:
+                    { byte g = (byte)Sample(0); return new Color32(g, g, g, (byte)Sample(1)); }
+                default:
+                    return new Color32((byte)Sample(0), (byte)Sample(1), (byte)Sample(2), (byte)Sample(3));
+            }
+        }
+
+        static int Paeth(int a, int b, int c)
+        {
+            int p = a + b - c, pa = Math.Abs(p - a), pb = Math.Abs(p - b), pc = Math.Abs(p - c);
+            return pa <= pb && pa <= pc ? a : pb <= pc ? b : c;
+        }
+
+        static int BigEndian(byte[] d, int i) { return (d[i] << 24) | (d[i + 1] << 16) | (d[i + 2] << 8) | d[i + 3]; }
+
+        public static byte[] Encode(int width, int height, Color32[] pixels)
+        {
+            var raw = new MemoryStream();
+            for (int row = 0; row < height; row++)
+            {
+                raw.WriteByte(0);
+                int y = height - 1 - row;
+                for (int x = 0; x < width; x++) { Color32 p = pixels[y * width + x]; raw.WriteByte(p.r); raw.WriteByte(p.g); raw.WriteByte(p.b); raw.WriteByte(p.a); }
+            }
+            var z = new MemoryStream();
+            using (var zs = new ZLibStream(z, CompressionLevel.Optimal, true)) { raw.Position = 0; raw.CopyTo(zs); }
+            var png = new MemoryStream();
+            png.Write(Signature, 0, 8);
+            var ihdr = new byte[13];
+            PutBigEndian(ihdr, 0, width); PutBigEndian(ihdr, 4, height);
+            ihdr[8] = 8; ihdr[9] = 6;
+            Chunk(png, "IHDR", ihdr);
+            Chunk(png, "IDAT", z.ToArray());
+            Chunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        static void PutBigEndian(byte[] d, int i, int v) { d[i] = (byte)(v >> 24); d[i + 1] = (byte)(v >> 16); d[i + 2] = (byte)(v >> 8); d[i + 3] = (byte)v; }
+
+        static void Chunk(Stream s, string type, byte[] body)
+        {
+            var head = new byte[8];
+            PutBigEndian(head, 0, body.Length);
+            byte[] t = System.Text.Encoding.ASCII.GetBytes(type);
+            Array.Copy(t, 0, head, 4, 4);
+            s.Write(head, 0, 8);
+            s.Write(body, 0, body.Length);
+            var crc = new byte[4];
+            PutBigEndian(crc, 0, (int)Crc32.Compute(t.Concat(body)));
+            s.Write(crc, 0, 4);
+        }
+    }
+
+    static class Crc32
+    {
+        static readonly uint[] Table = Enumerable.Range(0, 256).Select(n =>
+        {
+            uint c = (uint)n;
+            for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
+            return c;
+        }).ToArray();
+
+        public static uint Compute(IEnumerable<byte> bytes)
+        {
+            uint c = 0xFFFFFFFFu;
+            foreach (byte b in bytes) c = Table[(c ^ b) & 0xFF] ^ (c >> 8);
+            return c ^ 0xFFFFFFFFu;
+        }
+    }
+
+    public sealed class Shader : Object
+    {
+        static readonly Dictionary<string, Shader> found = new Dictionary<string, Shader>();
+        [SerializeField] List<string> m_Properties = new List<string>();
+        Shader() { }
+        public static Shader Find(string name)
+        {
+            if (!found.TryGetValue(name, out Shader s)) found[name] = s = new Shader { name = name };
+            return s;
+        }
+        internal bool Declares(string property) { return m_Properties != null && m_Properties.Contains(property); }
+    }
+
+    public class Material : Object
+    {
+        [SerializeField] Shader m_Shader;
+        [SerializeField] List<string> m_Properties = new List<string>();
+        Dictionary<string, float> floats = new Dictionary<string, float>();
+        Dictionary<string, Color> colors = new Dictionary<string, Color>();
+        Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
+        Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
+        HashSet<string> keywords = new HashSet<string>();
+        int ownerId;
+
+        Material() : this((Shader)null) { }
+        public Material(Shader shader) { m_Shader = shader; ownerId = GetInstanceID(); name = shader != null ? shader.name : ""; }
+        public Material(Material source) : this(source.m_Shader) { name = source.name; CopyPropertiesFromMaterial(source); }
+
+        // A copy made by Instantiate gets its own property tables on first use.
+        void Own()
+        {
+            if (ownerId == GetInstanceID()) return;
+            ownerId = GetInstanceID();
+            floats = new Dictionary<string, float>(floats); colors = new Dictionary<string, Color>(colors);
+            vectors = new Dictionary<string, Vector4>(vectors); textures = new Dictionary<string, Texture>(textures);
+            keywords = new HashSet<string>(keywords); m_Properties = new List<string>(m_Properties ?? new List<string>());
+        }
+
+        public Shader shader { get { return m_Shader; } set { m_Shader = value; } }
+        public Color color { get { return HasValue(colors, "_Color") ? GetColor("_Color") : Color.white; } set { SetColor("_Color", value); } }
+        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+        public int renderQueue = 3000;
+
+        bool HasValue<T>(Dictionary<string, T> d, string n) { Own(); return d.ContainsKey(n); }
+        public bool HasProperty(string name)
+        {
+            Own();
+            return floats.ContainsKey(name) || colors.ContainsKey(name) || vectors.ContainsKey(name) || textures.ContainsKey(name)
+                || m_Properties.Contains(name) || (m_Shader != null && m_Shader.Declares(name));
+        }
+        public void SetFloat(string name, float value) { Own(); floats[name] = value; }
+        public float GetFloat(string name) { Own(); return floats.TryGetValue(name, out float v) ? v : 0f; }
+        public void SetInt(string name, int value) { SetFloat(name, value); }
+        public int GetInt(string name) { return (int)GetFloat(name); }
+        public void SetColor(string name, Color value) { Own(); colors[name] = value; }
+        public Color GetColor(string name) { Own(); return colors.TryGetValue(name, out Color v) ? v : new Color(0, 0, 0, 0); }
+        public void SetVector(string name, Vector4 value) { Own(); vectors[name] = value; }
+        public Vector4 GetVector(string name) { Own(); return vectors.TryGetValue(name, out Vector4 v) ? v : new Vector4(0, 0, 0, 0); }
+        public void SetTexture(string name, Texture value) { Own(); textures[name] = value; }
+        public Texture GetTexture(string name) { Own(); return textures.TryGetValue(name, out Texture v) ? v : null; }
+        public void EnableKeyword(string keyword) { Own(); keywords.Add(keyword); }
+        public void DisableKeyword(string keyword) { Own(); keywords.Remove(keyword); }
+        public bool IsKeywordEnabled(string keyword) { Own(); return keywords.Contains(keyword); }
+        public void CopyPropertiesFromMaterial(Material mat)
+        {
+            Own(); mat.Own();
+            foreach (var p in mat.floats) floats[p.Key] = p.Value;
+            foreach (var p in mat.colors) colors[p.Key] = p.Value;
+            foreach (var p in mat.vectors) vectors[p.Key] = p.Value;
+            foreach (var p in mat.textures) textures[p.Key] = p.Value;
+            foreach (var k in mat.keywords) keywords.Add(k);
+            foreach (var n in mat.m_Properties) if (!m_Properties.Contains(n)) m_Properties.Add(n);
+        }
+    }
+
+    public class TextMesh : Component
+    {
+        public string text = "";
+        public Color color = Color.white;
+        public int fontSize;
+        public FontStyle fontStyle;
+        public float characterSize = 1f;
+        public bool richText = true;
+    }
+
+    [RequireComponent(typeof(ParticleSystemRenderer))]
+    public sealed class ParticleSystem : Component
+    {
+        // Unity's defaults. The system is simulated from timestamps: emitting while playing (for `duration` unless it
+        // loops) with emission enabled; each particle lives `startLifetime` seconds (scaled time).
+        public float duration = 5f;
+        public bool loop = true;
+        public bool playOnAwake = true;
+        public float startLifetime = 5f;
+        public float rateOverTime = 10f;
+        public int maxParticles = 1000;
+        [SerializeField] bool m_EmissionEnabled = true;
+
+        readonly float createdAt = Time.time;
+        bool touched, playing, paused;
+        float offset, pausedAt, playStart, emitStart, emitStop = float.PositiveInfinity, clearedAt = float.NegativeInfinity;
+        bool everPlayed;
+        ParticleSystem() { }
+
+        public struct EmissionModule
+        {
+            internal ParticleSystem system;
+            public bool enabled { get { return system.EmissionEnabled; } set { system.SetEmission(value); } }
+            public float rateOverTimeMultiplier { get { return system.rateOverTime; } set { system.rateOverTime = value; } }
+        }
+
+        public EmissionModule emission { get { Touch(); return new EmissionModule { system = this }; } }
+
+        float Now { get { return paused ? pausedAt : Time.time - offset; } }
+
+        void Touch()
+        {
+            if (touched) return;
+            touched = true;
+            if (GetComponent<ParticleSystemRenderer>() == null && gameObject != null) gameObject.AddComponent<ParticleSystemRenderer>();
+            if (playOnAwake) { playing = everPlayed = true; playStart = emitStart = createdAt - offset; emitStop = float.PositiveInfinity; }
+        }
+
+        internal bool EmissionEnabled { get { Touch(); return m_EmissionEnabled; } }
+        internal void SetEmission(bool on)
+        {
+            Touch();
+            if (on == m_EmissionEnabled) return;
+            m_EmissionEnabled = on;
+            if (on) { emitStart = Now; emitStop = playing ? float.PositiveInfinity : emitStart; }
+            else emitStop = Math.Min(emitStop, Now);
+        }
+
+        float EmitEnd { get { float end = m_EmissionEnabled ? emitStop : Math.Min(emitStop, emitStart); return loop ? end : Math.Min(end, playStart + duration); } }
+
+        public bool isEmitting { get { Touch(); return playing && !paused && m_EmissionEnabled && Now < EmitEnd; } }
+        public bool isPlaying { get { Touch(); return playing && !paused && (isEmitting || particleCount > 0); } }
+        public bool isPaused { get { Touch(); return paused; } }
+        public bool isStopped { get { Touch(); return !playing && !paused && particleCount == 0; } }
+        public float time { get { Touch(); float t = Now - playStart; return everPlayed ? (loop ? Mathf.Repeat(t, duration) : Mathf.Min(t, duration)) : 0f; } }
+
+        public int particleCount
+        {
+            get
+            {
+                Touch();
+                if (!everPlayed) return 0;
+                float now = Now, start = Math.Max(emitStart, clearedAt), end = EmitEnd;
+                if (end <= start) return 0;
+                if (now >= end + startLifetime) return 0;
+                float span = Math.Min(now, end) - Math.Max(start, now - startLifetime);
+                return Mathf.Clamp(Mathf.CeilToInt(rateOverTime * span), 1, Math.Max(1, maxParticles));
+            }
+        }
+
+        public bool IsAlive() { return IsAlive(true); }
+        public bool IsAlive(bool withChildren) { return isEmitting || particleCount > 0 || (withChildren && Children().Any(c => c.IsAlive(false))); }
+
+        IEnumerable<ParticleSystem> Children() { return GetComponentsInChildren<ParticleSystem>(true).Where(p => p != this); }
+
+        public void Play() { Play(true); }
+        public void Play(bool withChildren)
+        {
+            Touch();
+            if (paused) { offset = Time.time - pausedAt; paused = false; }
+            else if (!isEmitting)
+            {
+                playing = everPlayed = true;
+                playStart = emitStart = Now;
+                emitStop = float.PositiveInfinity;
+            }
+            if (withChildren) foreach (var c in Children()) c.Play(false);
+        }
+
+        public void Stop() { Stop(true); }
+        public void Stop(bool withChildren)
+        {
+            Touch();
+            if (paused) { offset = Time.time - pausedAt; paused = false; }
+            if (playing) { emitStop = Math.Min(emitStop, Now); playing = false; }
+            if (withChildren) foreach (var c in Children()) c.Stop(false);
+        }
+
+        public void Pause() { Pause(true); }
+        public void Pause(bool withChildren)
+        {
+            Touch();
+            if (!paused) { pausedAt = Now; paused = true; }
+            if (withChildren) foreach (var c in Children()) c.Pause(false);
+        }
+
+        public void Clear() { Clear(true); }
+        public void Clear(bool withChildren)
+        {
+            Touch();
+            clearedAt = Now;
+            if (withChildren) foreach (var c in Children()) c.Clear(false);
+        }
+
+        // Leaves the system paused t seconds into its run, as Unity does.
+        public void Simulate(float t) { Simulate(t, true, true); }
+        public void Simulate(float t, bool withChildren, bool restart)
+        {
+            Touch();
+            float now = Time.time;
+            if (restart || !everPlayed)
+            {
+                playing = everPlayed = true; offset = 0;
+                playStart = emitStart = now - t; emitStop = float.PositiveInfinity; clearedAt = float.NegativeInfinity;
+                pausedAt = now; paused = true;
+            }
+            else { pausedAt = Now + t; paused = true; }
+            if (withChildren) foreach (var c in Children()) c.Simulate(t, false, restart);
+        }
+    }
+
+    public sealed class ParticleSystemRenderer : Renderer
+    {
+        ParticleSystemRenderer() { }
+    }
+}
