@@ -13,7 +13,17 @@ public static class Program
     {
         // Make sure the game's assembly is loaded, so that scene files can name its types.
         Assembly.Load("Game");
-        Engine.LoadScene(args.Length > 0 ? args[0] : "splash");
+        if (args.Length > 0)
+        {
+            // Another scene: boot through init as the game does (config, language, options, the
+            // preloader and sound), then load that scene once the main menu is up.
+            Engine.LoadScene("init");
+            while (Engine.ActiveSceneName != "mainmenu") Engine.Frame();
+            Engine.RunSeconds(1);
+            UnityEngine.SceneManagement.SceneManager.LoadScene(args[0]);
+            Engine.Frame();
+        }
+        else Engine.LoadScene("splash");
         string line;
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
         {
