@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GartaLin.Classes.Path;
-using GartaLin.Extensions;
+using static GartaLin.Extensions;
 using UnityEngine;
 
 [ExecuteInEditMode]

@@ -84,4 +84,86 @@ namespace GartaLin
         {
         }
     }
+    
+    /// <summary>
+    /// Answers the path requests over the scene's PathData: each request's result is filled while it
+    /// is published. Once the level scene has loaded the paths are ready (EventPathLoaded); removing
+    /// an object's links from the points (a cleared blocker) publishes EventPathChanged.
+    /// </summary>
+    public class PathService : SystemServiceMonoBehavior
+    {
+        private PathData pathData;
+        private bool isReady;
+
+        public override void Setup()
+        {
+            base.Setup();
+            pathData = FindObjectOfType<PathData>();
+
+            this.OnEvent<PathRequestEvent>().Subscribe(x => x.result = SearchPath(x.from, x.to));
+            this.OnEvent<PathAdvancedRequestEvent>().Subscribe(x =>
+                x.result = IsSearchable(x.from, x.to) ? pathData.SearchPathAdvanced(x.from, x.to, x.slot) : new Path());
+            this.OnEvent<PathRequestValidAndUnblocked>().Subscribe(x =>
+                x.result = IsSearchable(x.from, x.to) && pathData.CheckPathGameObject(x.from, x.to));
+            this.OnEvent<RequestAnnouncedPointsCmd>().Subscribe(x =>
+                x.result = pathData != null ? pathData.GetAnnouncedPoints(x.target) : new PathPoint[0]);
+            this.OnEvent<PathRemoveObjectLinkCmd>().Subscribe(x =>
+            {
+                if (pathData != null)
+                {
+                    pathData.RemoveObjectLink(x.target);
+                    Publish(new EventPathChanged());
+                }
+            });
+
+            this.OnEvent<SceneLoaderEvent>().Where(x => x.State == SceneState.Loaded).Subscribe(x => PathLoaded());
+        }
+
+        public override void Loaded()
+        {
+            base.Loaded();
+            if (FindObjectOfType<Scene>() == null)
+            {
+                StartCoroutine(LoadedWithoutScene());
+            }
+        }
+
+        private System.Collections.IEnumerator LoadedWithoutScene()
+        {
+            yield return null;
+            yield return null;
+            PathLoaded();
+        }
+
+        public bool IsReady()
+        {
+            return isReady;
+        }
+
+        private void PathLoaded()
+        {
+            if (isReady) return;
+            isReady = true;
+            Publish(new EventPathLoaded());
+        }
+
+        private bool IsSearchable(GameObject from, GameObject to)
+        {
+            return pathData != null && pathData.GetPathCount() > 0 && from != null && to != null;
+        }
+
+        private Path SearchPath(object from, object to)
+        {
+            if (pathData == null || pathData.GetPathCount() == 0 || from == null || to == null)
+            {
+                return new Path();
+            }
+            if (from is GameObject && to is GameObject)
+            {
+                return pathData.SearchPathGameObject((GameObject)from, (GameObject)to);
+            }
+            return pathData.SearchPath(from is GameObject ? pathData.GetBestPointFor((GameObject)from) : from,
+                to is GameObject ? pathData.GetBestPointFor((GameObject)to) : to);
+        }
+    }
 }

@@ -12,7 +12,9 @@ namespace GartaLin
 			WAITING_OTHERS,
 			RUNNING,
 			FINISHED,
-			CANCELLED
+			CANCELLED,
+			WAITING,
+			NONE
 		}
 
 		public eTaskStatus status;

@@ -156,3 +156,32 @@ namespace HutongGames.PlayMaker
         }
     }
 }
+
+namespace HutongGames.PlayMaker.Actions
+{
+    // PlayMaker's own SendMessage action: calls a method by name on an object when its state is entered.
+    public class SendMessage : FsmStateAction
+    {
+        public FsmGameObject gameObject = new FsmGameObject();
+        public FsmString methodName = new FsmString();
+        public FsmString argument = new FsmString();
+
+        public override void OnEnter()
+        {
+            GameObject target = gameObject.Value != null ? gameObject.Value : Owner;
+            if (string.IsNullOrEmpty(argument.Value)) target.SendMessage(methodName.Value, SendMessageOptions.DontRequireReceiver);
+            else target.SendMessage(methodName.Value, argument.Value, SendMessageOptions.DontRequireReceiver);
+            Finish();
+        }
+    }
+
+    // PlayMaker's own Wait action: finishes after a time.
+    public class Wait : FsmStateAction
+    {
+        public FsmFloat time = new FsmFloat();
+        float left;
+
+        public override void OnEnter() { left = time.Value; }
+        public override void OnUpdate() { left -= Time.deltaTime; if (left <= 0) Finish(); }
+    }
+}

@@ -89,6 +89,8 @@ namespace UnityEngine
             if (m_Clip == null) { playing = false; return; }
             if (!isActiveAndEnabled) { Debug.LogWarning("Can not play a disabled audio source"); return; }
             playing = true; paused = false;
+            Vector3 at = transform.position;
+            Debug.Log(string.Format(System.Globalization.CultureInfo.InvariantCulture, "Sound {0}{1} at ({2:0.##}, {3:0.##})", m_Clip.name, loop ? " (loop)" : "", at.x, at.y));
             start = Now - (Rate > 0 ? pendingTime / Rate : 0f);
             pendingTime = 0f;
         }

@@ -5,7 +5,7 @@ using GartaLin.Components;
 using System.Collections.Generic;
 using System.Linq;
 using GartaLin.Services;
-using GartaLin.Extensions;
+using static GartaLin.Extensions;
 using uFrame.Kernel;
 
 namespace GartaLin.Classes

@@ -135,6 +135,7 @@ namespace GartaLin.Classes
 
 			set
 			{
+				UserProfileManager.storage["Fullscreen"] = value;
 			}
 		}
 

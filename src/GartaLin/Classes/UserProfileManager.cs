@@ -52,7 +52,7 @@ namespace GartaLin.Classes
         {
             string folder = Environment.GetFolderPath (Environment.SpecialFolder.LocalApplicationData);
 
-            folder = Path.Combine (folder, "ZentevelStudio/AliciaQuatermain2/");
+            folder = System.IO.Path.Combine (folder, "ZentevelStudio/AliciaQuatermain2/");
 
             if (!Directory.Exists(folder)) {
                 Directory.CreateDirectory(folder);

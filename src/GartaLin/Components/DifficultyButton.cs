@@ -1,10 +1,12 @@
 using UnityEngine;
-using UnityEngine.UI;
 using GartaLin.Classes;
 
 namespace GartaLin.Components
 {
-    /// <summary>The main menu's difficulty button: its label shows the current profile's game mode.</summary>
+    /// <summary>
+    /// The main menu's difficulty button. It has one child label per game mode, named as the mode;
+    /// only the current profile's is shown, so each label keeps its own translation.
+    /// </summary>
     public class DifficultyButton : MonoBehaviour
     {
         public void Start()
@@ -12,11 +14,24 @@ namespace GartaLin.Components
             Setup();
         }
 
+        /// <summary>Sets up the button in the scene, if there is one, after the current profile changed.</summary>
+        public static void Refresh()
+        {
+            DifficultyButton button = FindObjectOfType<DifficultyButton>();
+            if (button != null)
+            {
+                button.Setup();
+            }
+        }
+
         public void Setup()
         {
             UserProfile profile = UserProfileManager.GetInstance().GetCurrentProfile(false);
-            eGameMode mode = profile != null ? profile.GetGameMode() : eGameMode.UNKNOWN;
-            GetComponentInChildren<Text>().text = TR._("ui.difficulty." + mode.ToString().ToLower());
+            string mode = (profile != null ? profile.GetGameMode() : eGameMode.UNKNOWN).ToString();
+            foreach (Transform label in transform)
+            {
+                label.gameObject.SetActive(label.name == mode);
+            }
         }
     }
 }

@@ -38,13 +38,13 @@ namespace GartaLin.Components
 
 		public void ShowWithCallback(Action callback, string header, string description, string[] goals){
 			closeCallback = callback;
-			base.transform.Find("main_container/header_text").GetComponentInChildren<Text>().text = header;
-			base.transform.Find("main_container/container/discription").GetComponentInChildren<Text>().text = description;
+			base.transform.Find("main_container/header_text").GetComponentInChildren<Text>(true).text = header;
+			base.transform.Find("main_container/container/discription").GetComponentInChildren<Text>(true).text = description;
 			Transform transform = base.transform.Find("main_container/container/goals");
 			for (int i = 0; i < transform.childCount; i++)
 			{
 				if(i < goals.Length){
-					transform.GetChild(i).GetComponentInChildren<Text>().text = goals[i];
+					transform.GetChild(i).GetComponentInChildren<Text>(true).text = goals[i];
 				}
 				else{
 					transform.GetChild(i).gameObject.SetActive(false);

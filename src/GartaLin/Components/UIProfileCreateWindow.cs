@@ -7,7 +7,7 @@ namespace GartaLin.Components
 {
     /// <summary>
     /// Asks for a new profile's name. Create makes the profile from the typed name, selects it, saves
-    /// and refreshes the profile display.
+    /// and refreshes the profile display; a blank name or one already taken keeps the window open.
     /// </summary>
     public class UIProfileCreateWindow : BaseWindow
     {
@@ -31,10 +31,17 @@ namespace GartaLin.Components
         {
             SoundManager.GetInstance().PlaySound("assign");
             UserProfileManager manager = UserProfileManager.GetInstance();
-            manager.CreateProfile(nameField.text);
+            string name = nameField.text.Trim();
+            if (name.Length == 0 || manager.GetProfile(name) != null)
+            {
+                return;
+            }
+
+            manager.CreateProfile(name);
             manager.SelectProfile(manager.profiles[manager.profiles.Length - 1]);
             manager.Save();
             UIProfileDisplay.instance.Refresh();
+            DifficultyButton.Refresh();
             Hide();
         }
     }

@@ -7,7 +7,7 @@ namespace GartaLin.Components
 {
     /// <summary>
     /// Lists the profiles on its rows (children of "list"); a row selects its profile, its remove
-    /// button deletes it, and "new" opens the profile-create window.
+    /// button deletes it, and "new" opens the profile-create window, as does removing the last one.
     /// </summary>
     public class UIProfileSelectWindow : BaseWindow
     {
@@ -44,15 +44,22 @@ namespace GartaLin.Components
             manager.SelectProfile(manager.profiles[index]);
             manager.Save();
             UIProfileDisplay.instance.Refresh();
+            DifficultyButton.Refresh();
             Hide();
         }
 
         public void Remove(int index)
         {
             SoundManager.GetInstance().PlaySound("assign");
-            UserProfileManager.GetInstance().RemoveProfile(index);
+            UserProfileManager manager = UserProfileManager.GetInstance();
+            manager.RemoveProfile(index);
             UIProfileDisplay.instance.Refresh();
+            DifficultyButton.Refresh();
             RefreshState();
+            if (manager.profiles.Length == 0)
+            {
+                NewProfile();
+            }
         }
 
         public void NewProfile()

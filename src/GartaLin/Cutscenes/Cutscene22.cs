@@ -31,7 +31,7 @@ namespace GartaLin.Cutscenes
 				{
 					worker.ResetBrain();
 					worker.workerStatus = WorkerEntity.eWorkerStatus.BUSY;
-					worker.brain.PushTask(new CharacterActions.CharacterTaskMoveTo(this.deerSledge, idx));
+					worker.brain.PushTask(new Classes.CharacterActions.CharacterTaskMoveTo(this.deerSledge, idx++));
 				}
 			}
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Collections;
 using GartaLin.Interfaces;
-using GartaLin.Extensions;
+using static GartaLin.Extensions;
 using GartaLin.Delegates;
 using GartaLin.Utils;
 using GartaLin.Classes;

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using GartaLin.Extensions;
+using static GartaLin.Extensions;
 using GartaLin.Interfaces;
 using GartaLin.Utils;
 using GartaLin.GameEvents;

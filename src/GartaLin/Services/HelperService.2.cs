@@ -218,7 +218,7 @@ namespace GartaLin.Services
             {
                 return;
             }
-            if (((x.inputType == FrameEngine.MonoTouchType.TouchUp) && (this.currentTarget != null)))
+            if (((x.inputType == eInputType.NORMAL) && (this.currentTarget != null)))
             {
 				if (currentType == eTutorialType.ANYKEY)
 				{
@@ -234,7 +234,7 @@ namespace GartaLin.Services
             {
                 return;
             }
-            if (((x.inputType == FrameEngine.MonoTouchType.TouchUp) && (this.currentTarget != null)))
+            if (((x.inputType == eInputType.NORMAL) && (this.currentTarget != null)))
             {
                 if ((this.currentTarget.IsInput(x.gameObject) && (this.currentType == eTutorialType.OBJECT)))
                 {

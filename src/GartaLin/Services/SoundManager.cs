@@ -80,7 +80,7 @@ namespace GartaLin.Services
             }
         }
 
-        public void PlayMusic(string[] tracks)
+        public void PlayMusic(params string[] tracks)
         {
             if (musicTrack == null)
             {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace GartaLin.Utils {
     public static class Template {
 
-        public static string _(string template, Dictionary<string, string> values) {
+        public static string _(this string template, Dictionary<string, string> values) {
             if (template == null)
                 return null;
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using GartaLin.Services;
-using GartaLin.Extensions;
+using static GartaLin.Extensions;
 
 namespace GartaLin.Classes.Path
 {
