@@ -108,9 +108,11 @@ public static class Program
     {
         if (!t.gameObject.activeInHierarchy) return;
         Vector3 p = t.position;
-        string text = t.GetComponent<Text>()?.text;
+        string text = t.GetComponent<Text>()?.text ?? t.GetComponent<InputField>()?.text;
+        string value = t.GetComponent<Slider>() is Slider slider ? " value=" + slider.value.ToString(CultureInfo.InvariantCulture)
+            : t.GetComponent<Toggle>() is Toggle toggle ? (toggle.isOn ? " on" : " off") : "";
         Console.WriteLine(new string(' ', depth * 2) + t.name + string.Format(CultureInfo.InvariantCulture, " ({0:0.##}, {1:0.##})", p.x, p.y)
-            + (text != null ? " \"" + text.Replace("\n", "\\n") + "\"" : ""));
+            + (text != null ? " \"" + text.Replace("\n", "\\n") + "\"" : "") + value);
         foreach (Transform c in t) Show(c, depth + 1);
     }
 }

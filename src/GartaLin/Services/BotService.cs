@@ -29,8 +29,10 @@ namespace GartaLin.Services
                 return;
             }
 
+            // Like a player, the bot orders only while no window or pause holds the input.
+            InputService inputService = uFrameKernel.Container.Resolve<InputService>();
             TaskService taskService = uFrameKernel.Container.Resolve<TaskService>();
-            if (taskService == null)
+            if (taskService == null || inputService == null || inputService.GetCurrentFrame() != null)
             {
                 return;
             }
