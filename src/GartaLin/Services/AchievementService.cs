@@ -188,14 +188,14 @@ namespace GartaLin.Services
 				}
 				else if (value is int && m_ComparsionTypes[i] == "gte")
 				{
-					if ((int) value <= (int) m_Values[i])
+					if ((int) value < (int) m_Values[i])
 					{
 						equal = false;
 					}
 				}
 				else if (value is int && m_ComparsionTypes[i] == "lte")
 				{
-					if ((int) value >= (int) m_Values[i])
+					if ((int) value > (int) m_Values[i])
 					{
 						equal = false;
 					}

@@ -214,8 +214,8 @@ namespace GartaLin.Services
     /// <summary>
     /// The level's goals, read from table "goals", sections "level_<N>_goal_<i>" (i = 0, 1, ...;
     /// key "type" is resource, event or finished). Goals without showAfter are shown from the start,
-    /// the others once the goal named by their showAfter is done. Events and resource changes tick
-    /// the shown goals; done goals leave the goals panel; when all are done the level is won.
+    /// the others once the goal named by their showAfter is done (events reach them before that, so
+    /// work done early counts). Done goals leave the goals panel; when all are done the level is won.
     /// </summary>
     public class GoalService : SystemServiceMonoBehavior
     {
@@ -242,9 +242,12 @@ namespace GartaLin.Services
 
             this.OnEvent<GoalEventCmd>().Subscribe(x =>
             {
-                foreach (var goal in activeGoals.ToArray())
+                foreach (var goal in goals)
                 {
-                    goal.OnEvent(x.ev ?? string.Empty, x.data ?? new object[0]);
+                    if (!completedGoals.Contains(goal))
+                    {
+                        goal.OnEvent(x.ev ?? string.Empty, x.data ?? new object[0]);
+                    }
                 }
                 CheckGoals();
             });
