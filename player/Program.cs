@@ -108,7 +108,7 @@ public static class Program
     {
         if (!t.gameObject.activeInHierarchy) return;
         Vector3 p = t.position;
-        string text = t.GetComponent<Text>()?.text ?? t.GetComponent<InputField>()?.text;
+        string text = t.GetComponent<Text>()?.text ?? t.GetComponent<InputField>()?.text ?? t.GetComponent<TextMesh>()?.text;
         string value = t.GetComponent<Slider>() is Slider slider ? " value=" + slider.value.ToString(CultureInfo.InvariantCulture)
             : t.GetComponent<Toggle>() is Toggle toggle ? (toggle.isOn ? " on" : " off") : "";
         Console.WriteLine(new string(' ', depth * 2) + t.name + string.Format(CultureInfo.InvariantCulture, " ({0:0.##}, {1:0.##})", p.x, p.y)

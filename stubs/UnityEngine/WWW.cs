@@ -19,19 +19,21 @@ namespace UnityEngine
 
         readonly string requested;
         volatile bool done;
+        Task fetch;
         byte[] data;
         string err;
 
         public WWW(string url)
         {
             requested = url;
-            Task.Run(() => Fetch(url));
+            fetch = Task.Run(() => Fetch(url));
         }
 
         public string url { get { return requested; } }
         public bool isDone { get { return done; } }
         public float progress { get { return done ? 1f : 0f; } }
-        public override bool keepWaiting { get { return !done; } }
+        // Frames run faster than real time here, so a waiting coroutine gives the download a moment each frame.
+        public override bool keepWaiting { get { if (!done) fetch.Wait(50); return !done; } }
         public string error { get { return done ? err : null; } }
         public byte[] bytes { get { return done && data != null ? data : new byte[0]; } }
         public int bytesDownloaded { get { return bytes.Length; } }

@@ -237,8 +237,9 @@ namespace GartaLin.Services
         {
             base.Setup();
 
+            // No copies ahead: each goal's copy is made as it is fetched, so the panel keeps the goals' order.
             poolName = original.GetPoolName();
-            poolService.Register(original, 3);
+            poolService.Register(original, 0);
 
             this.OnEvent<GoalEventCmd>().Subscribe(x =>
             {
