@@ -113,6 +113,8 @@ public static class Program
             : t.GetComponent<Toggle>() is Toggle toggle ? (toggle.isOn ? " on" : " off") : "";
         Console.WriteLine(new string(' ', depth * 2) + t.name + string.Format(CultureInfo.InvariantCulture, " ({0:0.##}, {1:0.##})", p.x, p.y)
             + (text != null ? " \"" + text.Replace("\n", "\\n") + "\"" : "") + value);
-        foreach (Transform c in t) Show(c, depth + 1);
+        // A group faded out to nothing is not on the screen: its contents are left out.
+        if (t.GetComponent<CanvasGroup>() is CanvasGroup group && group.alpha == 0) Console.WriteLine(new string(' ', depth * 2 + 2) + "(faded out)");
+        else foreach (Transform c in t) Show(c, depth + 1);
     }
 }
