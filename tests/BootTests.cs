@@ -54,7 +54,7 @@ public class BootTests
     {
         using var player = new Player();
         string log = player.Run("wait 11\nset Canvas/ProfileCreateWindow/window/Name Anna\nclick Canvas/ProfileCreateWindow/window/Ok\n"
-            + "click Canvas/Menu/Exit\nshow Canvas/PromptWindow\nclick Canvas/PromptWindow/window/Cancel\nclick Canvas/Menu/Wallpapers\n"
+            + "click Canvas/Menu/Exit\nwait 0.5\nshow Canvas/PromptWindow\nclick Canvas/PromptWindow/window/Cancel\nclick Canvas/Menu/Wallpapers\nwait 0.5\n"
             + "show Canvas/WallpapersWindow\nclick Canvas/WallpapersWindow/window/Close\nclick Canvas/Menu/Exit\nclick Canvas/PromptWindow/window/Ok\nshow");
         Assert.Contains("\"Do you really want to quit the game?\"", log);
         Assert.Contains("WallpapersWindow (0, 0)", log);

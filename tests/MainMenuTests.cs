@@ -119,7 +119,7 @@ public class MainMenuTests : IDisposable
     {
         using var player = new Player();
         string[] shows = Shows(Run(player, Anna + "click Canvas/Menu/Options; click " + W + "Discard; click Canvas/LanguageButton; "
-            + "click Canvas/SelectLanguageWindow/window/ru; show Canvas; click Canvas/Menu/Options; show Canvas/OptionsWindow"));
+            + "click Canvas/SelectLanguageWindow/window/ru; show Canvas; click Canvas/Menu/Options; wait 0.5; show Canvas/OptionsWindow"));
         Assert.Contains("\"Добро пожаловать, Anna!\"", shows[1]);
         Assert.Contains("\"Играть\"", shows[1]);
         Assert.Matches("LanguageButton .*\n.*\"Русский\"", shows[1]);

@@ -123,7 +123,7 @@ namespace GartaLin.Services
             int count = 0;
             for (int i = 0; i < starTimes.Length && count < 3; i++)
             {
-                if (levelTime <= starTimes[i])
+                if (GetLevelTime() <= starTimes[i])
                 {
                     count++;
                 }
@@ -212,7 +212,7 @@ namespace GartaLin.Services
                     Publish(new DayLeftEvent());
                     Lose();
                 }
-                if (!isLost && HasStarTime() && levelTime > starTimes[starTimes.Length - 1])
+                if (!isLost && HasStarTime() && GetStarsCount() == 0)
                 {
                     Lose();
                 }

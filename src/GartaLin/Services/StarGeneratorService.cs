@@ -24,7 +24,7 @@ namespace GartaLin.Services
         {
             base.Setup();
 
-            poolService.Register(original, 3);
+            poolService.Register(original, 1);
 
             this.OnEvent<ThrowStarsCmd>().Subscribe(x => Throw(x.position));
         }
