@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using Xunit;
@@ -11,6 +12,9 @@ public sealed class Player : IDisposable
 {
     public readonly string Home = Path.Combine(Path.GetTempPath(), "player-test-" + Guid.NewGuid().ToString("N"));
 
+    /// <summary>More variables for the player's environment (e.g. WWW_HOST_OVERRIDE).</summary>
+    public Dictionary<string, string> Environment { get; } = new Dictionary<string, string>();
+
     public string Run(string commands, string scene = null)
     {
         var info = new ProcessStartInfo("dotnet", "exec \"" + Path.Combine(AppContext.BaseDirectory, "player.dll") + "\"" + (scene != null ? " " + scene : ""))
@@ -21,6 +25,7 @@ public sealed class Player : IDisposable
         info.Environment["HOME"] = Home;
         info.Environment["XDG_DATA_HOME"] = Path.Combine(Home, "data");
         info.Environment["XDG_CACHE_HOME"] = Path.Combine(Home, "cache");
+        foreach (var variable in Environment) info.Environment[variable.Key] = variable.Value;
         using var process = Process.Start(info);
         process.StandardInput.Write(commands + "\nquit\n");
         process.StandardInput.Close();
