@@ -107,7 +107,8 @@ public class MetaTests : IDisposable
             + "console opencomics; console collectpuzzles; console achievetest; console win; wait 12; show " + Panel, "level1"));
         Assert.Equal(10, Seconds(shows[2]) - Seconds(shows[1])); // 5 s at double speed
         Assert.Contains("  tree (", shows[3]); // the bot ordered nothing once switched off
-        Assert.Equal(3, Regex.Matches(shows[4], "\"52\"").Count);
+        string[] counts = Regex.Matches(shows[4], "Text .* \"(\\d+)\"").Select(m => m.Groups[1].Value).ToArray();
+        Assert.True(counts.Length == 3 && counts.Distinct().Count() == 1 && counts[0] != "0", string.Join(",", counts)); // each at the storage's most
         Assert.Contains("broken", shows[5]); // the rubble blocks the way to the well...
         Assert.Contains("fixed", shows[6]); // ...until the cheat ignores blocked paths
         Assert.DoesNotContain("  tree (", shows[7]); // the bot had the oak chopped

@@ -65,7 +65,7 @@ namespace UnityEngine
         }
 
         // ---- reflection dispatch of messages
-        internal static MethodInfo FindMethod(Type type, string name, object arg = null)
+        internal static MethodInfo FindMethod(Type type, string name)
         {
             var key = (type, name);
             if (!methods.TryGetValue(key, out var found))
@@ -75,7 +75,6 @@ namespace UnityEngine
                         .Where(m => m.Name == name && m.GetParameters().Length <= 1).OrderBy(m => m.GetParameters().Length).FirstOrDefault();
                 methods[key] = found;
             }
-            if (found != null && found.GetParameters().Length == 1 && arg == null && found.GetParameters()[0].ParameterType.IsValueType) return found;
             return found;
         }
 

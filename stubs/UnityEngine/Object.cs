@@ -140,7 +140,7 @@ namespace UnityEngine
             foreach (var c in components.ToArray())
             {
                 if (!(c is MonoBehaviour) || c.destroyed) continue;
-                MethodInfo m = Engine.FindMethod(c.GetType(), methodName, value);
+                MethodInfo m = Engine.FindMethod(c.GetType(), methodName);
                 if (m == null) continue;
                 received = true;
                 Engine.Call(c, m, m.GetParameters().Length == 0 ? null : new[] { value });

@@ -13,7 +13,8 @@ namespace GartaLin.Services
     /// times up to which 3, 2 and 1 stars are kept (startime_<mode>_0..2; none in RELAX); past the
     /// last one the level is lost: LevelGameLose and the lose panel, and play goes on without stars.
     /// A level may also have a day ("daytime" seconds) that runs down; when it is over, DayLeftEvent
-    /// and the level is lost. Time stars take seconds off the clock, day-time stars lengthen the day.
+    /// and the level is lost the same way. Time stars take seconds off the clock, day-time stars
+    /// lengthen the day.
     /// </summary>
     public class LevelTimeService : SystemServiceMonoBehavior
     {
@@ -118,8 +119,13 @@ namespace GartaLin.Services
             return dayLength > 0f;
         }
 
+        /// <summary>The stars the clock still gives; none once the level is lost.</summary>
         public int GetStarsCount()
         {
+            if (isLost)
+            {
+                return 0;
+            }
             int count = 0;
             for (int i = 0; i < starTimes.Length && count < 3; i++)
             {
@@ -152,7 +158,7 @@ namespace GartaLin.Services
         /// <summary>Points for the seconds left before the last star is lost.</summary>
         public int GetTimePoints()
         {
-            if (starTimes.Length == 0)
+            if (starTimes.Length == 0 || isLost)
             {
                 return 0;
             }

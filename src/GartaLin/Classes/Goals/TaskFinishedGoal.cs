@@ -32,7 +32,7 @@ namespace GartaLin.Classes.Goals {
         public override void OnEvent(string ev, object[] data) {
             base.OnEvent(ev, data);
             if (this.ev == ev.ToLower()) {
-                if (data.Length > 0 && data[0] is string && Array.IndexOf(guids, data[0]) > -1) {
+                if (data.Length > 0 && data[0] is string && dGuids.Contains(data[0] as string)) {
                     count--;
                     dGuids.Remove(data[0] as string);
                 }
