@@ -28,14 +28,7 @@ namespace GartaLin
         {
             base.Setup();
 
-            this.OnEvent<RequestTaskCmd>().Subscribe(x =>
-            {
-                if (GetTaskForTarget(x.taskTarget) == null)
-                {
-                    TryPushTask(x.taskTarget);
-                }
-                x.result = GetTaskForTarget(x.taskTarget);
-            });
+            this.OnEvent<RequestTaskCmd>().Subscribe(x => x.result = GetTaskForTarget(x.taskTarget));
 
             this.OnEvent<CancelTaskCmd>().Subscribe(x => CancelTask(x.taskTarget));
 

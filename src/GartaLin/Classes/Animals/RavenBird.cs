@@ -1,16 +1,18 @@
 /*
- * A raven that waits offscreen for a random idle time, then raids a stealable regrowing object
- * that is ready and has no order on it: it flies in to the object's raven position, steals
- * (RavenStealing) and flies away. Its child animators fire the animation events that drive the
- * theft through RavenAnimationHandler; each tap on the raven while it steals is a hit. Config keys
- * on its own section: id + ".idlemin"/".idlemax" (wait between raids, defaults 20 and 40 s),
- * ".walkspeed" (flight speed, default 3.5), ".stealingtime" (default 5 s) and ".awaycount" (hits
- * that drive it off, default 3).
+ * A raven that waits offscreen for a random idle time, counted from the level start, then raids a
+ * stealable regrowing object that is ready and has no order on it: it flies in to the object's
+ * raven position, steals (RavenStealing) and flies away. Its child animators fire the animation
+ * events that drive the theft through RavenAnimationHandler; each tap on the raven while it steals
+ * is a hit. Config keys on its own section: id + ".idlemin"/".idlemax" (wait between raids,
+ * defaults 20 and 40 s), ".walkspeed" (flight speed, default 3.5), ".stealingtime" (default 5 s)
+ * and ".awaycount" (hits that drive it off, default 3).
  */
 using System.Collections.Generic;
 using UnityEngine;
+using UniRx;
 using uFrame.Kernel;
 using GartaLin.Classes.AnimalActions;
+using GartaLin.Services;
 
 namespace GartaLin.Classes.Animals
 {
@@ -26,6 +28,13 @@ namespace GartaLin.Classes.Animals
         public ResourceRestoreable currentTarget;
 
         private float idleTimeout;
+        private bool isLevelStarted;
+
+        public override void Awake()
+        {
+            base.Awake();
+            this.OnEvent<LevelGameStart>().Subscribe(x => isLevelStarted = true);
+        }
 
         public override void OnSceneLoaded()
         {
@@ -44,7 +53,7 @@ namespace GartaLin.Classes.Animals
         {
             base.OnUpdate();
 
-            if (brain.GetTaskCount() == 0)
+            if (isLevelStarted && brain.GetTaskCount() == 0)
             {
                 idleTimeout -= Time.deltaTime;
                 if (idleTimeout < 0)
