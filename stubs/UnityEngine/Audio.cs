@@ -37,6 +37,19 @@ namespace UnityEngine
         AudioSource() { }
 
         static float Now { get { return Time.unscaledTime; } }
+        static readonly System.Collections.Generic.List<AudioSource> started = new System.Collections.Generic.List<AudioSource>();
+
+        static void LogStarted()
+        {
+            Engine.AfterUpdate -= LogStarted;
+            foreach (AudioSource source in started.ToArray())
+            {
+                if (source == null || source.m_Clip == null) continue;
+                Vector3 at = source.transform.position;
+                Debug.Log(string.Format(System.Globalization.CultureInfo.InvariantCulture, "Sound {0}{1} at ({2:0.##}, {3:0.##})", source.m_Clip.name, source.loop ? " (loop)" : "", at.x, at.y));
+            }
+            started.Clear();
+        }
 
         public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
         public AudioMixerGroup outputAudioMixerGroup { get { return m_Output; } set { m_Output = value; } }
@@ -89,8 +102,9 @@ namespace UnityEngine
             if (m_Clip == null) { playing = false; return; }
             if (!isActiveAndEnabled) { Debug.LogWarning("Can not play a disabled audio source"); return; }
             playing = true; paused = false;
-            Vector3 at = transform.position;
-            Debug.Log(string.Format(System.Globalization.CultureInfo.InvariantCulture, "Sound {0}{1} at ({2:0.##}, {3:0.##})", m_Clip.name, loop ? " (loop)" : "", at.x, at.y));
+            // Logged when the frame's sound is heard, by which time the caller has placed the source.
+            if (started.Count == 0) Engine.AfterUpdate += LogStarted;
+            started.Add(this);
             start = Now - (Rate > 0 ? pendingTime / Rate : 0f);
             pendingTime = 0f;
         }

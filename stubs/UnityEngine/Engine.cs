@@ -275,6 +275,7 @@ namespace UnityEngine
 
         // ---- the frame
         public static event Action BeforeUpdate;
+        public static event Action AfterUpdate;
 
         public static void Frame()
         {
@@ -301,6 +302,7 @@ namespace UnityEngine
             Run("LateUpdate");
             foreach (var mb in behaviours.ToArray())
                 foreach (var c in mb.coroutines.ToArray()) if (c.endOfFrame && !c.done) c.Step();
+            AfterUpdate?.Invoke();
             foreach (var d in destroyQueue.ToArray())
                 if (d.at <= Time.time) { destroyQueue.Remove(d); DestroyNow(d.obj); }
             Time.EndFrame();

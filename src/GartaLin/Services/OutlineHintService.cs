@@ -3,12 +3,14 @@ using GartaLin.Classes;
 using UniRx;
 using uFrame.IOC;
 using uFrame.Kernel;
+using UnityEngine;
 
 namespace GartaLin.Services
 {
     /// <summary>
     /// Puts a pulsing outline (a pooled OutlineHintEntity) on the object the player holds on, with
-    /// the sprite for its size and whether it can be ordered, and takes it off on HideOutlineHintCmd.
+    /// the sprite for its size and whether it can be ordered, scaled by the object's hint scale, and
+    /// takes it off on HideOutlineHintCmd.
     /// </summary>
     public class OutlineHintService : SystemServiceMonoBehavior
     {
@@ -40,6 +42,7 @@ namespace GartaLin.Services
             }
 
             hint.transform.position = target.GetOutlineHintPosition();
+            hint.transform.localScale = Vector3.one * target.GetHintScale();
             hint.SetTarget(target);
         }
 
