@@ -13,17 +13,7 @@ public static class Program
     {
         // Make sure the game's assembly is loaded, so that scene files can name its types.
         Assembly.Load("Game");
-        if (args.Length > 0)
-        {
-            // Another scene: boot through init as the game does (config, language, options, the
-            // preloader and sound), then load that scene once the main menu is up.
-            Engine.LoadScene("init");
-            while (Engine.ActiveSceneName != "mainmenu") Engine.Frame();
-            Engine.RunSeconds(1);
-            UnityEngine.SceneManagement.SceneManager.LoadScene(args[0]);
-            Engine.Frame();
-        }
-        else Engine.LoadScene("splash");
+        Start(args.Length > 0 ? args[0] : null);
         string line;
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
         {
@@ -35,6 +25,19 @@ public static class Program
             catch (Exception e) { Console.WriteLine("player: " + e.Message); }
         }
         return 0;
+    }
+
+    /// <summary>Starts the game at the splash, or at SCENE: it boots through init as the game does (config,
+    /// language, options, the preloader and sound), then loads SCENE once the main menu is up.</summary>
+    public static void Start(string scene)
+    {
+        if (scene == null) { Engine.LoadScene("splash"); return; }
+        Engine.LoadScene("init");
+        while (Engine.ActiveSceneName != "mainmenu") Engine.Frame();
+        Engine.RunSeconds(1);
+        if (scene == "mainmenu") return;
+        UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
+        Engine.Frame();
     }
 
     public static void Run(string line)
