@@ -1,7 +1,5 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using GartaLin;
@@ -15,7 +13,7 @@ using Xunit;
 /// <summary>Buildings, production, the radio tower, traders, special objects and spells on level2 (J17-J21, J32),
 /// then the rules they rest on: build cost and level cap, the production cycle, spell thresholds and timing,
 /// each spell's effect, the bomb's countdown.</summary>
-public class BuildingsTests : IDisposable
+public class BuildingsTests : GameTest
 {
     /// <summary>level2 (the player boots through init and the main menu), briefing and both spell tutorials closed, the level started.</summary>
     const string Start = "wait 4; click Kernel/UICanvas/Core/ui-briefing-panel/main_container/close; wait 1; "
@@ -23,28 +21,11 @@ public class BuildingsTests : IDisposable
         + "click Kernel/UICanvas/ui-spell-panel/spell-tutorial-window/close; wait 1; tap 0 0; wait 1; ";
     const string Hud = "Kernel/UICanvas/Orders/resource-manager";
     const string Slot = "Kernel/UICanvas/ui-spell-panel/slots/slot";
-    readonly string prefs = Path.Combine(Path.GetTempPath(), "buildings-test-" + Guid.NewGuid().ToString("N"));
-    readonly string oldPrefs = Environment.GetEnvironmentVariable("GAME_PERSISTENT_PATH");
-
-    public BuildingsTests()
-    {
-        Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", prefs);
-        Engine.Reset();
-    }
-
-    public void Dispose()
-    {
-        Engine.Reset();
-        UserProfileManager.instance = null;
-        Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", oldPrefs);
-        try { Directory.Delete(prefs, true); } catch (IOException) { }
-    }
-
     /// <summary>The player's log of level2, cut at each "show" ("; " parts the commands).</summary>
     static string[] Play(string commands)
     {
         using var player = new Player();
-        return player.Run((Start + commands).Replace("; ", "\n"), "level2").Split("> show");
+        return Shows(Run(player, Start + commands, "level2"));
     }
 
     /// <summary>How many objects called NAME a "show" lists.</summary>
@@ -137,28 +118,6 @@ public class BuildingsTests : IDisposable
 
     // ---- the rules, in this process on the real level
 
-    /// <summary>Boots the game here as the player does, starts level2 and plays COMMANDS ("; " parts them).</summary>
-    static void Boot(string commands)
-    {
-        UserProfileManager.instance = null;
-        UserProfileManager.storage = new Hashtable();
-        OptionsManager.isLoaded = false;
-        Engine.LoadScene("init");
-        for (int i = 0; i < 2000 && Engine.ActiveSceneName != "mainmenu"; i++) Engine.Frame();
-        Engine.RunSeconds(1);
-        UnityEngine.SceneManagement.SceneManager.LoadScene("level2");
-        Engine.Frame();
-        foreach (string command in commands.Split("; ", StringSplitOptions.RemoveEmptyEntries)) Program.Run(command.Trim());
-    }
-
-    static T Service<T>() where T : class { return uFrameKernel.Container.Resolve<T>(); }
-
-    static T Find<T>(string path) where T : Component { return GameObject.Find(path).GetComponent<T>(); }
-
-    static void Publish(object command) { uFrameKernel.EventAggregator.Publish(command); }
-
-    static Resource[] Res(Resource.eType type, int count) { return new[] { new Resource(type, count) }; }
-
     /// <summary>Runs frames until DONE holds, at most SECONDS; the seconds it took.</summary>
     static float RunUntil(Func<bool> done, float seconds = 30)
     {
@@ -171,7 +130,7 @@ public class BuildingsTests : IDisposable
     [Fact]
     public void EachLevelCostsItsPriceOnTheOrderUpToTheCap_ThenNothingMoreIsOffered()
     {
-        Boot(Start);
+        Boot("level2", Start);
         var tasks = Service<TaskService>();
         var stock = Service<ResourceManager>();
         var cottage = Find<LivingBuilding>("Level/cottage");
@@ -200,7 +159,7 @@ public class BuildingsTests : IDisposable
     [Fact]
     public void AGatheredCropGrowsBackThroughTheFieldsStagesInTheRestoreTime_FastOutputHalvesIt()
     {
-        Boot(Start);
+        Boot("level2", Start);
         // A gathered crop stays behind inactive, under the same name.
         GameObject Crop() { return GameObject.Find("Level").transform.Cast<Transform>().Select(t => t.gameObject).SingleOrDefault(g => g.name == "food_middle(Clone)" && g.activeSelf); }
         string Stage() { return GameObject.Find("Level/farm-field").transform.Cast<Transform>().Single(t => t.gameObject.activeSelf).name; }
@@ -223,7 +182,7 @@ public class BuildingsTests : IDisposable
     [Fact]
     public void ASlotIsReadyFromItsThreshold_CastingSpendsItsPointsForTheSpellsTime_APauseHoldsTheTime()
     {
-        Boot(Start);
+        Boot("level2", Start);
         var spells = Service<SpellService>();
         UISpellPanel panel = UISpellPanel.instance;
         var started = new List<eSpellType>();
@@ -268,7 +227,7 @@ public class BuildingsTests : IDisposable
     [Fact]
     public void EachSpellActsUntilItRunsOut()
     {
-        Boot(Start);
+        Boot("level2", Start);
         var spells = Service<SpellService>();
         var tasks = Service<TaskService>();
         var stock = Service<ResourceManager>();
@@ -312,7 +271,7 @@ public class BuildingsTests : IDisposable
     [Fact]
     public void TheBombCountsDownFromLoad_AnOrderHoldsItAndHidesTheBar_ADefusedBombNeverGoesOff()
     {
-        Boot(Start);
+        Boot("level2", Start);
         var tasks = Service<TaskService>();
         var bomb = Find<BombEntity>("Level/bomb");
         TimebarEntity Bar() { return UnityEngine.Object.FindObjectsOfType<TimebarEntity>().SingleOrDefault(b => b.target == (ITaskTarget)bomb); }

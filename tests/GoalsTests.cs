@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Assets.Game.Components;
@@ -18,7 +17,7 @@ using Xunit;
 
 /// <summary>Goals, the level clock, bonus stars, winning, losing and the leaderboard on level1 (J22, J27-J30, J46),
 /// then the rules they rest on: each goal kind's completion, stars by time per mode, the clock, best results, the board's order.</summary>
-public class GoalsTests : IDisposable
+public class GoalsTests : GameTest
 {
     const string Open = "click Canvas/level1; wait 4; ";
     const string Begin = "click Kernel/UICanvas/Core/ui-briefing-panel/main_container/close; wait 1; "
@@ -31,37 +30,10 @@ public class GoalsTests : IDisposable
     const string Goals = "Kernel/UICanvas/Goals/goals-panel";
     const string Clock = "Kernel/UICanvas/Goals/level-time-panel";
     const string Win = "Kernel/UICanvas/WinLose/ui-win-panel";
-    readonly string prefs = Path.Combine(Path.GetTempPath(), "goals-test-" + Guid.NewGuid().ToString("N"));
-    readonly string oldPrefs = Environment.GetEnvironmentVariable("GAME_PERSISTENT_PATH");
-
-    public GoalsTests()
-    {
-        Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", prefs);
-        Engine.Reset();
-    }
-
-    public void Dispose()
-    {
-        Engine.Reset();
-        UserProfileManager.instance = null;
-        Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", oldPrefs);
-        try { Directory.Delete(prefs, true); } catch (IOException) { }
-    }
-
     /// <summary>The player's log of a run from the map, cut at each "show" ("; " parts the commands).</summary>
-    static string[] Play(Player player, string commands) { return player.Run(commands.Replace("; ", "\n"), "globalmap").Split("> show"); }
+    static string[] Play(Player player, string commands) { return Shows(Run(player, commands, "globalmap")); }
 
     static int Stars(string show) { return Regex.Matches(show, @"\bstar-\d").Count; }
-
-    /// <summary>Fresh profile statics over the saved data in PREFS.</summary>
-    static UserProfileManager Profiles(string prefs)
-    {
-        Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", prefs);
-        Engine.Reset();
-        UserProfileManager.instance = null;
-        UserProfileManager.storage = new Hashtable();
-        return new UserProfileManager();
-    }
 
     [Fact]
     public void J27_GoalsShowTickAndFollowEachOther_AllDoneWinsTheLevel()
@@ -154,7 +126,7 @@ public class GoalsTests : IDisposable
         Assert.Equal(2, Stars(shows[1]));
         Assert.Contains("all-points (640, 360) \"850\"", shows[1]);
         Assert.Equal(2, Regex.Matches(string.Concat(shows), "Load scene level1").Count);
-        UserProfile profile = Profiles(Path.Combine(player.Home, "prefs")).GetCurrentProfile(false);
+        UserProfile profile = Saved(player).GetCurrentProfile(false);
         Assert.Equal((3, 1780, 2), (profile.GetStars(1), profile.GetScore(1), profile.GetTime(1)));
         Assert.True(profile.GetStorageBool(profile.MODE_PREFIX(UILevelMapAdvancedButton.GetLevelKey(2))));
     }
@@ -177,7 +149,7 @@ public class GoalsTests : IDisposable
     public void J46_TheLeaderboardListsTheProfilesKeptResultsBestFirst()
     {
         using var player = new Player();
-        UserProfileManager manager = Profiles(Path.Combine(player.Home, "prefs"));
+        UserProfileManager manager = Saved(player);
         foreach (string name in new[] { "Anna", "test", "Bob", "Zoe" }) manager.CreateProfile(name);
         ScoreService.KeepBest(manager.GetProfile("Anna"), 1, new ScoreData { starsCount = 3, time = 60, pointsCount = 2000 });
         ScoreService.KeepBest(manager.GetProfile("Bob"), 1, new ScoreData { starsCount = 1, time = 30, pointsCount = 500 });
@@ -209,8 +181,6 @@ public class GoalsTests : IDisposable
         Engine.Frame();
         return services;
     }
-
-    static void Publish(object message) { uFrameKernel.EventAggregator.Publish(message); }
 
     static IniSectionAccessor Section(params (string key, string value)[] keys)
     {
@@ -347,7 +317,7 @@ public class GoalsTests : IDisposable
     [Fact]
     public void TheBoardListsPassedProfilesByPointsThenTime_MarksTheCurrent_PadsToFive()
     {
-        UserProfileManager manager = Profiles(prefs);
+        UserProfileManager manager = Saved(prefs);
         foreach (var (name, level, time, points) in new[] { ("Anna", 1, 100, 1200), ("Bob", 1, 120, 1500), ("Cid", 1, 70, 1200), ("Dan", 2, 50, 3000) })
         {
             manager.CreateProfile(name);

@@ -1,14 +1,11 @@
 using System;
-using System.Collections;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using GartaLin;
 using GartaLin.Classes;
 using GartaLin.Classes.Animals;
 using GartaLin.Services;
-using uFrame.Kernel;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -16,37 +13,19 @@ using Xunit;
 /// <summary>Thieves, ravens, walkers, ambient life, sound, hints, tutorial, dialogues, cutscenes and FSM actions on level3
 /// (J24, J26, J34-J40), then the rules they rest on: the thief's target, the raven's hits against time, the animals' timing,
 /// FSM transitions on game events, dialogue nodes, the tutorial's input filter, the hint's shortfalls.</summary>
-public class LifeTests : IDisposable
+public class LifeTests : GameTest
 {
     /// <summary>Briefing closed and the level started; the intro dialogue is up.</summary>
     const string Start = "wait 4; click Kernel/UICanvas/Core/ui-briefing-panel/main_container/close; wait 1; tap 0 0; wait 1; ";
     /// <summary>The three dialogue nodes tapped through, the tutorial's logs step (a worker goes) and its any-tap step.</summary>
     const string Intro = "tap 640 360; tap 640 360; tap 640 360; wait 1; tap Level/logs; wait 1; tap 0 0; ";
     const string Hint = "Kernel/UICanvas/Life/ui-hint";
-    readonly string prefs = Path.Combine(Path.GetTempPath(), "life-test-" + Guid.NewGuid().ToString("N"));
-    readonly string oldPrefs = Environment.GetEnvironmentVariable("GAME_PERSISTENT_PATH");
-
-    public LifeTests()
-    {
-        Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", prefs);
-        Engine.Reset();
-    }
-
-    public void Dispose()
-    {
-        Engine.Reset();
-        Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", oldPrefs);
-        try { Directory.Delete(prefs, true); } catch (IOException) { }
-    }
-
     /// <summary>The player's log of level3 ("; " parts the commands).</summary>
     static string Run(string commands)
     {
         using var player = new Player();
-        return player.Run(commands.Replace("; ", "\n"), "level3");
+        return Run(player, commands, "level3");
     }
-
-    static string[] Shows(string log) { return log.Split("> show"); }
 
     /// <summary>Where the object NAME stands in a "show".</summary>
     static Vector2 At(string show, string name)
@@ -234,30 +213,10 @@ public class LifeTests : IDisposable
 
     // ---- the rules, in this process on the real level
 
-    /// <summary>Boots the game here as the player does, starts level3 and plays COMMANDS ("; " parts them).</summary>
-    static void Boot(string commands)
-    {
-        UserProfileManager.instance = null;
-        UserProfileManager.storage = new Hashtable();
-        OptionsManager.isLoaded = false;
-        Engine.LoadScene("init");
-        for (int i = 0; i < 2000 && Engine.ActiveSceneName != "mainmenu"; i++) Engine.Frame();
-        Engine.RunSeconds(1);
-        UnityEngine.SceneManagement.SceneManager.LoadScene("level3");
-        Engine.Frame();
-        foreach (string command in commands.Split("; ", StringSplitOptions.RemoveEmptyEntries)) Program.Run(command.Trim());
-    }
-
-    static T Service<T>() where T : class { return uFrameKernel.Container.Resolve<T>(); }
-
-    static T Find<T>(string path) where T : Component { return GameObject.Find(path).GetComponent<T>(); }
-
-    static void Publish(object command) { uFrameKernel.EventAggregator.Publish(command); }
-
     [Fact]
     public void TheThiefGoesForTheFirstTargetThatIsOnWithAClearWay_AndStealsItUnlessAWorkerWorksIt()
     {
-        Boot(Start);
+        Boot("level3", Start);
         var thief = Find<Thief>("Level/thief");
         var shed = Find<ResourceMapEntity>("Level/shed");
         var firewood = Find<ResourceMapEntity>("Level/firewood");
@@ -294,7 +253,7 @@ public class LifeTests : IDisposable
     [Fact]
     public void TheRavenTakesItsTargetWhenTheTimeRunsOutBeforeEnoughHits_EnoughHitsDriveItOff()
     {
-        Boot(Start);
+        Boot("level3", Start);
         var raven = Find<RavenBird>("Level/raven");
         var berries = Find<ResourceRestoreable>("Level/berries");
         // A raid of 2 s against 3 hits, a hit every 1.2 s; each hit's animation holds the clock.
@@ -322,7 +281,7 @@ public class LifeTests : IDisposable
     [Fact]
     public void TheCowIdlesEveryTwoToFourSecondsAndAtATap_TheGoatRestsAsLongBeforeEachWalkInItsPatch()
     {
-        Boot(Start);
+        Boot("level3", Start);
         var cow = Find<Animator>("Level/cow");
         Transform goat = GameObject.Find("Level/goat").transform;
         var idles = new System.Collections.Generic.List<float>();
@@ -359,7 +318,7 @@ public class LifeTests : IDisposable
     [Fact]
     public void GameEventsMoveTheFsmsAlongTheirTransitionsOnly_TheNightsWaitsDarkenTheCameraInTwoSteps()
     {
-        Boot(Start);
+        Boot("level3", Start);
         string State(string path) { return Find<PlayMakerFSM>(path).ActiveStateName; }
         Assert.Equal("dialogue", State("Level/story")); // ON_GAME_STARTED
         Assert.Equal("lock", State("Level/signpost"));
@@ -383,7 +342,7 @@ public class LifeTests : IDisposable
     [Fact]
     public void ADialogueNodeIsIconTextAndPanel_NodesOfAnotherShapeAreSkipped()
     {
-        Boot(Start + "tap 640 360; tap 640 360; tap 640 360");
+        Boot("level3", Start + "tap 640 360; tap 640 360; tap 640 360");
         IniDataAcessor table = ConfigDatabase.instance.GetTable("dialogues");
         table.AddNewSection("life_test");
         table.SetParam("life_test", "node_0", "elder:dialogue.level3_intro.1:1");
@@ -417,7 +376,7 @@ public class LifeTests : IDisposable
     [Fact]
     public void ATutorialStepLetsOnlyItsTargetsTapThrough_AnAnyKeyStepEndsOnAnyTap_NoneShowsOnAnOrderedTargetOrWithTheOptionOff()
     {
-        Boot(Start + Intro);
+        Boot("level3", Start + Intro);
         var tutorial = Service<NewTutorialService>();
         var input = Service<InputService>();
         var tasks = Service<TaskService>();
@@ -464,7 +423,7 @@ public class LifeTests : IDisposable
     [Fact]
     public void AHeldObjectHasTheHintAndAnOutlineTillLetGo_TheHintMarksWhatIsShortInRedAndRedrawsWhenTheStockChanges()
     {
-        Boot(Start + Intro);
+        Boot("level3", Start + Intro);
         var fence = Find<ResourceMapEntity>("Level/fence");
         Vector2 at = fence.transform.position;
         Input.Feed(new Touch { position = at, phase = TouchPhase.Began }, null);

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Text.RegularExpressions;
 using GartaLin.Classes;
@@ -8,45 +7,10 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Profiles, difficulty, options, language and saving from the main menu (J07-J11), then the rules they rest on.</summary>
-public class MainMenuTests : IDisposable
+public class MainMenuTests : GameTest
 {
     const string Anna = "wait 10; set Canvas/ProfileCreateWindow/window/Name Anna; click Canvas/ProfileCreateWindow/window/Ok; ";
     const string W = "Canvas/OptionsWindow/window/";
-    readonly string prefs = Path.Combine(Path.GetTempPath(), "mainmenu-test-" + Guid.NewGuid().ToString("N"));
-    readonly string oldPrefs = Environment.GetEnvironmentVariable("GAME_PERSISTENT_PATH");
-
-    public MainMenuTests()
-    {
-        // In-process runs keep their saved data in a folder of their own and start with the game's statics fresh.
-        Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", prefs);
-        Engine.Reset();
-        UserProfileManager.instance = null;
-        UserProfileManager.storage = new Hashtable();
-        OptionsManager.isLoaded = false;
-    }
-
-    public void Dispose()
-    {
-        Engine.Reset();
-        Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", oldPrefs);
-        try { Directory.Delete(prefs, true); } catch (IOException) { }
-    }
-
-    /// <summary>A run of the player; "; " parts the commands.</summary>
-    static string Run(Player player, string commands) { return player.Run(commands.Replace("; ", "\n")); }
-
-    /// <summary>The screens printed by each "show" of a run, in order (index 0 is what came before the first).</summary>
-    static string[] Shows(string log) { return log.Split("> show"); }
-
-    /// <summary>A new UserProfileManager over what the player saved, as the next start reads it.</summary>
-    static UserProfileManager Saved(Player player)
-    {
-        Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", Path.Combine(player.Home, "prefs"));
-        Engine.Reset();
-        UserProfileManager.storage = new Hashtable();
-        return new UserProfileManager();
-    }
-
     [Fact]
     public void J07_ProfilesAreCreatedSelectedRemovedAndKept()
     {

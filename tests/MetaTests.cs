@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -19,34 +18,13 @@ using Xunit;
 
 /// <summary>Achievements, the console, puzzles, promo banners, the purchase screen, message windows and guides (J23, J33, J41-J45),
 /// then the rules they rest on.</summary>
-public class MetaTests : IDisposable
+public class MetaTests : GameTest
 {
     /// <summary>Closes the briefing and the spell tutorial of level1 and taps to start it.</summary>
     const string Start = "wait 2; click Kernel/UICanvas/Core/ui-briefing-panel/main_container/close; "
         + "click Kernel/UICanvas/ui-spell-panel/spell-tutorial-window/close; wait 1; tap 0 0; wait 1; ";
     const string Panel = "Kernel/UICanvas/Meta/ui-achievements-panel";
     const string Menu = "wait 10; set Canvas/ProfileCreateWindow/window/Name Anna; click Canvas/ProfileCreateWindow/window/Ok; ";
-    readonly string prefs = Path.Combine(Path.GetTempPath(), "meta-test-" + Guid.NewGuid().ToString("N"));
-    readonly string oldPrefs = Environment.GetEnvironmentVariable("GAME_PERSISTENT_PATH");
-
-    public MetaTests()
-    {
-        Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", prefs);
-        Engine.Reset();
-    }
-
-    public void Dispose()
-    {
-        Engine.Reset();
-        Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", oldPrefs);
-        try { Directory.Delete(prefs, true); } catch (IOException) { }
-    }
-
-    /// <summary>A run of the player; "; " parts the commands.</summary>
-    static string Run(Player player, string commands, string scene = null) { return player.Run(commands.Replace("; ", "\n"), scene); }
-
-    static string[] Shows(string log) { return log.Split("> show"); }
-
     static string Data(string name)
     {
         for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
@@ -54,30 +32,12 @@ public class MetaTests : IDisposable
         throw new FileNotFoundException(name);
     }
 
-    /// <summary>Fresh game statics over the saved data in PREFS (the player's, or this test's own).</summary>
-    static UserProfileManager Saved(string prefs)
+    /// <summary>Boots the game in this process over what the player saved, at SCENE.</summary>
+    static void Boot(Player player, string scene)
     {
-        Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", prefs);
-        Engine.Reset();
+        Saved(player);
         UserProfileManager.instance = null;
-        UserProfileManager.storage = new Hashtable();
-        OptionsManager.isLoaded = false;
-        return new UserProfileManager();
-    }
-
-    static UserProfileManager Saved(Player player) { return Saved(Path.Combine(player.Home, "prefs")); }
-
-    /// <summary>Starts the game in this process as the player does: through init to the main menu, then SCENE.</summary>
-    static void Boot(string prefs, string scene)
-    {
-        Saved(prefs);
-        UserProfileManager.instance = null;
-        Engine.LoadScene("init");
-        for (int i = 0; i < 2000 && Engine.ActiveSceneName != "mainmenu"; i++) Engine.Frame();
-        Engine.RunSeconds(1);
-        if (scene == null) return;
-        UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
-        Engine.Frame();
+        Program.Start(scene);
     }
 
     [Fact]
@@ -131,7 +91,7 @@ public class MetaTests : IDisposable
         Assert.True(Saved(player).GetCurrentProfile(false).IsPuzzleCollected("0_1"));
         Assert.Contains("no active object Meta/PuzzlePiece", Run(player, "wait 2; show Meta/PuzzlePiece; console collectpuzzles", "level1"));
 
-        Boot(Path.Combine(player.Home, "prefs"), "puzzle_0");
+        Boot(player, "puzzle_0");
         var image = GameObject.Find("full-image").GetComponent<SpriteRenderer>();
         Assert.Equal((0f, "The old village"), (image.color.a, GameObject.Find("PuzzleCanvas/title").GetComponent<TextMesh>().text));
         for (int i = 0; i < 10; i++)
@@ -208,7 +168,7 @@ public class MetaTests : IDisposable
     public void J45_RateAndMessageWindowsRunTheirCallbacksAndClose()
     {
         const string W = "Kernel/UICanvas/Meta/";
-        Boot(prefs, "level1");
+        Boot("level1");
         var calls = new List<string>();
         UIRateWindow.instance.ShowRate(() => calls.Add("ok"), () => calls.Add("cancel"));
         Program.Run("click " + W + "ui-rate-window/window/Ok");
@@ -224,7 +184,7 @@ public class MetaTests : IDisposable
     [Fact]
     public void J41_WithoutTheGuideBundleTheGameRunsAndHasNoGuides()
     {
-        Boot(prefs, null);
+        Boot("mainmenu");
         Assert.Equal("mainmenu", Engine.ActiveSceneName);
         Assert.Null(PreloaderService.instance.GetGuide(1));
     }

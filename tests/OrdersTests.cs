@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -16,33 +15,17 @@ using Path = GartaLin.Classes.Path.Path;
 
 /// <summary>Orders, workers, resources and paths on level1 (J13-J16, J25), then the rules they rest on:
 /// path search and blocking, the order queue, the required resources, the cap, workers by type.</summary>
-public class OrdersTests : IDisposable
+public class OrdersTests : GameTest
 {
     /// <summary>From the map into level1, briefing and spell tutorial closed, the level started.</summary>
     const string Start = "click Canvas/level1; wait 4; click Kernel/UICanvas/Core/ui-briefing-panel/main_container/close; wait 1; "
         + "click Kernel/UICanvas/ui-spell-panel/spell-tutorial-window/close; wait 1; tap 0 0; wait 1; ";
     const string Hud = "Kernel/UICanvas/Orders/resource-manager";
-    readonly string prefs = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "orders-test-" + Guid.NewGuid().ToString("N"));
-    readonly string oldPrefs = Environment.GetEnvironmentVariable("GAME_PERSISTENT_PATH");
-
-    public OrdersTests()
-    {
-        Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", prefs);
-        Engine.Reset();
-    }
-
-    public void Dispose()
-    {
-        Engine.Reset();
-        Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", oldPrefs);
-        try { Directory.Delete(prefs, true); } catch (IOException) { }
-    }
-
     /// <summary>The player's log of level1 from the map, cut at each "show" ("; " parts the commands).</summary>
     static string[] Play(string commands)
     {
         using var player = new Player();
-        return player.Run((Start + commands).Replace("; ", "\n"), "globalmap").Split("> show");
+        return Shows(Run(player, Start + commands, "globalmap"));
     }
 
     /// <summary>The worker's position in a "show Level/root".</summary>
@@ -144,32 +127,10 @@ public class OrdersTests : IDisposable
 
     // ---- the rules, in this process on the real level
 
-    /// <summary>Boots the game here as the player does and starts level1 from the map.</summary>
-    void Boot()
-    {
-        UserProfileManager.instance = null;
-        UserProfileManager.storage = new Hashtable();
-        OptionsManager.isLoaded = false;
-        Engine.LoadScene("init");
-        for (int i = 0; i < 2000 && Engine.ActiveSceneName != "mainmenu"; i++) Engine.Frame();
-        Engine.RunSeconds(1);
-        UnityEngine.SceneManagement.SceneManager.LoadScene("globalmap");
-        Engine.Frame();
-        foreach (string command in Start.Split("; ", StringSplitOptions.RemoveEmptyEntries)) Program.Run(command.Trim());
-    }
-
-    static T Service<T>() where T : class { return uFrameKernel.Container.Resolve<T>(); }
-
-    static T Find<T>(string path) where T : Component { return GameObject.Find(path).GetComponent<T>(); }
-
-    static void Publish(object command) { uFrameKernel.EventAggregator.Publish(command); }
-
-    static Resource[] Res(Resource.eType type, int count) { return new[] { new Resource(type, count) }; }
-
     [Fact]
     public void PathsStopAtBlockersUntilTheirLinkGoes_LaddersHoldTheirTwoPoints()
     {
-        Boot();
+        Boot("globalmap", Start);
         GameObject main = GameObject.Find("Level/main"), tree = GameObject.Find("Level/tree"), bush = GameObject.Find("Level/bush");
         Path Search(GameObject from, GameObject to) { var r = new PathRequestEvent { from = from, to = to }; Publish(r); return r.result; }
         bool Clear(GameObject from, GameObject to) { var r = new PathRequestValidAndUnblocked { from = from, to = to }; Publish(r); return r.result; }
@@ -237,7 +198,7 @@ public class OrdersTests : IDisposable
     [Fact]
     public void OrdersQueueForTheWorker_ARequestOnlyReads_ACancelHandsTheWorkerToTheNext()
     {
-        Boot();
+        Boot("globalmap", Start);
         var tasks = Service<TaskService>();
         var tree = Find<ResourceMapEntity>("Level/tree");
         var mine = Find<ResourceMapEntity>("Level/mine");
@@ -272,7 +233,7 @@ public class OrdersTests : IDisposable
     [Fact]
     public void RequiredResourcesAreTakenOnOrderAndGivenBackOnCancel_AShortOrderTakesNothing()
     {
-        Boot();
+        Boot("globalmap", Start);
         var tasks = Service<TaskService>();
         var stock = Service<ResourceManager>();
         var rubble = Find<ResourceMapEntity>("Level/rubble");
@@ -301,7 +262,7 @@ public class OrdersTests : IDisposable
     [Fact]
     public void TheCapCutsPushesAtTheLevelMaximumPlusTheBarn_PopsStopAtZero()
     {
-        Boot();
+        Boot("globalmap", Start);
         var stock = Service<ResourceManager>();
         var reached = new List<Resource.eType>();
         using var listening = uFrameKernel.EventAggregator.GetEvent<EventMaxResourcesReached>().Subscribe(e => reached.Add(e.type));
@@ -337,7 +298,7 @@ public class OrdersTests : IDisposable
     [Fact]
     public void AnOrderGoesOnlyToAWorkerOfItsTargetsType()
     {
-        Boot();
+        Boot("globalmap", Start);
         var tasks = Service<TaskService>();
         var workers = Service<WorkerManager>();
         var tree = Find<ResourceMapEntity>("Level/tree");
