@@ -52,7 +52,7 @@ public class GoalsTests : GameTest
         Assert.Contains("\"Clear the rubble from the road\"", shows[3]);
         Assert.DoesNotContain("oak", shows[3]);
         // The rubble cleared, one bush picked: only the food is left, ticked to 2.
-        Assert.Equal(1, Regex.Matches(shows[4], "goal\\(Clone\\)").Count);
+        Assert.Single(Regex.Matches(shows[4], "goal\\(Clone\\)"));
         Assert.Contains("\"Gather food: 2/4\"", shows[4]);
         // The second bush: nothing left, the level is won.
         Assert.DoesNotContain("goal(Clone)", shows[5]);
