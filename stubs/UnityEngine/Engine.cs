@@ -287,7 +287,6 @@ namespace UnityEngine
                 load.op.progress = 1f;
                 load.op.isDone = true;
             }
-            Time.BeginFrame();
             BeforeUpdate?.Invoke();
             foreach (var mb in behaviours.ToArray())
                 if (mb.startPending && !mb.destroyed && mb.isActiveAndEnabled)

@@ -20,7 +20,6 @@ namespace UnityEngine
         public static float realtimeSinceStartup { get { return (float)unscaled; } }
         public static float fixedDeltaTime = 0.02f;
         public static int frameCount { get { return (int)Engine.FrameCount; } }
-        internal static void BeginFrame() { }
         internal static void EndFrame() { scaled += deltaTime; unscaled += unscaledDeltaTime; }
         internal static void Reset() { scaled = unscaled = 0; timeScale = 1f; }
     }
