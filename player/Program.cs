@@ -9,11 +9,11 @@ using UnityEngine.UI;
 
 public static class Program
 {
-    public static int Main(string[] args)
+    public static int Main()
     {
         // Make sure the game's assembly is loaded, so that scene files can name its types.
         Assembly.Load("Game");
-        Start(args.Length > 0 ? args[0] : null);
+        Start();
         string line;
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
         {
@@ -27,18 +27,8 @@ public static class Program
         return 0;
     }
 
-    /// <summary>Starts the game at the splash, or at SCENE: it boots through init as the game does (config,
-    /// language, options, the preloader and sound), then loads SCENE once the main menu is up.</summary>
-    public static void Start(string scene)
-    {
-        if (scene == null) { Engine.LoadScene("splash"); return; }
-        Engine.LoadScene("init");
-        while (Engine.ActiveSceneName != "mainmenu") Engine.Frame();
-        Engine.RunSeconds(1);
-        if (scene == "mainmenu") return;
-        UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
-        Engine.Frame();
-    }
+    /// <summary>Starts the game at its one start, the splash.</summary>
+    public static void Start() { Engine.LoadScene("splash"); }
 
     public static void Run(string line)
     {

@@ -15,7 +15,7 @@ using Xunit;
 /// each spell's effect, the bomb's countdown.</summary>
 public class BuildingsTests : GameTest
 {
-    /// <summary>level2 (the player boots through init and the main menu), briefing and both spell tutorials closed, the level started.</summary>
+    /// <summary>level2 from the map, briefing and both spell tutorials closed, the level started.</summary>
     const string Start = "wait 4; click Kernel/UICanvas/Core/ui-briefing-panel/main_container/close; wait 1; "
         + "click Kernel/UICanvas/ui-spell-panel/spell-tutorial-window/close; wait 1; "
         + "click Kernel/UICanvas/ui-spell-panel/spell-tutorial-window/close; wait 1; tap 0 0; wait 1; ";
@@ -25,7 +25,7 @@ public class BuildingsTests : GameTest
     static string[] Play(string commands)
     {
         using var player = new Player();
-        return Shows(Run(player, Start + commands, "level2"));
+        return Shows(Play(player, 2, Start + commands));
     }
 
     /// <summary>How many objects called NAME a "show" lists.</summary>
@@ -130,7 +130,7 @@ public class BuildingsTests : GameTest
     [Fact]
     public void EachLevelCostsItsPriceOnTheOrderUpToTheCap_ThenNothingMoreIsOffered()
     {
-        Boot("level2", Start);
+        Boot(2, Start);
         var tasks = Service<TaskService>();
         var stock = Service<ResourceManager>();
         var cottage = Find<LivingBuilding>("Level/cottage");
@@ -159,7 +159,7 @@ public class BuildingsTests : GameTest
     [Fact]
     public void AGatheredCropGrowsBackThroughTheFieldsStagesInTheRestoreTime_FastOutputHalvesIt()
     {
-        Boot("level2", Start);
+        Boot(2, Start);
         // A gathered crop stays behind inactive, under the same name.
         GameObject Crop() { return GameObject.Find("Level").transform.Cast<Transform>().Select(t => t.gameObject).SingleOrDefault(g => g.name == "food_middle(Clone)" && g.activeSelf); }
         string Stage() { return GameObject.Find("Level/farm-field").transform.Cast<Transform>().Single(t => t.gameObject.activeSelf).name; }
@@ -182,7 +182,7 @@ public class BuildingsTests : GameTest
     [Fact]
     public void ASlotIsReadyFromItsThreshold_CastingSpendsItsPointsForTheSpellsTime_APauseHoldsTheTime()
     {
-        Boot("level2", Start);
+        Boot(2, Start);
         var spells = Service<SpellService>();
         UISpellPanel panel = UISpellPanel.instance;
         var started = new List<eSpellType>();
@@ -227,7 +227,7 @@ public class BuildingsTests : GameTest
     [Fact]
     public void EachSpellActsUntilItRunsOut()
     {
-        Boot("level2", Start);
+        Boot(2, Start);
         var spells = Service<SpellService>();
         var tasks = Service<TaskService>();
         var stock = Service<ResourceManager>();
@@ -271,7 +271,7 @@ public class BuildingsTests : GameTest
     [Fact]
     public void TheBombCountsDownFromLoad_AnOrderHoldsItAndHidesTheBar_ADefusedBombNeverGoesOff()
     {
-        Boot("level2", Start);
+        Boot(2, Start);
         var tasks = Service<TaskService>();
         var bomb = Find<BombEntity>("Level/bomb");
         TimebarEntity Bar() { return UnityEngine.Object.FindObjectsOfType<TimebarEntity>().SingleOrDefault(b => b.target == (ITaskTarget)bomb); }

@@ -30,8 +30,12 @@ public class GoalsTests : GameTest
     const string Goals = "Kernel/UICanvas/Goals/goals-panel";
     const string Clock = "Kernel/UICanvas/Goals/level-time-panel";
     const string Win = "Kernel/UICanvas/WinLose/ui-win-panel";
-    /// <summary>The player's log of a run from the map, cut at each "show" ("; " parts the commands).</summary>
-    static string[] Play(Player player, string commands) { return Shows(Run(player, commands, "globalmap")); }
+    /// <summary>A paid player's log of a run from the map, cut at each "show" ("; " parts the commands).</summary>
+    static string[] Play(Player player, string commands)
+    {
+        Paid(player);
+        return Shows(Run(player, ToMap + commands));
+    }
 
     static int Stars(string show) { return Regex.Matches(show, @"\bstar-\d").Count; }
 

@@ -5,16 +5,17 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>A level from the map: the kernel starts it, briefing, start panel, pause menu (J06, J12, J31).</summary>
-public class LevelTests
+public class LevelTests : GameTest
 {
-    const string Start = "click Canvas/level1\nwait 4\nclick Kernel/UICanvas/Core/ui-briefing-panel/main_container/close\nwait 1\n"
-        + "click Kernel/UICanvas/ui-spell-panel/spell-tutorial-window/close\nwait 1\n";
+    const string Start = "wait 4; click Kernel/UICanvas/Core/ui-briefing-panel/main_container/close; wait 1; "
+        + "click Kernel/UICanvas/ui-spell-panel/spell-tutorial-window/close; wait 1; ";
 
     [Fact]
     public void AnOpenLevelLoadsFromTheMapALockedOneDoesNot()
     {
         using var player = new Player();
-        string log = player.Run("click Canvas/level2\nwait 3\nclick Canvas/level1\nwait 3", "globalmap");
+        Paid(player);
+        string log = Run(player, ToMap + "click Canvas/level2; wait 3; click Canvas/level1; wait 3");
         Assert.Contains("Canvas/level2 is not an interactable button", log);
         Assert.DoesNotContain("Load scene level2", log);
         Assert.Contains("Load scene level1", log);
@@ -24,10 +25,10 @@ public class LevelTests
     public void BriefingThenSpellTutorialThenATapStartsTheLevel()
     {
         using var player = new Player();
-        string log = player.Run("click Canvas/level1\nwait 4\nshow Kernel/UICanvas/Core/ui-briefing-panel\n"
-            + "click Kernel/UICanvas/Core/ui-briefing-panel/main_container/close\nwait 1\nshow Kernel/UICanvas/ui-spell-panel/spell-tutorial-window\n"
-            + "click Kernel/UICanvas/ui-spell-panel/spell-tutorial-window/close\nwait 1\nshow Kernel/UICanvas/Core/ui-start-panel\ntap 0 0\nwait 2\n"
-            + "show Kernel/UICanvas/Goals/level-time-panel", "globalmap");
+        string log = Play(player, 1, "wait 4; show Kernel/UICanvas/Core/ui-briefing-panel; "
+            + "click Kernel/UICanvas/Core/ui-briefing-panel/main_container/close; wait 1; show Kernel/UICanvas/ui-spell-panel/spell-tutorial-window; "
+            + "click Kernel/UICanvas/ui-spell-panel/spell-tutorial-window/close; wait 1; show Kernel/UICanvas/Core/ui-start-panel; tap 0 0; wait 2; "
+            + "show Kernel/UICanvas/Goals/level-time-panel");
         Assert.Contains("header_text (0, 0) \"The first village\"", log);
         Assert.Contains("goal0 (0, 0) \"Chop down the old oak\"", log);
         Assert.Contains("header (0, 700) \"Run fast\"", log);
@@ -40,10 +41,10 @@ public class LevelTests
     public void PauseStopsTheClockAndItsMenuRestartsOrSkipsTheLevel()
     {
         using var player = new Player();
-        string log = player.Run(Start + "tap 0 0\nwait 1\nclick Kernel/UICanvas/Core/ui-menu-button\nwait 3\nshow Kernel/UICanvas/Goals/level-time-panel\n"
-            + "click Kernel/UICanvas/Core/ui-pause-panel/options\nclick Kernel/UICanvas/OptionsWindow/window/Discard\n"
-            + "click Kernel/UICanvas/Core/ui-pause-panel/restart\nclick Kernel/UICanvas/PromptWindow/window/Ok\nwait 4\n"
-            + "click Kernel/UICanvas/Core/ui-menu-button\nclick Kernel/UICanvas/Core/ui-pause-panel/skip\nwait 5\nclick Canvas/level2", "globalmap");
+        string log = Play(player, 1, Start + "tap 0 0; wait 1; click Kernel/UICanvas/Core/ui-menu-button; wait 3; show Kernel/UICanvas/Goals/level-time-panel; "
+            + "click Kernel/UICanvas/Core/ui-pause-panel/options; click Kernel/UICanvas/OptionsWindow/window/Discard; "
+            + "click Kernel/UICanvas/Core/ui-pause-panel/restart; click Kernel/UICanvas/PromptWindow/window/Ok; wait 4; "
+            + "click Kernel/UICanvas/Core/ui-menu-button; click Kernel/UICanvas/Core/ui-pause-panel/skip; wait 5; click Canvas/level2");
         Assert.Contains("time (120, 680) \"00:01\"", log);
         Assert.Contains("OptionsEnter", log);
         Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(log, "Load scene level1").Count);

@@ -24,7 +24,7 @@ public class LifeTests : GameTest
     static string Run(string commands)
     {
         using var player = new Player();
-        return Run(player, commands, "level3");
+        return Play(player, 3, commands);
     }
 
     /// <summary>Where the object NAME stands in a "show".</summary>
@@ -216,7 +216,7 @@ public class LifeTests : GameTest
     [Fact]
     public void TheThiefGoesForTheFirstTargetThatIsOnWithAClearWay_AndStealsItUnlessAWorkerWorksIt()
     {
-        Boot("level3", Start);
+        Boot(3, Start);
         var thief = Find<Thief>("Level/thief");
         var shed = Find<ResourceMapEntity>("Level/shed");
         var firewood = Find<ResourceMapEntity>("Level/firewood");
@@ -253,7 +253,7 @@ public class LifeTests : GameTest
     [Fact]
     public void TheRavenTakesItsTargetWhenTheTimeRunsOutBeforeEnoughHits_EnoughHitsDriveItOff()
     {
-        Boot("level3", Start);
+        Boot(3, Start);
         var raven = Find<RavenBird>("Level/raven");
         var berries = Find<ResourceRestoreable>("Level/berries");
         // A raid of 2 s against 3 hits, a hit every 1.2 s; each hit's animation holds the clock.
@@ -281,7 +281,7 @@ public class LifeTests : GameTest
     [Fact]
     public void TheCowIdlesEveryTwoToFourSecondsAndAtATap_TheGoatRestsAsLongBeforeEachWalkInItsPatch()
     {
-        Boot("level3", Start);
+        Boot(3, Start);
         var cow = Find<Animator>("Level/cow");
         Transform goat = GameObject.Find("Level/goat").transform;
         var idles = new System.Collections.Generic.List<float>();
@@ -318,7 +318,7 @@ public class LifeTests : GameTest
     [Fact]
     public void GameEventsMoveTheFsmsAlongTheirTransitionsOnly_TheNightsWaitsDarkenTheCameraInTwoSteps()
     {
-        Boot("level3", Start);
+        Boot(3, Start);
         string State(string path) { return Find<PlayMakerFSM>(path).ActiveStateName; }
         Assert.Equal("dialogue", State("Level/story")); // ON_GAME_STARTED
         Assert.Equal("lock", State("Level/signpost"));
@@ -342,7 +342,7 @@ public class LifeTests : GameTest
     [Fact]
     public void ADialogueNodeIsIconTextAndPanel_NodesOfAnotherShapeAreSkipped()
     {
-        Boot("level3", Start + "tap 640 360; tap 640 360; tap 640 360");
+        Boot(3, Start + "tap 640 360; tap 640 360; tap 640 360");
         IniDataAcessor table = ConfigDatabase.instance.GetTable("dialogues");
         table.AddNewSection("life_test");
         table.SetParam("life_test", "node_0", "elder:dialogue.level3_intro.1:1");
@@ -376,7 +376,7 @@ public class LifeTests : GameTest
     [Fact]
     public void ATutorialStepLetsOnlyItsTargetsTapThrough_AnAnyKeyStepEndsOnAnyTap_NoneShowsOnAnOrderedTargetOrWithTheOptionOff()
     {
-        Boot("level3", Start + Intro);
+        Boot(3, Start + Intro);
         var tutorial = Service<NewTutorialService>();
         var input = Service<InputService>();
         var tasks = Service<TaskService>();
@@ -423,7 +423,7 @@ public class LifeTests : GameTest
     [Fact]
     public void AHeldObjectHasTheHintAndAnOutlineTillLetGo_TheHintMarksWhatIsShortInRedAndRedrawsWhenTheStockChanges()
     {
-        Boot("level3", Start + Intro);
+        Boot(3, Start + Intro);
         var fence = Find<ResourceMapEntity>("Level/fence");
         Vector2 at = fence.transform.position;
         Input.Feed(new Touch { position = at, phase = TouchPhase.Began }, null);

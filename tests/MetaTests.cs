@@ -21,7 +21,7 @@ using Xunit;
 public class MetaTests : GameTest
 {
     /// <summary>Closes the briefing and the spell tutorial of level1 and taps to start it.</summary>
-    const string Start = "wait 2; click Kernel/UICanvas/Core/ui-briefing-panel/main_container/close; "
+    const string Start = "wait 4; click Kernel/UICanvas/Core/ui-briefing-panel/main_container/close; "
         + "click Kernel/UICanvas/ui-spell-panel/spell-tutorial-window/close; wait 1; tap 0 0; wait 1; ";
     const string Panel = "Kernel/UICanvas/Meta/ui-achievements-panel";
     const string Menu = "wait 10; set Canvas/ProfileCreateWindow/window/Name Anna; click Canvas/ProfileCreateWindow/window/Ok; ";
@@ -32,12 +32,11 @@ public class MetaTests : GameTest
         throw new FileNotFoundException(name);
     }
 
-    /// <summary>Boots the game in this process over what the player saved, at SCENE.</summary>
-    static void Boot(Player player, string scene)
+    /// <summary>Boots the game in this process over what the player saved and plays COMMANDS from the splash.</summary>
+    static void Boot(Player player, string commands)
     {
         Saved(player);
-        UserProfileManager.instance = null;
-        Program.Start(scene);
+        Boot(commands);
     }
 
     [Fact]
@@ -45,13 +44,13 @@ public class MetaTests : GameTest
     {
         using var player = new Player();
         // Each unlocked achievement is shown in turn before the win panel (how many depends on the stars).
-        string log = Run(player, Start + "console win; wait 12; " + string.Concat(Enumerable.Repeat("show " + Panel + "; click " + Panel + "/window/Ok; wait 1; ", 4))
-            + "wait 1; show Kernel/UICanvas/WinLose/ui-win-panel", "level1");
+        string log = Play(player, 1, Start + "console win; wait 12; " + string.Concat(Enumerable.Repeat("show " + Panel + "; click " + Panel + "/window/Ok; wait 1; ", 4))
+            + "wait 1; show Kernel/UICanvas/WinLose/ui-win-panel");
         Assert.Matches("title .*\"Off we go\"\n +description .*\"Complete the first level.\"", log);
         Assert.Contains("\"Level complete!\"", log.Substring(log.LastIndexOf("> show")));
         Assert.True(Saved(player).GetCurrentProfile(false).IsAchievementUnlocked("achievement.first_level"));
         // Counted again, they are not unlocked again: the win panel comes without them.
-        string again = Run(player, Start + "console win; wait 12; show Kernel/UICanvas", "level1");
+        string again = Play(player, 1, Start + "console win; wait 12; show Kernel/UICanvas");
         Assert.DoesNotContain("ui-achievements-panel", again);
         Assert.Contains("\"Level complete!\"", again);
     }
@@ -61,10 +60,10 @@ public class MetaTests : GameTest
     {
         const string Time = "show Kernel/UICanvas/Goals/level-time-panel/time; ";
         using var player = new Player();
-        string[] shows = Shows(Run(player, Start + "console setspeed 2; " + Time + "wait 5; " + Time
+        string[] shows = Shows(Play(player, 1, Start + "console setspeed 2; " + Time + "wait 5; " + Time
             + "console ai true; console ai false; wait 5; show Level; console maxresources; show Kernel/UICanvas/Orders/resource-manager; "
             + "tap Level/well; wait 5; show Level/well; console cheat; tap Level/well; wait 10; show Level/well; console ai true; wait 10; show Level; "
-            + "console opencomics; console collectpuzzles; console achievetest; console win; wait 12; show " + Panel, "level1"));
+            + "console opencomics; console collectpuzzles; console achievetest; console win; wait 12; show " + Panel));
         Assert.InRange(Seconds(shows[2]) - Seconds(shows[1]), 9, 11); // 5 s at double speed
         Assert.Contains("  tree (", shows[3]); // the bot ordered nothing once switched off
         string[] counts = Regex.Matches(shows[4], "Text .* \"(\\d+)\"").Select(m => m.Groups[1].Value).ToArray();
@@ -87,11 +86,11 @@ public class MetaTests : GameTest
     public void J23_APieceIsCollectedOnceAndCompletesTheJigsawPicture()
     {
         using var player = new Player();
-        Assert.Contains("PuzzlePiece (6, -3)", Run(player, Start + "show Meta/PuzzlePiece; tap Meta/PuzzlePiece; wait 2", "level1"));
+        Assert.Contains("PuzzlePiece (6, -3)", Play(player, 1, Start + "show Meta/PuzzlePiece; tap Meta/PuzzlePiece; wait 2"));
         Assert.True(Saved(player).GetCurrentProfile(false).IsPuzzleCollected("0_1"));
-        Assert.Contains("no active object Meta/PuzzlePiece", Run(player, "wait 2; show Meta/PuzzlePiece; console collectpuzzles", "level1"));
+        Assert.Contains("no active object Meta/PuzzlePiece", Play(player, 1, "wait 4; show Meta/PuzzlePiece; console collectpuzzles"));
 
-        Boot(player, "puzzle_0");
+        Boot(player, ToMap + "click Canvas/puzzle; wait 4");
         var image = GameObject.Find("full-image").GetComponent<SpriteRenderer>();
         Assert.Equal((0f, "The old village"), (image.color.a, GameObject.Find("PuzzleCanvas/title").GetComponent<TextMesh>().text));
         for (int i = 0; i < 10; i++)
@@ -168,7 +167,7 @@ public class MetaTests : GameTest
     public void J45_RateAndMessageWindowsRunTheirCallbacksAndClose()
     {
         const string W = "Kernel/UICanvas/Meta/";
-        Boot("level1");
+        Boot(1, "wait 4");
         var calls = new List<string>();
         UIRateWindow.instance.ShowRate(() => calls.Add("ok"), () => calls.Add("cancel"));
         Program.Run("click " + W + "ui-rate-window/window/Ok");
@@ -184,7 +183,7 @@ public class MetaTests : GameTest
     [Fact]
     public void J41_WithoutTheGuideBundleTheGameRunsAndHasNoGuides()
     {
-        Boot("mainmenu");
+        Boot("wait 10");
         Assert.Equal("mainmenu", Engine.ActiveSceneName);
         Assert.Null(PreloaderService.instance.GetGuide(1));
     }

@@ -18,14 +18,14 @@ using Path = GartaLin.Classes.Path.Path;
 public class OrdersTests : GameTest
 {
     /// <summary>From the map into level1, briefing and spell tutorial closed, the level started.</summary>
-    const string Start = "click Canvas/level1; wait 4; click Kernel/UICanvas/Core/ui-briefing-panel/main_container/close; wait 1; "
+    const string Start = "wait 4; click Kernel/UICanvas/Core/ui-briefing-panel/main_container/close; wait 1; "
         + "click Kernel/UICanvas/ui-spell-panel/spell-tutorial-window/close; wait 1; tap 0 0; wait 1; ";
     const string Hud = "Kernel/UICanvas/Orders/resource-manager";
     /// <summary>The player's log of level1 from the map, cut at each "show" ("; " parts the commands).</summary>
     static string[] Play(string commands)
     {
         using var player = new Player();
-        return Shows(Run(player, Start + commands, "globalmap"));
+        return Shows(Play(player, 1, Start + commands));
     }
 
     /// <summary>The worker's position in a "show Level/root".</summary>
@@ -130,7 +130,7 @@ public class OrdersTests : GameTest
     [Fact]
     public void PathsStopAtBlockersUntilTheirLinkGoes_LaddersHoldTheirTwoPoints()
     {
-        Boot("globalmap", Start);
+        Boot(1, Start);
         GameObject main = GameObject.Find("Level/main"), tree = GameObject.Find("Level/tree"), bush = GameObject.Find("Level/bush");
         Path Search(GameObject from, GameObject to) { var r = new PathRequestEvent { from = from, to = to }; Publish(r); return r.result; }
         bool Clear(GameObject from, GameObject to) { var r = new PathRequestValidAndUnblocked { from = from, to = to }; Publish(r); return r.result; }
@@ -198,7 +198,7 @@ public class OrdersTests : GameTest
     [Fact]
     public void OrdersQueueForTheWorker_ARequestOnlyReads_ACancelHandsTheWorkerToTheNext()
     {
-        Boot("globalmap", Start);
+        Boot(1, Start);
         var tasks = Service<TaskService>();
         var tree = Find<ResourceMapEntity>("Level/tree");
         var mine = Find<ResourceMapEntity>("Level/mine");
@@ -233,7 +233,7 @@ public class OrdersTests : GameTest
     [Fact]
     public void RequiredResourcesAreTakenOnOrderAndGivenBackOnCancel_AShortOrderTakesNothing()
     {
-        Boot("globalmap", Start);
+        Boot(1, Start);
         var tasks = Service<TaskService>();
         var stock = Service<ResourceManager>();
         var rubble = Find<ResourceMapEntity>("Level/rubble");
@@ -262,7 +262,7 @@ public class OrdersTests : GameTest
     [Fact]
     public void TheCapCutsPushesAtTheLevelMaximumPlusTheBarn_PopsStopAtZero()
     {
-        Boot("globalmap", Start);
+        Boot(1, Start);
         var stock = Service<ResourceManager>();
         var reached = new List<Resource.eType>();
         using var listening = uFrameKernel.EventAggregator.GetEvent<EventMaxResourcesReached>().Subscribe(e => reached.Add(e.type));
@@ -298,7 +298,7 @@ public class OrdersTests : GameTest
     [Fact]
     public void AnOrderGoesOnlyToAWorkerOfItsTargetsType()
     {
-        Boot("globalmap", Start);
+        Boot(1, Start);
         var tasks = Service<TaskService>();
         var workers = Service<WorkerManager>();
         var tree = Find<ResourceMapEntity>("Level/tree");

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using Assets.Game.Components;
 using GartaLin;
 using GartaLin.Classes;
 using uFrame.Kernel;
@@ -20,9 +21,9 @@ public sealed class Player : IDisposable
     /// <summary>More variables for the player's environment (e.g. WWW_HOST_OVERRIDE).</summary>
     public Dictionary<string, string> Environment { get; } = new Dictionary<string, string>();
 
-    public string Run(string commands, string scene = null)
+    public string Run(string commands)
     {
-        var info = new ProcessStartInfo("dotnet", "exec \"" + Path.Combine(AppContext.BaseDirectory, "player.dll") + "\"" + (scene != null ? " " + scene : ""))
+        var info = new ProcessStartInfo("dotnet", "exec \"" + Path.Combine(AppContext.BaseDirectory, "player.dll") + "\"")
         {
             RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false,
         };
@@ -86,18 +87,49 @@ public abstract class GameTest : IDisposable
 
     protected static UserProfileManager Saved(Player player) { return Saved(Path.Combine(player.Home, "prefs")); }
 
-    /// <summary>A run of the player (at SCENE, if given); "; " parts the commands.</summary>
-    protected static string Run(Player player, string commands, string scene = null) { return player.Run(commands.Replace("; ", "\n"), scene); }
+    /// <summary>From the splash through the main menu to the map, for a player who has played and bought the game.</summary>
+    protected const string ToMap = "wait 10; click Canvas/Menu/Play; wait 5; ";
+
+    /// <summary>Test code alone buys the game: the saved data in PREFS get full_version, and the current profile (a new one
+    /// if there is none) has played, with levels 2 to LEVEL open as wins would have saved them.</summary>
+    protected static void Paid(string prefs, int level = 1)
+    {
+        UserProfileManager manager = Saved(prefs);
+        UserProfile profile = manager.GetCurrentProfile();
+        profile.storage["played"] = true;
+        for (int i = 2; i <= level; i++) profile.storage[profile.MODE_PREFIX(UILevelMapAdvancedButton.GetLevelKey(i))] = true;
+        manager.Save();
+        PlayerPrefs.SetInt("full_version", 1);
+    }
+
+    protected static void Paid(Player player, int level = 1) { Paid(Path.Combine(player.Home, "prefs"), level); }
+
+    /// <summary>A run of the player from the splash; "; " parts the commands.</summary>
+    protected static string Run(Player player, string commands) { return player.Run(commands.Replace("; ", "\n")); }
+
+    /// <summary>A paid player's run (see Paid) from the splash through the map into LEVEL; "; " parts the commands.</summary>
+    protected static string Play(Player player, int level, string commands)
+    {
+        Paid(player, level);
+        return Run(player, ToMap + "click Canvas/level" + level + "; " + commands);
+    }
 
     /// <summary>The screens printed by each "show" of a log, in order (index 0 is what came before the first).</summary>
     protected static string[] Shows(string log) { return log.Split("> show"); }
 
-    /// <summary>Boots the game in this process as the player does, at SCENE, and plays COMMANDS ("; " parts them).</summary>
-    protected static void Boot(string scene, string commands = "")
+    /// <summary>Boots the game in this process from the splash as the player does and plays COMMANDS ("; " parts them).</summary>
+    protected static void Boot(string commands)
     {
         ResetStatics();
-        Program.Start(scene);
+        Program.Start();
         foreach (string command in commands.Split("; ", StringSplitOptions.RemoveEmptyEntries)) Program.Run(command.Trim());
+    }
+
+    /// <summary>Boots a paid player (see Paid) in this process through the map into LEVEL and plays COMMANDS.</summary>
+    protected void Boot(int level, string commands)
+    {
+        Paid(prefs, level);
+        Boot(ToMap + "click Canvas/level" + level + "; " + commands);
     }
 
     protected static T Service<T>() where T : class { return uFrameKernel.Container.Resolve<T>(); }

@@ -1,3 +1,5 @@
+using GartaLin.Services;
+
 namespace GartaLin.Components
 {
     /// <summary>The world map: names the map scene and the scene that follows a won level.</summary>
@@ -11,6 +13,12 @@ namespace GartaLin.Components
         public static string GetNextSceneAfterLevel(int level)
         {
             return GetMapScene();
+        }
+
+        /// <summary>The map's jigsaw button: opens the first puzzle, which returns to the map.</summary>
+        public void OpenPuzzle()
+        {
+            PreloaderService.instance.LoadScene("puzzle_0", true);
         }
     }
 }
