@@ -269,6 +269,27 @@ public class BuildingsTests : GameTest
     }
 
     [Fact]
+    public void ThePauseMenuHoldsTheWorkerTheResourcesAndTheBombStill_ContinueLetsThemGoOn()
+    {
+        Boot(2, Start + "tap Level/woodpile; wait 1");
+        Transform worker = GameObject.Find("Level/root/worker(Clone)").transform;
+        var stock = Service<ResourceManager>();
+        var bomb = Find<BombEntity>("Level/bomb");
+        float Left() { return UnityEngine.Object.FindObjectsOfType<TimebarEntity>().Single(b => b.target == (ITaskTarget)bomb).fill.fillAmount; }
+        (Vector3, int, float) World() { return (worker.position, stock.GetCount(Resource.eType.MATERIALS), Left()); }
+
+        Program.Run("click Kernel/UICanvas/Core/ui-menu-button");
+        var held = World();
+        Engine.RunSeconds(10);
+        Assert.Equal(held, World());
+        Program.Run("click Kernel/UICanvas/Core/ui-pause-panel/continue");
+        Engine.RunSeconds(8);
+        Assert.NotEqual(held.Item1, worker.position);
+        Assert.Equal(8, stock.GetCount(Resource.eType.MATERIALS)); // the woodpile's load came home
+        Assert.True(Left() < held.Item3);
+    }
+
+    [Fact]
     public void TheBombCountsDownFromLoad_AnOrderHoldsItAndHidesTheBar_ADefusedBombNeverGoesOff()
     {
         Boot(2, Start);

@@ -1,13 +1,14 @@
 using UniRx;
 using uFrame.Kernel;
 using GartaLin.Classes.Pool;
+using GartaLin.Services;
 
 namespace GartaLin
 {
     /// <summary>
     /// The base of every map, FX and UI object wired to the kernel. It carries the designer's id and
     /// guid, reads its config section (table GetTableKey, section GetConfigKey) on demand, runs
-    /// OnUpdate each frame while IsNeedUpdate, loads its config when the kernel is loaded, calls
+    /// OnUpdate each frame while IsNeedUpdate (not while the pause menu is shown), loads its config when the kernel is loaded, calls
     /// OnSceneLoaded once the level scene has loaded, and can be pooled by its prototype's name.
     /// </summary>
     public class Entity : BaseComponent, IPoolable
@@ -71,9 +72,11 @@ namespace GartaLin
         {
         }
 
+        /// <summary>The level's world holds still while its pause menu is on screen (also under the options or a prompt opened from it).</summary>
         public virtual bool IsNeedUpdate()
         {
-            return uFrameKernel.IsKernelLoaded && sceneLoaded;
+            PauseService pause = uFrameKernel.IsKernelLoaded ? uFrameKernel.Container.Resolve<PauseService>() : null;
+            return uFrameKernel.IsKernelLoaded && sceneLoaded && (pause == null || !pause.btnContinue.gameObject.activeInHierarchy);
         }
 
         public override void Update()
