@@ -46,6 +46,19 @@ public class BuildingsTests : GameTest
     }
 
     [Fact]
+    public void Level2IsWonByBuildingTheCottageAndBringingInTheHay_ItsStarTimesGiveStarsAndBonus_Level3Opens()
+    {
+        const string Ok = "click Kernel/UICanvas/Meta/ui-achievements-panel/window/Ok; wait 1; ";
+        string[] shows = Play("show Kernel/UICanvas/Goals/goals-panel; tap Level/woodpile; wait 6; tap Level/cottage; tap Level/haystack; wait 24; "
+            + Ok + Ok + Ok + "wait 12; show Kernel/UICanvas/WinLose/ui-win-panel; click Kernel/UICanvas/WinLose/ui-win-panel/next; wait 6; click Canvas/level3; wait 3");
+        Assert.Contains("\"Bring in the haystack\"", shows[1]);
+        Assert.Contains("\"Your time: 00:12\"", shows[2]);
+        Assert.Contains("star-2 (", shows[2]); // three stars
+        Assert.Contains("time-points (640, 360) \"780\"", shows[2]); // (90 - 12) s at 10 points: the last star time is 90 s
+        Assert.Contains("Load scene level3", shows[2]);
+    }
+
+    [Fact]
     public void J18_TheFarmsCropWaitsOnItsFieldUntilGathered_ThenAnotherGrows_TheSawmillWaitsForTheBoulder()
     {
         string[] shows = Play("show Level; wait 12; show Level; tap Level/food_middle(Clone); wait 11; show Level; wait 10; show " + Hud + "/food; show Level; "

@@ -55,12 +55,13 @@ public class LifeTests : GameTest
     [Fact]
     public void J26_WalkersReachTheirMarks_TheCleanerClearsTheStone_TheGuardGoesOnAtTheBell_TheBruteBreaksTheFence()
     {
-        string log = Run("wait 1; show Level/fence; " + Start + Intro + "wait 12; show Level/guard; show Level/fence; tap Level/bell; wait 26; "
+        // The bell is rung as soon as it can be ordered: the guard already waits at the fallen tree.
+        string log = Run("wait 1; show Level/fence; " + Start + Intro + "show Level/guard; tap Level/bell; wait 12; show Level/fence; wait 26; "
             + "show Level/guard; show Level/fallen-tree; show Level/cleaner; show Level/stone; show Level/traveller; show Level/brute; "
             + "show Kernel/UICanvas/Goals/goals-panel");
         string[] shows = Shows(log);
         Assert.Contains("whole", shows[1]);
-        Assert.True(At(shows[2], "guard").x < 30, shows[2]); // waits at the fallen tree for the bell
+        Assert.Equal(new Vector2(20, 60), At(shows[2], "guard")); // waits at the fallen tree for the bell
         Assert.Contains("broken", shows[3]);
         Assert.Equal(new Vector2(50, 60), At(shows[4], "guard")); // the bell's order came: it cleared the tree and went on
         Assert.Contains("no active object Level/fallen-tree", shows[5]);
@@ -209,6 +210,30 @@ public class LifeTests : GameTest
         Assert.Contains(gull, p => p.x == -10000); // ...and waiting off screen
         Assert.True(log.IndexOf("FSM night: state evening") < log.IndexOf("FSM night: state night"), log);
         Assert.Contains("FSM night: state bonfire", log);
+    }
+
+    [Fact]
+    public void TheShamansRiteFreesItsWorkers_TheBellIsOrderedAfterIt_AndTheLevelIsWon()
+    {
+        const string Goals = "Kernel/UICanvas/Goals";
+        string log = Run(Start + Intro + "tap Level/shaman; wait 40; show " + Goals + "; tap Level/bell; wait 60; show " + Goals);
+        string[] shows = Shows(log);
+        Assert.Contains("Help the shaman", shows[1]);
+        Assert.Contains("FSM bell: state gather", log.Substring(log.IndexOf("> tap Level/bell")));
+        Assert.DoesNotContain("goal(Clone)", shows[2]); // every goal done: the level is won and its clock stopped
+        Assert.Contains("time (120, 680) \"01:19\"", shows[2]);
+    }
+
+    [Fact]
+    public void TheDayRunsDown_WhenItIsOverTheLevelIsLost()
+    {
+        const string Panel = "Kernel/UICanvas/Goals/level-time-panel";
+        string[] shows = Shows(Run(Start + Intro + "show " + Panel + "; wait 116; show Kernel/UICanvas/WinLose; wait 4; show Kernel/UICanvas/WinLose; show " + Panel));
+        Assert.Contains("time (120, 600) \"01:58\"", shows[1]); // the day: 120 s
+        Assert.DoesNotContain("ui-lose-panel", shows[2]);
+        Assert.Contains("\"Time is up! You can still finish the level, but without stars.\"", shows[3]);
+        Assert.Contains("time (120, 600) \"00:00\"", shows[4]);
+        Assert.Contains("time (120, 680) \"02:00\"", shows[4]); // before the last star time, 180 s
     }
 
     // ---- the rules, in this process on the real level

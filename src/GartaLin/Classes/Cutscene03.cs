@@ -102,6 +102,8 @@ namespace GartaLin.Classes
             yield return new WaitForSeconds(GetInteractCount());
             leftWorker.GetComponent<Animator>().SetBool("action", false);
             rightWorker.GetComponent<Animator>().SetBool("action", false);
+            leftWorker.FreeWorker();
+            rightWorker.FreeWorker();
 
             leftCup.gameObject.SetActive(false);
             leftCupThrow.gameObject.SetActive(true);
