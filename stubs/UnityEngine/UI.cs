@@ -10,10 +10,7 @@ namespace UnityEngine
     public sealed class Canvas : Behaviour
     {
         public int sortingOrder;
-        public bool overrideSorting;
         public string sortingLayerName = "Default";
-        public float scaleFactor = 1f;
-        public bool isRootCanvas { get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; } }
         public static void ForceUpdateCanvases() { }
     }
 
@@ -30,12 +27,8 @@ namespace UnityEngine
     public sealed class CanvasRenderer : Component
     {
         float alphaValue = 1f;
-        Color colorValue = Color.white;
         public float GetAlpha() { return alphaValue; }
         public void SetAlpha(float alpha) { alphaValue = alpha; }
-        public Color GetColor() { return colorValue; }
-        public void SetColor(Color color) { colorValue = color; }
-        public bool cull;
     }
 }
 
@@ -57,17 +50,11 @@ namespace UnityEngine.UI
         public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
         public RectTransform rectTransform { get { return transform as RectTransform; } }
         public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
-        public int depth { get { int d = 0; for (Transform t = transform.parent; t != null; t = t.parent) d++; return d; } }
 
         public CanvasRenderer canvasRenderer
         {
             get { return GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>(); }
         }
-
-        public virtual void SetAllDirty() { }
-        public virtual void SetVerticesDirty() { }
-        public virtual void SetMaterialDirty() { }
-        public virtual void SetNativeSize() { }
 
         public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
         {
@@ -76,14 +63,6 @@ namespace UnityEngine.UI
             int id = ++tweenId;
             if (duration <= 0f || !gameObject.activeInHierarchy) { cr.SetAlpha(alpha); return; }
             StartCoroutine(Fade(cr, from, alpha, duration, ignoreTimeScale, id));
-        }
-
-        public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
-        {
-            CanvasRenderer cr = canvasRenderer;
-            Color to = useAlpha ? targetColor : new Color(targetColor.r, targetColor.g, targetColor.b, cr.GetColor().a);
-            cr.SetColor(to);
-            if (useAlpha) CrossFadeAlpha(targetColor.a, duration, ignoreTimeScale);
         }
 
         IEnumerator Fade(CanvasRenderer cr, float from, float to, float duration, bool unscaled, int id)
@@ -115,54 +94,24 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        [SerializeField] bool m_Maskable = true;
-        public bool maskable { get { return m_Maskable; } set { m_Maskable = value; } }
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-
         [SerializeField] Sprite m_Sprite;
-        [SerializeField] Type m_Type = Type.Simple;
-        [SerializeField] FillMethod m_FillMethod = FillMethod.Radial360;
         [SerializeField] float m_FillAmount = 1f;
-        [SerializeField] bool m_FillClockwise = true;
-        [SerializeField] int m_FillOrigin;
-        [SerializeField] bool m_PreserveAspect;
-        Sprite m_OverrideSprite;
 
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-        public Sprite overrideSprite { get { return m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; } set { m_OverrideSprite = value; } }
-        public Type type { get { return m_Type; } set { m_Type = value; } }
-        public FillMethod fillMethod { get { return m_FillMethod; } set { m_FillMethod = value; } }
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
-        public bool fillClockwise { get { return m_FillClockwise; } set { m_FillClockwise = value; } }
-        public int fillOrigin { get { return m_FillOrigin; } set { m_FillOrigin = value; } }
-        public bool preserveAspect { get { return m_PreserveAspect; } set { m_PreserveAspect = value; } }
-        public Texture mainTexture { get { return overrideSprite != null ? overrideSprite.texture : null; } }
-
-        public override void SetNativeSize()
-        {
-            Sprite s = overrideSprite;
-            if (s != null && rectTransform != null) rectTransform.sizeDelta = new Vector2(s.rect.width, s.rect.height);
-        }
     }
 
     public class Text : MaskableGraphic
     {
         [SerializeField] protected string m_Text = "";
-        [SerializeField] int m_FontSize = 14;
         [SerializeField] FontStyle m_FontStyle = FontStyle.Normal;
-        [SerializeField] bool m_RichText = true;
-        [SerializeField] float m_LineSpacing = 1f;
 
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
-        public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
         public FontStyle fontStyle { get { return m_FontStyle; } set { m_FontStyle = value; } }
-        public bool supportRichText { get { return m_RichText; } set { m_RichText = value; } }
-        public float lineSpacing { get { return m_LineSpacing; } set { m_LineSpacing = value; } }
     }
 
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
@@ -275,7 +224,7 @@ namespace UnityEngine.UI
             m_IsOn = value;
             if (m_Group != null && m_Group.isActiveAndEnabled && IsActive())
             {
-                if (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff)) { m_IsOn = true; m_Group.NotifyToggleOn(this, sendCallback); }
+                if (m_IsOn || !m_Group.AnyTogglesOn()) { m_IsOn = true; m_Group.NotifyToggleOn(this, sendCallback); }
             }
             if (sendCallback) onValueChanged.Invoke(m_IsOn);
         }
@@ -290,20 +239,12 @@ namespace UnityEngine.UI
 
     public class ToggleGroup : UIBehaviour
     {
-        [SerializeField] bool m_AllowSwitchOff;
-        public bool allowSwitchOff { get { return m_AllowSwitchOff; } set { m_AllowSwitchOff = value; } }
         Toggle[] Members() { return Object.FindObjectsOfType<Toggle>().Where(t => t.group == this).ToArray(); }
         public bool AnyTogglesOn() { return Members().Any(t => t.isOn); }
         public void NotifyToggleOn(Toggle toggle, bool sendCallback = true)
         {
             foreach (var t in Members())
                 if (t != toggle) { if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false); }
-        }
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool old = m_AllowSwitchOff; m_AllowSwitchOff = true;
-            foreach (var t in Members()) { if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false); }
-            m_AllowSwitchOff = old;
         }
     }
 
@@ -313,27 +254,16 @@ namespace UnityEngine.UI
 
         [SerializeField] float m_MinValue;
         [SerializeField] float m_MaxValue = 1f;
-        [SerializeField] bool m_WholeNumbers;
         [SerializeField] protected float m_Value;
         [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
         public SliderEvent onValueChanged { get { return Own(ref m_OnValueChanged); } set { Own(ref m_OnValueChanged); m_OnValueChanged = value; } }
         protected override void OwnEvents() { Fresh(ref m_OnValueChanged); }
 
-        public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value, true); } }
-        public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, true); } }
-        public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value, true); } }
-        public virtual float value { get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; } set { Set(value, true); } }
-        public float normalizedValue
-        {
-            get { return Mathf.Approximately(m_MinValue, m_MaxValue) ? 0 : Mathf.InverseLerp(m_MinValue, m_MaxValue, value); }
-            set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
-        }
-        public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
+        public virtual float value { get { return m_Value; } set { Set(value, true); } }
 
         protected virtual void Set(float input, bool sendCallback)
         {
             float v = Mathf.Clamp(input, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
-            if (m_WholeNumbers) v = Mathf.Round(v);
             if (m_Value == v) return;
             m_Value = v;
             if (sendCallback) onValueChanged.Invoke(v);
@@ -346,10 +276,8 @@ namespace UnityEngine.UI
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
 
         [SerializeField] protected string m_Text = "";
-        [SerializeField] int m_CharacterLimit;
         [SerializeField] protected Text m_TextComponent;
         [SerializeField] protected Graphic m_Placeholder;
-        [SerializeField] bool m_ReadOnly;
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
         public OnChangeEvent onValueChanged { get { return Own(ref m_OnValueChanged); } set { Own(ref m_OnValueChanged); m_OnValueChanged = value; } }
@@ -358,26 +286,17 @@ namespace UnityEngine.UI
 
         public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; } }
         public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value; } }
-        public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); } }
-        public bool readOnly { get { return m_ReadOnly; } set { m_ReadOnly = value; } }
-        public bool isFocused { get; private set; }
         public string text { get { return m_Text; } set { SetText(value, true); } }
-        public void SetTextWithoutNotify(string input) { SetText(input, false); }
 
         void SetText(string value, bool sendCallback)
         {
             value = value ?? "";
-            if (m_CharacterLimit > 0 && value.Length > m_CharacterLimit) value = value.Substring(0, m_CharacterLimit);
             if (m_Text == value) return;
             m_Text = value;
             if (m_TextComponent != null) m_TextComponent.text = value;
             if (m_Placeholder != null) m_Placeholder.enabled = value.Length == 0;
             if (sendCallback) onValueChanged.Invoke(value);
         }
-
-        public void ActivateInputField() { if (IsActive() && IsInteractable()) isFocused = true; }
-        // Ends editing as leaving the field does: onEndEdit gets the text.
-        public void DeactivateInputField() { isFocused = false; onEndEdit.Invoke(m_Text); }
     }
 
     public class LayoutElement : UIBehaviour
@@ -395,10 +314,7 @@ namespace UnityEngine.UI
 
     public class AspectRatioFitter : UIBehaviour
     {
-        public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
-        [SerializeField] AspectMode m_AspectMode = AspectMode.None;
         [SerializeField] float m_AspectRatio = 1f;
-        public AspectMode aspectMode { get { return m_AspectMode; } set { m_AspectMode = value; } }
         public float aspectRatio { get { return m_AspectRatio; } set { m_AspectRatio = value; } }
     }
 
