@@ -288,7 +288,7 @@ public class LifeTests : GameTest
         var rests = new System.Collections.Generic.List<float>();
         Vector2 last = goat.position;
         float still = -100; // the first rest started before we looked
-        cow.ResetTrigger("idle");
+        cow.SetBool("idle", false);
         for (int frame = 0; frame < 30 * 60; frame++)
         {
             Engine.Frame();
@@ -296,7 +296,7 @@ public class LifeTests : GameTest
             {
                 idles.Add(Time.time);
                 Assert.InRange(cow.GetFloat("idle_idx"), 0, 1);
-                cow.ResetTrigger("idle");
+                cow.SetBool("idle", false);
             }
             Vector2 p = goat.position;
             Assert.True(p.x >= 15 && p.x <= 25 && p.y >= 98 && p.y <= 102, p.ToString());

@@ -7,17 +7,8 @@ namespace UnityEngine
 {
     public struct AnimatorStateInfo
     {
-        internal string stateName, stateTag, layerName;
-        public int fullPathHash { get { return Animator.StringToHash(layerName + "." + stateName); } }
-        public int shortNameHash { get { return Animator.StringToHash(stateName); } }
-        public int nameHash { get { return fullPathHash; } }
-        public int tagHash { get { return Animator.StringToHash(stateTag ?? ""); } }
+        internal string stateTag;
         public float normalizedTime { get; internal set; }
-        public float length { get; internal set; }
-        public float speed { get; internal set; }
-        public float speedMultiplier { get { return 1f; } }
-        public bool loop { get; internal set; }
-        public bool IsName(string name) { return name == stateName || name == layerName + "." + stateName; }
         public bool IsTag(string tag) { return (stateTag ?? "") == tag; }
     }
 
@@ -56,12 +47,9 @@ namespace UnityEngine
         [SerializeField] int m_LayerCount = 1;
         [SerializeField] float[] m_LayerWeights;
         [SerializeField] float m_Speed = 1f;
-        public bool applyRootMotion;
-        public bool fireEvents = true;
         public float playbackTime;
 
         Dictionary<int, float> floats = new Dictionary<int, float>();
-        Dictionary<int, int> ints = new Dictionary<int, int>();
         Dictionary<int, bool> bools = new Dictionary<int, bool>();
         Dictionary<int, string> names = new Dictionary<int, string>();
         LayerState[] layers;
@@ -79,7 +67,7 @@ namespace UnityEngine
             if (ownerId != GetInstanceID())
             {
                 ownerId = GetInstanceID();
-                floats = new Dictionary<int, float>(floats); ints = new Dictionary<int, int>(ints);
+                floats = new Dictionary<int, float>(floats);
                 bools = new Dictionary<int, bool>(bools); names = new Dictionary<int, string>(names);
                 layers = layers?.Select(l => l.Copy()).ToArray();
                 weights = (float[])weights?.Clone();
@@ -100,8 +88,6 @@ namespace UnityEngine
 
         public int layerCount { get { return Math.Max(Math.Max(1, m_LayerCount), m_States.Count == 0 ? 0 : m_States.Max(s => s.layer) + 1); } }
         public float speed { get { return m_Speed; } set { m_Speed = value; } }
-        public bool isInitialized { get { return true; } }
-        public bool hasBoundPlayables { get { return false; } }
 
         int Key(string name) { int h = StringToHash(name); names[h] = name; return h; }
 
@@ -110,24 +96,17 @@ namespace UnityEngine
         public void SetFloat(string name, float value, float dampTime, float deltaTime) { SetFloat(name, value); }
         public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
         public float GetFloat(int id) { Own(); return floats.TryGetValue(id, out float v) ? v : 0f; }
-        public void SetInteger(string name, int value) { Own(); ints[Key(name)] = value; }
-        public void SetInteger(int id, int value) { Own(); ints[id] = value; }
-        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-        public int GetInteger(int id) { Own(); return ints.TryGetValue(id, out int v) ? v : 0; }
         public void SetBool(string name, bool value) { Own(); bools[Key(name)] = value; }
         public void SetBool(int id, bool value) { Own(); bools[id] = value; }
         public bool GetBool(string name) { return GetBool(StringToHash(name)); }
         public bool GetBool(int id) { Own(); return bools.TryGetValue(id, out bool v) && v; }
-        // A trigger stays set until ResetTrigger (there are no transitions to consume it); GetBool reads it, as in Unity.
+        // A trigger stays set (there are no transitions to consume it); GetBool reads it, as in Unity.
         public void SetTrigger(string name) { SetBool(name, true); }
         public void SetTrigger(int id) { SetBool(id, true); }
-        public void ResetTrigger(string name) { SetBool(name, false); }
-        public void ResetTrigger(int id) { SetBool(id, false); }
 
         public float GetLayerWeight(int layerIndex) { Own(); return layerIndex >= 0 && layerIndex < weights.Length ? weights[layerIndex] : 0f; }
         public void SetLayerWeight(int layerIndex, float weight) { Own(); if (layerIndex > 0 && layerIndex < weights.Length) weights[layerIndex] = weight; }
         public string GetLayerName(int layerIndex) { return layerIndex == 0 ? "Base Layer" : "Layer " + layerIndex; }
-        public int GetLayerIndex(string layerName) { for (int i = 0; i < layerCount; i++) if (GetLayerName(i) == layerName) return i; return -1; }
 
         StateDef FindState(int layer, int hash)
         {
@@ -144,16 +123,12 @@ namespace UnityEngine
             LayerState l = layers[layerIndex];
             return new AnimatorStateInfo
             {
-                stateName = l.state.name, stateTag = l.state.tag, layerName = GetLayerName(layerIndex),
-                normalizedTime = l.time, length = l.state.length, speed = l.state.speed, loop = l.state.loop
+                stateTag = l.state.tag, normalizedTime = l.time
             };
         }
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return default(AnimatorStateInfo); }
-        public bool IsInTransition(int layerIndex) { return false; }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { Enter(stateName, StringToHash(stateName), layer, normalizedTime); }
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) { Enter(null, stateNameHash, layer, normalizedTime); }
-        public void PlayInFixedTime(string stateName, int layer = -1, float fixedTime = float.NegativeInfinity) { EnterFixed(stateName, StringToHash(stateName), layer, fixedTime); }
         // Transitions are not blended: a cross-fade enters the state at once.
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity) { Enter(stateName, StringToHash(stateName), layer, normalizedTimeOffset); }
         public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity) { Enter(null, stateHashName, layer, normalizedTimeOffset); }
@@ -194,8 +169,6 @@ namespace UnityEngine
             ls.time = normalizedTime;
         }
 
-        public void Rebind() { Own(); layers = null; Own(); }
-
         // Advances every layer by deltaTime (scaled by speed), firing the states' events and entering `next` states.
         public void Update(float deltaTime)
         {
@@ -207,7 +180,7 @@ namespace UnityEngine
                 float len = s.length > 0 ? s.length : 1f;
                 float before = l.time;
                 l.time += deltaTime * m_Speed * s.speed / len;
-                if (fireEvents && s.events != null && s.events.Count > 0 && l.time > before) FireEvents(s, before, l.time);
+                if (s.events != null && s.events.Count > 0 && l.time > before) FireEvents(s, before, l.time);
                 if (!s.loop && l.time >= 1f && !string.IsNullOrEmpty(s.next) && l.state == s)
                 {
                     StateDef next = FindState(i, StringToHash(s.next));
