@@ -10,11 +10,7 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public float orthographicSize = 5f;
         public bool orthographic = true;
-        public float nearClipPlane = 0.3f, farClipPlane = 1000f;
-        public float depth;
-        public int cullingMask = -1;
         public DepthTextureMode depthTextureMode;
 
         static Camera cachedMain;
@@ -33,18 +29,10 @@ namespace UnityEngine
             }
         }
         public static Camera[] allCameras { get { return FindObjectsOfType<Camera>().Where(c => c.isActiveAndEnabled).ToArray(); } }
-        public static int allCamerasCount { get { return allCameras.Length; } }
-
-        public int pixelWidth { get { return Screen.width; } }
-        public int pixelHeight { get { return Screen.height; } }
-        public float aspect { get { return Screen.height == 0 ? 1f : (float)Screen.width / Screen.height; } }
 
         public Vector3 ScreenToWorldPoint(Vector3 position) { return position; }
-        public Vector3 WorldToScreenPoint(Vector3 position) { return position; }
         public Vector3 WorldToViewportPoint(Vector3 position) { return ScreenToViewportPoint(position); }
-        public Vector3 ViewportToWorldPoint(Vector3 position) { return ViewportToScreenPoint(position); }
         public Vector3 ScreenToViewportPoint(Vector3 position) { return new Vector3(position.x / Screen.width, position.y / Screen.height, position.z); }
-        public Vector3 ViewportToScreenPoint(Vector3 position) { return new Vector3(position.x * Screen.width, position.y * Screen.height, position.z); }
     }
 
     public class Renderer : Component
@@ -199,13 +187,8 @@ namespace UnityEngine
         // (0,0) is the bottom-left pixel, as in Unity.
         public Color GetPixel(int x, int y) { return Pixels[Wrap(y, m_Height) * m_Width + Wrap(x, m_Width)]; }
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < m_Width && y < m_Height) Pixels[y * m_Width + x] = color; }
-        public Color[] GetPixels() { return Pixels.Select(p => (Color)p).ToArray(); }
-        public Color32[] GetPixels32() { return (Color32[])Pixels.Clone(); }
-        public void SetPixels(Color[] colors) { for (int i = 0; i < Math.Min(colors.Length, Pixels.Length); i++) Pixels[i] = colors[i]; }
-        public void SetPixels32(Color32[] colors) { Array.Copy(colors, Pixels, Math.Min(colors.Length, Pixels.Length)); }
         public void Apply() { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
-        public bool Resize(int width, int height) { m_Width = Math.Max(1, width); m_Height = Math.Max(1, height); pixels = null; return true; }
 
         // There is no screen to read: the area is filled with the main camera's background colour.
         public void ReadPixels(Rect source, int destX, int destY)
@@ -383,14 +366,8 @@ namespace UnityEngine
 
     public sealed class Shader : Object
     {
-        static readonly Dictionary<string, Shader> found = new Dictionary<string, Shader>();
         [SerializeField] List<string> m_Properties = new List<string>();
         Shader() { }
-        public static Shader Find(string name)
-        {
-            if (!found.TryGetValue(name, out Shader s)) found[name] = s = new Shader { name = name };
-            return s;
-        }
         internal bool Declares(string property) { return m_Properties != null && m_Properties.Contains(property); }
     }
 
@@ -400,9 +377,6 @@ namespace UnityEngine
         [SerializeField] List<string> m_Properties = new List<string>();
         Dictionary<string, float> floats = new Dictionary<string, float>();
         Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
-        Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
-        HashSet<string> keywords = new HashSet<string>();
         int ownerId;
 
         Material() : this((Shader)null) { }
@@ -415,20 +389,17 @@ namespace UnityEngine
             if (ownerId == GetInstanceID()) return;
             ownerId = GetInstanceID();
             floats = new Dictionary<string, float>(floats); colors = new Dictionary<string, Color>(colors);
-            vectors = new Dictionary<string, Vector4>(vectors); textures = new Dictionary<string, Texture>(textures);
-            keywords = new HashSet<string>(keywords); m_Properties = new List<string>(m_Properties ?? new List<string>());
+            m_Properties = new List<string>(m_Properties ?? new List<string>());
         }
 
         public Shader shader { get { return m_Shader; } set { m_Shader = value; } }
         public Color color { get { return HasValue(colors, "_Color") ? GetColor("_Color") : Color.white; } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public int renderQueue = 3000;
 
         bool HasValue<T>(Dictionary<string, T> d, string n) { Own(); return d.ContainsKey(n); }
         public bool HasProperty(string name)
         {
             Own();
-            return floats.ContainsKey(name) || colors.ContainsKey(name) || vectors.ContainsKey(name) || textures.ContainsKey(name)
+            return floats.ContainsKey(name) || colors.ContainsKey(name)
                 || m_Properties.Contains(name) || (m_Shader != null && m_Shader.Declares(name));
         }
         public void SetFloat(string name, float value) { Own(); floats[name] = value; }
@@ -437,21 +408,11 @@ namespace UnityEngine
         public int GetInt(string name) { return (int)GetFloat(name); }
         public void SetColor(string name, Color value) { Own(); colors[name] = value; }
         public Color GetColor(string name) { Own(); return colors.TryGetValue(name, out Color v) ? v : new Color(0, 0, 0, 0); }
-        public void SetVector(string name, Vector4 value) { Own(); vectors[name] = value; }
-        public Vector4 GetVector(string name) { Own(); return vectors.TryGetValue(name, out Vector4 v) ? v : new Vector4(0, 0, 0, 0); }
-        public void SetTexture(string name, Texture value) { Own(); textures[name] = value; }
-        public Texture GetTexture(string name) { Own(); return textures.TryGetValue(name, out Texture v) ? v : null; }
-        public void EnableKeyword(string keyword) { Own(); keywords.Add(keyword); }
-        public void DisableKeyword(string keyword) { Own(); keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { Own(); return keywords.Contains(keyword); }
         public void CopyPropertiesFromMaterial(Material mat)
         {
             Own(); mat.Own();
             foreach (var p in mat.floats) floats[p.Key] = p.Value;
             foreach (var p in mat.colors) colors[p.Key] = p.Value;
-            foreach (var p in mat.vectors) vectors[p.Key] = p.Value;
-            foreach (var p in mat.textures) textures[p.Key] = p.Value;
-            foreach (var k in mat.keywords) keywords.Add(k);
             foreach (var n in mat.m_Properties) if (!m_Properties.Contains(n)) m_Properties.Add(n);
         }
     }
@@ -536,9 +497,6 @@ namespace UnityEngine
             }
         }
 
-        public bool IsAlive() { return IsAlive(true); }
-        public bool IsAlive(bool withChildren) { return isEmitting || particleCount > 0 || (withChildren && Children().Any(c => c.IsAlive(false))); }
-
         IEnumerable<ParticleSystem> Children() { return GetComponentsInChildren<ParticleSystem>(true).Where(p => p != this); }
 
         public void Play() { Play(true); }
@@ -581,7 +539,6 @@ namespace UnityEngine
         }
 
         // Leaves the system paused t seconds into its run, as Unity does.
-        public void Simulate(float t) { Simulate(t, true, true); }
         public void Simulate(float t, bool withChildren, bool restart)
         {
             Touch();
