@@ -45,15 +45,12 @@ namespace UnityEngine
         public static Color operator *(Color a, float d) => new Color(a.r * d, a.g * d, a.b * d, a.a * d);
         public static Color operator *(float d, Color a) => new Color(a.r * d, a.g * d, a.b * d, a.a * d);
         public static Color operator /(Color a, float d) => new Color(a.r / d, a.g / d, a.b / d, a.a / d);
-        public static bool operator ==(Color lhs, Color rhs) => (Vector4)lhs == (Vector4)rhs;
+        public static bool operator ==(Color lhs, Color rhs) { Color d = lhs - rhs; return d.r * d.r + d.g * d.g + d.b * d.b + d.a * d.a < 1e-10f; }
         public static bool operator !=(Color lhs, Color rhs) => !(lhs == rhs);
-
-        public static implicit operator Vector4(Color c) => new Vector4(c.r, c.g, c.b, c.a);
-        public static implicit operator Color(Vector4 v) => new Color(v.x, v.y, v.z, v.w);
 
         public bool Equals(Color o) => r.Equals(o.r) && g.Equals(o.g) && b.Equals(o.b) && a.Equals(o.a);
         public override bool Equals(object other) => other is Color c && Equals(c);
-        public override int GetHashCode() => ((Vector4)this).GetHashCode();
+        public override int GetHashCode() => r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1);
         public override string ToString() => ToString("F3");
         public string ToString(string format) =>
             "RGBA(" + r.ToString(format, CultureInfo.InvariantCulture) + ", " + g.ToString(format, CultureInfo.InvariantCulture) + ", " +
