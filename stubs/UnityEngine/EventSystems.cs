@@ -70,10 +70,6 @@ namespace UnityEngine.EventSystems
             get { systems.RemoveAll(s => s == null); return systems.LastOrDefault(); }
             set { if (value == null) return; systems.Remove(value); systems.Add(value); }
         }
-        public bool sendNavigationEvents = true;
-        public int pixelDragThreshold = 10;
-        public GameObject currentSelectedGameObject { get; private set; }
-        public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
 
         protected override void OnEnable() { base.OnEnable(); current = this; }
         protected override void OnDisable() { systems.Remove(this); base.OnDisable(); }
@@ -110,13 +106,6 @@ namespace UnityEngine.EventSystems
             });
             for (int i = 0; i < hits.Count; i++)
                 raycastResults.Add(new RaycastResult { gameObject = hits[i].g.gameObject, index = i, depth = hits[i].path.Count, sortingOrder = hits[i].order, screenPosition = p, worldPosition = p });
-        }
-
-        public bool IsPointerOverGameObject()
-        {
-            var list = new List<RaycastResult>();
-            RaycastAll(new PointerEventData(this) { position = Input.mousePosition }, list);
-            return list.Count > 0;
         }
 
         // ---- a small pointer input module: the first touch drives enter/down/up/click/exit on the UI, as on a touch screen.

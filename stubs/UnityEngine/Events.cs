@@ -24,11 +24,6 @@ namespace UnityEngine.Events
     {
         public List<PersistentCall> calls = new List<PersistentCall>();
 
-        public int GetPersistentEventCount() { return calls.Count; }
-        public string GetPersistentMethodName(int index) { return calls[index].method; }
-        public Object GetPersistentTarget(int index) { return calls[index].target; }
-        public abstract void RemoveAllListeners();
-
         // A copy with the same persistent calls and no runtime listeners, as Instantiate gives.
         internal UnityEventBase CloneEvent()
         {
@@ -89,8 +84,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
-        public override void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke()
         {
             InvokePersistent(null, null, false);
@@ -103,8 +96,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
-        public override void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke(T0 arg0)
         {
             InvokePersistent(typeof(T0), arg0, true);

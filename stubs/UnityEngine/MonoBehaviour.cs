@@ -9,7 +9,6 @@ namespace UnityEngine
         internal bool awoken, started, startPending;
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 
-        public bool useGUILayout;
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             var c = new Coroutine(this, routine);
@@ -17,12 +16,7 @@ namespace UnityEngine
             c.Step();
             return c;
         }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) { routine.done = true; coroutines.Remove(routine); } }
-        public void StopCoroutine(IEnumerator routine) { foreach (var c in coroutines.ToArray()) if (c.Root == routine) StopCoroutine(c); }
         public void StopAllCoroutines() { foreach (var c in coroutines) c.done = true; coroutines.Clear(); }
-        public void Invoke(string methodName, float time) { StartCoroutine(InvokeLater(methodName, time)); }
-        IEnumerator InvokeLater(string methodName, float time) { yield return new WaitForSeconds(time); Engine.Invoke(this, methodName); }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction { }
@@ -54,12 +48,11 @@ namespace UnityEngine
     {
         readonly MonoBehaviour owner;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal readonly IEnumerator Root;
         internal bool done, endOfFrame;
         float waitUntil = -1;
         object waitingFor;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; Root = routine; stack.Push(routine); }
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
 
         internal bool Ready
         {

@@ -30,9 +30,6 @@ namespace UnityEngine
         public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Console.WriteLine("Error: " + message); }
         public static void LogException(Exception e) { Console.WriteLine("Exception: " + e); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
-        public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
     }
 
     public static class Application
@@ -83,8 +80,6 @@ namespace UnityEngine
         internal static void Reload() { values = null; }
         static void Set(string key, object v) { Values[key] = JsonSerializer.SerializeToElement(v); Save(); }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void SetInt(string key, int v) { Set(key, v); }
         public static void SetFloat(string key, float v) { Set(key, v); }
         public static void SetString(string key, string v) { Set(key, v); }
@@ -106,13 +101,8 @@ namespace UnityEngine
     public class Display
     {
         public static Display[] displays = { new Display(), new Display() };
-        public static Display main { get { return displays[0]; } }
         public int systemWidth { get { return 1920; } }
         public int systemHeight { get { return 1080; } }
-        public int renderingWidth { get { return Screen.width; } }
-        public int renderingHeight { get { return Screen.height; } }
-        public bool active { get; private set; }
-        public void Activate() { active = true; }
     }
 
     public static class Cursor
