@@ -25,8 +25,6 @@ public static class BetterStreamingAssets
 
     public static bool FileExists(string path) { return Normalize(path).Length > 0 && File.Exists(FullPath(path)); }
 
-    public static bool DirectoryExists(string path) { return Directory.Exists(FullPath(path)); }
-
     // Paths come back relative to the streaming assets folder with '/' separators, sorted, as ReadAllBytes takes them.
     public static string[] GetFiles(string path, string searchPattern, SearchOption searchOption)
     {

@@ -41,8 +41,6 @@ namespace UnityEngine
     public sealed class AddComponentMenu : Attribute
     {
         public string componentMenu { get; }
-        public int componentOrder { get; }
         public AddComponentMenu(string menuName) { componentMenu = menuName; }
-        public AddComponentMenu(string menuName, int order) { componentMenu = menuName; componentOrder = order; }
     }
 }

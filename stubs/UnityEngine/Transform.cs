@@ -75,7 +75,6 @@ namespace UnityEngine
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
         public void Translate(Vector3 d) { position += rotation * d; }
         public void Rotate(Vector3 euler) { localRotation = localRotation * Quaternion.Euler(euler); }
-        public void LookAt(Vector3 target) { }
     }
 
     public class RectTransform : Transform

@@ -11,11 +11,9 @@ namespace uFrame.IOC
     {
         TBase Resolve<TBase>(string identifier = null, bool requireInstance = false, params object[] constructorArgs) where TBase : class;
         object Resolve(Type baseType, string identifier = null, bool requireInstance = false, params object[] constructorArgs);
-        IEnumerable<TBase> ResolveAll<TBase>();
         void RegisterInstance<TBase>(TBase instance, string name = null, bool injectNow = true) where TBase : class;
         void RegisterInstance(Type baseType, object instance, string name = null, bool injectNow = true);
         void Inject(object obj);
-        void InjectAll();
     }
 
     public class UFrameContainer : IUFrameContainer
@@ -35,11 +33,6 @@ namespace uFrame.IOC
                 foreach (var pair in instances)
                     if (pair.Key.Item1 == baseType) return pair.Value;
             return null;
-        }
-
-        public IEnumerable<TBase> ResolveAll<TBase>()
-        {
-            return instances.Values.OfType<TBase>().Distinct().ToArray();
         }
 
         public void RegisterInstance<TBase>(TBase instance, string name = null, bool injectNow = true) where TBase : class
@@ -74,11 +67,6 @@ namespace uFrame.IOC
                 if (m is FieldInfo f) { object v = Resolve(f.FieldType, name); if (v != null) f.SetValue(obj, v); }
                 else if (m is PropertyInfo p) { object v = Resolve(p.PropertyType, name); if (v != null) p.SetValue(obj, v); }
             }
-        }
-
-        public void InjectAll()
-        {
-            foreach (var v in instances.Values.Distinct().ToArray()) Inject(v);
         }
 
         static MemberInfo[] InjectMembers(Type type)
