@@ -11,7 +11,7 @@ public class iTween : MonoBehaviour
 
     Hashtable args;
     float time = 1f, delay, runningTime, percentage;
-    bool started, disposed, isLocal, realTime, movedToEnd;
+    bool started, disposed, movedToEnd;
     Func<float, float> ease;
     Vector3 from3, to3, last3;
     Color fromColor, toColor;
@@ -34,7 +34,6 @@ public class iTween : MonoBehaviour
     public static void ScaleTo(GameObject target, Hashtable args) { Launch(target, args, "scale", "to"); }
     public static void ValueTo(GameObject target, Hashtable args) { Launch(target, args, "value", "to"); }
     public static void PunchScale(GameObject target, Hashtable args) { Launch(target, args, "punch", "scale"); }
-    public static void PunchScale(GameObject target, Vector3 amount, float time) { PunchScale(target, Hash("amount", amount, "time", time)); }
     public static void PunchRotation(GameObject target, Hashtable args) { Launch(target, args, "punch", "rotation"); }
     public static void PunchRotation(GameObject target, Vector3 amount, float time) { PunchRotation(target, Hash("amount", amount, "time", time)); }
     public static void ShakePosition(GameObject target, Hashtable args) { Launch(target, args, "shake", "position"); }
@@ -64,8 +63,6 @@ public class iTween : MonoBehaviour
         args = a; type = t; method = m;
         if (a["time"] is float tm) time = tm; else if (t == "punch" || t == "shake") time = 1f;
         if (a["delay"] is float dl) delay = dl;
-        if (a["islocal"] is bool il) isLocal = il;
-        if (a["ignoretimescale"] is bool it) realTime = it;
         ease = GetEase(a["easetype"] as string ?? (a["easetype"] != null ? a["easetype"].ToString() : null));
     }
 
@@ -73,7 +70,7 @@ public class iTween : MonoBehaviour
     void Update()
     {
         if (disposed || args == null) return;
-        float dt = realTime ? Time.unscaledDeltaTime : Time.deltaTime;
+        float dt = Time.deltaTime;
         if (!started)
         {
             if (delay > 0f) { delay -= dt; if (delay > 0f) return; }
@@ -106,7 +103,7 @@ public class iTween : MonoBehaviour
                 else { from3 = new Vector3(ToFloat(fromValue), 0, 0); to3 = new Vector3(ToFloat(args["to"]), 0, 0); fromValue = 0f; }
                 break;
             case "move.to":
-                from3 = isLocal ? tr.localPosition : tr.position;
+                from3 = tr.position;
                 if (args["path"] != null) path = BuildPath(args["path"], from3);
                 else { to3 = Target(args["position"], from3, true); }
                 break;
@@ -125,7 +122,7 @@ public class iTween : MonoBehaviour
                 break;
             case "punch.rotation":
             case "shake.position":
-                from3 = isLocal ? tr.localPosition : tr.position; last3 = Vector3.zero;
+                from3 = tr.position; last3 = Vector3.zero;
                 to3 = args["amount"] is Vector3 pr ? pr : Vector3.zero;
                 break;
         }
@@ -141,7 +138,7 @@ public class iTween : MonoBehaviour
     Vector3 Target(object v, Vector3 current, bool position)
     {
         if (v is Vector3 p) return p;
-        if (v is Transform t) return position ? (isLocal ? t.localPosition : t.position) : t.localScale;
+        if (v is Transform t) return position ? t.position : t.localScale;
         return current;
     }
 
@@ -161,7 +158,7 @@ public class iTween : MonoBehaviour
                 return;
             case "move.to":
                 Vector3 pos = path != null ? Interp(path, Mathf.Clamp01(e)) : Vector3.LerpUnclamped(from3, to3, e);
-                if (isLocal) tr.localPosition = pos; else tr.position = pos;
+                tr.position = pos;
                 break;
             case "move.by":
             case "move.add":
@@ -183,7 +180,7 @@ public class iTween : MonoBehaviour
             case "shake.position":
                 float k = 1f - p;
                 Vector3 off = p >= 1f ? Vector3.zero : new Vector3(UnityEngine.Random.Range(-to3.x * k, to3.x * k), UnityEngine.Random.Range(-to3.y * k, to3.y * k), UnityEngine.Random.Range(-to3.z * k, to3.z * k));
-                if (isLocal) tr.localPosition = from3 + off; else tr.position = from3 + off;
+                tr.position = from3 + off;
                 break;
         }
         CallBack("onupdate", args["onupdateparams"]);
@@ -247,7 +244,7 @@ public class iTween : MonoBehaviour
     {
         var pts = new List<Vector3>();
         if (p is Vector3[] v) pts.AddRange(v);
-        else if (p is Transform[] ts) foreach (Transform t in ts) pts.Add(isLocal ? t.localPosition : t.position);
+        else if (p is Transform[] ts) foreach (Transform t in ts) pts.Add(t.position);
         if (pts.Count == 0) pts.Add(current);
         bool moveToPath = !(args["movetopath"] is bool b) || b;
         if (moveToPath && current != pts[0]) pts.Insert(0, current);
@@ -275,51 +272,14 @@ public class iTween : MonoBehaviour
         return Eases["easeOutExpo"];
     }
 
-    static float BounceOut(float t)
-    {
-        const float n = 7.5625f, d = 2.75f;
-        if (t < 1f / d) return n * t * t;
-        if (t < 2f / d) { t -= 1.5f / d; return n * t * t + 0.75f; }
-        if (t < 2.5f / d) { t -= 2.25f / d; return n * t * t + 0.9375f; }
-        t -= 2.625f / d; return n * t * t + 0.984375f;
-    }
-
-    const float BackS = 1.70158f, BackS2 = BackS * 1.525f;
+    const float BackS = 1.70158f;
     static float P(float x, float y) { return Mathf.Pow(x, y); }
 
     static readonly Dictionary<string, Func<float, float>> Eases = new Dictionary<string, Func<float, float>>(StringComparer.OrdinalIgnoreCase)
     {
         ["linear"] = t => t,
-        ["easeInQuad"] = t => t * t,
-        ["easeOutQuad"] = t => t * (2f - t),
-        ["easeInOutQuad"] = t => t < 0.5f ? 2f * t * t : 1f - P(-2f * t + 2f, 2f) / 2f,
-        ["easeInCubic"] = t => t * t * t,
-        ["easeOutCubic"] = t => 1f + P(t - 1f, 3f),
-        ["easeInOutCubic"] = t => t < 0.5f ? 4f * t * t * t : 1f - P(-2f * t + 2f, 3f) / 2f,
-        ["easeInQuart"] = t => P(t, 4f),
-        ["easeOutQuart"] = t => 1f - P(1f - t, 4f),
-        ["easeInOutQuart"] = t => t < 0.5f ? 8f * P(t, 4f) : 1f - P(-2f * t + 2f, 4f) / 2f,
-        ["easeInQuint"] = t => P(t, 5f),
-        ["easeOutQuint"] = t => 1f - P(1f - t, 5f),
-        ["easeInOutQuint"] = t => t < 0.5f ? 16f * P(t, 5f) : 1f - P(-2f * t + 2f, 5f) / 2f,
-        ["easeInSine"] = t => 1f - Mathf.Cos(t * Mathf.PI / 2f),
-        ["easeOutSine"] = t => Mathf.Sin(t * Mathf.PI / 2f),
-        ["easeInOutSine"] = t => -(Mathf.Cos(Mathf.PI * t) - 1f) / 2f,
-        ["easeInExpo"] = t => t <= 0f ? 0f : P(2f, 10f * t - 10f),
         ["easeOutExpo"] = t => t >= 1f ? 1f : 1f - P(2f, -10f * t),
-        ["easeInOutExpo"] = t => t <= 0f ? 0f : t >= 1f ? 1f : t < 0.5f ? P(2f, 20f * t - 10f) / 2f : (2f - P(2f, -20f * t + 10f)) / 2f,
         ["easeInCirc"] = t => 1f - Mathf.Sqrt(Math.Max(0f, 1f - t * t)),
-        ["easeOutCirc"] = t => Mathf.Sqrt(Math.Max(0f, 1f - (t - 1f) * (t - 1f))),
-        ["easeInOutCirc"] = t => t < 0.5f ? (1f - Mathf.Sqrt(Math.Max(0f, 1f - 4f * t * t))) / 2f : (Mathf.Sqrt(Math.Max(0f, 1f - P(-2f * t + 2f, 2f))) + 1f) / 2f,
-        ["easeInBack"] = t => t * t * ((BackS + 1f) * t - BackS),
         ["easeOutBack"] = t => 1f + (BackS + 1f) * P(t - 1f, 3f) + BackS * P(t - 1f, 2f),
-        ["easeInOutBack"] = t => t < 0.5f ? P(2f * t, 2f) * ((BackS2 + 1f) * 2f * t - BackS2) / 2f : (P(2f * t - 2f, 2f) * ((BackS2 + 1f) * (2f * t - 2f) + BackS2) + 2f) / 2f,
-        ["easeInBounce"] = t => 1f - BounceOut(1f - t),
-        ["easeOutBounce"] = BounceOut,
-        ["easeInOutBounce"] = t => t < 0.5f ? (1f - BounceOut(1f - 2f * t)) / 2f : (1f + BounceOut(2f * t - 1f)) / 2f,
-        ["easeInElastic"] = t => t <= 0f ? 0f : t >= 1f ? 1f : -P(2f, 10f * t - 10f) * Mathf.Sin((10f * t - 10.75f) * 2f * Mathf.PI / 3f),
-        ["easeOutElastic"] = t => t <= 0f ? 0f : t >= 1f ? 1f : P(2f, -10f * t) * Mathf.Sin((10f * t - 0.75f) * 2f * Mathf.PI / 3f) + 1f,
-        ["easeInOutElastic"] = t => t <= 0f ? 0f : t >= 1f ? 1f : t < 0.5f ? -(P(2f, 20f * t - 10f) * Mathf.Sin((20f * t - 11.125f) * 2f * Mathf.PI / 4.5f)) / 2f : P(2f, -20f * t + 10f) * Mathf.Sin((20f * t - 11.125f) * 2f * Mathf.PI / 4.5f) / 2f + 1f,
-        ["spring"] = t => { float c = Mathf.Clamp01(t); return (Mathf.Sin(c * Mathf.PI * (0.2f + 2.5f * c * c * c)) * P(1f - c, 2.2f) + c) * (1f + 1.2f * (1f - c)); },
     };
 }
