@@ -119,22 +119,6 @@ namespace GartaLin
             this.OnEvent<SceneLoaderEvent>().Where(x => x.State == SceneState.Loaded).Subscribe(x => PathLoaded());
         }
 
-        public override void Loaded()
-        {
-            base.Loaded();
-            if (FindObjectOfType<Scene>() == null)
-            {
-                StartCoroutine(LoadedWithoutScene());
-            }
-        }
-
-        private System.Collections.IEnumerator LoadedWithoutScene()
-        {
-            yield return null;
-            yield return null;
-            PathLoaded();
-        }
-
         public bool IsReady()
         {
             return isReady;
