@@ -267,11 +267,11 @@ public class OrdersTests : GameTest
         var reached = new List<Resource.eType>();
         using var listening = uFrameKernel.EventAggregator.GetEvent<EventMaxResourcesReached>().Subscribe(e => reached.Add(e.type));
 
-        Assert.Equal(7, stock.GetMax()); // levels.ini maxresources 5, the barn's restoretime 2
         Publish(new PushResourcesCmd { resources = Res(Resource.eType.GOLD, 4) });
         Assert.Empty(reached);
         Publish(new PushResourcesCmd { resources = Res(Resource.eType.GOLD, 4) });
         Assert.Equal(7, stock.GetCount(Resource.eType.GOLD));
+        Assert.Contains("\"7\"", Show(Hud + "/gold")); // levels.ini maxresources 5, the barn's restoretime 2
         Assert.Equal(new[] { Resource.eType.GOLD }, reached);
         Assert.False(stock.HasResources(new[] { new Resource(Resource.eType.GOLD, 4), new Resource(Resource.eType.GOLD, 4) }));
         Assert.True(stock.HasResources(new[] { new Resource(Resource.eType.GOLD, 4), new Resource(Resource.eType.GOLD, 3) }));

@@ -52,11 +52,6 @@ namespace GartaLin
             return stock.TryGetValue(type, out count) ? count : 0;
         }
 
-        public int GetMax()
-        {
-            return maxResources;
-        }
-
         public bool HasResources(Resource[] resources)
         {
             if (resources == null)
