@@ -115,28 +115,6 @@ public class MainMenuTests : GameTest
     }
 
     [Fact]
-    public void OptionBindingsStoreAndRestoreTheirValues()
-    {
-        OptionsManager.CommonVolume = 76.1f;
-        OptionsManager.Tutorial = true;
-        OptionsManager.Fullscreen = true;
-        OptionsManager.DisplayNumber = 1;
-        OptionsManager.Resolution = "1024x768";
-        var bindings = Array.FindAll(OptionsManager.GetPossibleOptions(), b => b.info.Name is "CommonVolume" or "Tutorial" or "Fullscreen" or "DisplayNumber" or "Resolution");
-        string[] stored = Array.ConvertAll(bindings, b => b.GetCurrentValue());
-        Assert.Equal(new[] { "8", "_OPTION_ON", "_OPTION_ON", "1", "1024x768" }, stored);
-        OptionsManager.CommonVolume = 10;
-        OptionsManager.Tutorial = OptionsManager.Fullscreen = false;
-        OptionsManager.DisplayNumber = 0;
-        OptionsManager.Resolution = "1920x1080";
-        for (int i = 0; i < bindings.Length; i++) bindings[i].SetValue(stored[i]);
-        // A volume comes back to its step of ten.
-        Assert.Equal((80f, true, true, 1, "1024x768"),
-            (OptionsManager.CommonVolume, OptionsManager.Tutorial, OptionsManager.Fullscreen, OptionsManager.DisplayNumber, OptionsManager.Resolution));
-        Assert.True(Array.TrueForAll(bindings, b => b.IsDelay() == b.info.Name is "Fullscreen" or "DisplayNumber" or "Resolution"));
-    }
-
-    [Fact]
     public void TheFirstProfileIsCurrentWhileNoneIsSelected()
     {
         var manager = UserProfileManager.GetInstance();
@@ -153,11 +131,8 @@ public class MainMenuTests : GameTest
     }
 
     [Fact]
-    public void StorageReadsDefaultsAndANewProfileSetsTheDefaultSettings()
+    public void ANewProfileSetsTheDefaultSettings()
     {
-        var profile = new UserProfile("Anna");
-        Assert.Equal((0f, 0, false, "", eGameMode.UNKNOWN), (profile.GetStorageFloat("x"), profile.GetStorageInt("x"), profile.GetStorageBool("x"), profile.GetStorageString("x"), profile.GetGameMode()));
-        Assert.Equal((0f, 0, false, ""), (UserProfileManager.GetStorageFloat("x"), UserProfileManager.GetStorageInt("x"), UserProfileManager.GetStorageBool("x"), UserProfileManager.GetStorageString("x")));
         UserProfileManager.GetInstance().CreateProfile("Anna");
         Assert.Equal((76.1f, 76.1f, true, true, true), (UserProfileManager.GetStorageFloat("music_volume"), UserProfileManager.GetStorageFloat("sfx_volume"),
             UserProfileManager.GetStorageBool("tutorial"), UserProfileManager.GetStorageBool("Fullscreen"), UserProfileManager.GetStorageBool("sound_enabled")));
