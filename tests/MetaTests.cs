@@ -122,6 +122,17 @@ public class MetaTests : GameTest
     }
 
     [Fact]
+    public void APromoBannerServedAsJpegKeepsItsSize()
+    {
+        using var host = new PromoHost(File.ReadAllText(Data("promo.xml")).Replace("images/harbor.png", "images/lake.png"));
+        using var player = new Player();
+        player.Environment["WWW_HOST_OVERRIDE"] = host.Url;
+        Run(player, "wait 10");
+        Assert.DoesNotContain("/images/lake.png", host.Asked()); // the JPEG, asked first, was taken
+        Assert.Equal(new[] { "3x2", "6x5" }, CachedImages(player).Select(Size).OrderBy(s => s));
+    }
+
+    [Fact]
     public void APromoListWithAnotherDateReplacesTheImageCache()
     {
         string xml = File.ReadAllText(Data("promo.xml"));
@@ -248,8 +259,8 @@ public class MetaTests : GameTest
         Assert.Equal((5, 1, 1, 6), (count("wood_tasks"), count("wood_rush"), count("food_only_tasks"), count("resource_tasks")));
     }
 
-    /// <summary>A promo host on this machine: a free loopback port serves the list (/promo_mobile.xml) and the PNGs of
-    /// tests/data (/images/NAME.png), anything else is not found. It keeps the paths asked and stops itself after a minute.</summary>
+    /// <summary>A promo host on this machine: a free loopback port serves the list (/promo_mobile.xml) and the images of
+    /// tests/data (/images/NAME.png or .jpg), anything else is not found. It keeps the paths asked and stops itself after a minute.</summary>
     sealed class PromoHost : IDisposable
     {
         readonly HttpListener listener = new HttpListener();
@@ -283,7 +294,7 @@ public class MetaTests : GameTest
                 catch (Exception) { return; }
                 string path = context.Request.Url.AbsolutePath;
                 lock (asked) asked.Add(path);
-                string file = path.StartsWith("/images/") && path.EndsWith(".png") ? Data(path.Substring(8)) : null;
+                string file = path.StartsWith("/images/") && (path.EndsWith(".png") || path.EndsWith(".jpg")) ? Data(path.Substring(8)) : null;
                 byte[] body = path == "/promo_mobile.xml" ? Encoding.UTF8.GetBytes(Xml) : file != null && File.Exists(file) ? File.ReadAllBytes(file) : null;
                 try
                 {

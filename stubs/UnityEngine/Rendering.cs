@@ -1,4 +1,4 @@
-// Stand-in for Unity's rendering types: Camera (screen and world points are the same), Renderer, SpriteRenderer, Sprite, Texture2D (PNG read and write), Material, Shader, TextMesh, ParticleSystem; they hold values, nothing is drawn.
+// Stand-in for Unity's rendering types: Camera (screen and world points are the same), Renderer, SpriteRenderer, Sprite, Texture2D (PNG and JPEG read, PNG write), Material, Shader, TextMesh, ParticleSystem; they hold values, nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -200,114 +200,32 @@ namespace UnityEngine
         }
 
         public bool LoadImage(byte[] data) { return LoadImage(data, false); }
+        // PNG or JPEG data (told by the first bytes), as Unity takes; other data leaves the texture as it was and gives false.
         public bool LoadImage(byte[] data, bool markNonReadable)
         {
-            if (!Png.Decode(data, out int w, out int h, out Color32[] decoded)) return false;
-            m_Width = w; m_Height = h; pixels = decoded ?? new Color32[w * h];
+            bool png = data != null && data.Length > 8 && data.Take(8).SequenceEqual(Png.Signature);
+            bool jpeg = data != null && data.Length > 3 && data[0] == 0xFF && data[1] == 0xD8 && data[2] == 0xFF;
+            if (!png && !jpeg) return false;
+            StbImageSharp.ImageResult image;
+            try { image = StbImageSharp.ImageResult.FromMemory(data, StbImageSharp.ColorComponents.RedGreenBlueAlpha); }
+            catch (Exception e) { Debug.LogWarning("Image not decoded: " + e.Message); return false; }
+            int w = image.Width, h = image.Height;
+            var decoded = new Color32[w * h];
+            byte[] d = image.Data;
+            // The decoder gives the top row first.
+            for (int row = 0; row < h; row++)
+                for (int x = 0, i = row * w * 4; x < w; x++, i += 4) decoded[(h - 1 - row) * w + x] = new Color32(d[i], d[i + 1], d[i + 2], d[i + 3]);
+            m_Width = w; m_Height = h; pixels = decoded;
             return true;
         }
 
         public byte[] EncodeToPNG() { return Png.Encode(m_Width, m_Height, Pixels); }
     }
 
-    // PNG reading (8-bit and lower grey/palette, 8/16-bit grey, RGB, grey+alpha, RGBA; non-interlaced) and writing (RGBA8).
+    // PNG writing (RGBA8).
     static class Png
     {
-        static readonly byte[] Signature = { 137, 80, 78, 71, 13, 10, 26, 10 };
-
-        public static bool Decode(byte[] data, out int width, out int height, out Color32[] pixels)
-        {
-            width = height = 0; pixels = null;
-            if (data == null || data.Length < 33 || !data.Take(8).SequenceEqual(Signature)) return false;
-            int depth = 0, colorType = 0, interlace = 0, pos = 8;
-            byte[] palette = null, trns = null;
-            var idat = new MemoryStream();
-            while (pos + 8 <= data.Length)
-            {
-                int len = BigEndian(data, pos);
-                string type = System.Text.Encoding.ASCII.GetString(data, pos + 4, 4);
-                int start = pos + 8;
-                if (len < 0 || start + len > data.Length) break;
-                if (type == "IHDR") { width = BigEndian(data, start); height = BigEndian(data, start + 4); depth = data[start + 8]; colorType = data[start + 9]; interlace = data[start + 12]; }
-                else if (type == "PLTE") palette = data.Skip(start).Take(len).ToArray();
-                else if (type == "tRNS") trns = data.Skip(start).Take(len).ToArray();
-                else if (type == "IDAT") idat.Write(data, start, len);
-                else if (type == "IEND") break;
-                pos = start + len + 4;
-            }
-            if (width <= 0 || height <= 0) return false;
-            int channels = colorType switch { 0 => 1, 2 => 3, 3 => 1, 4 => 2, 6 => 4, _ => 0 };
-            if (channels == 0 || interlace != 0 || !(depth == 8 || depth == 16 || (depth < 8 && (colorType == 0 || colorType == 3))))
-            {
-                Debug.LogWarning("PNG format not decoded (colour type " + colorType + ", depth " + depth + ", interlace " + interlace + "): size only");
-                return true;
-            }
-            byte[] raw;
-            try
-            {
-                idat.Position = 0;
-                using var z = new ZLibStream(idat, CompressionMode.Decompress);
-                using var outStream = new MemoryStream();
-                z.CopyTo(outStream);
-                raw = outStream.ToArray();
-            }
-            catch (InvalidDataException) { return false; }
-            int bitsPerPixel = channels * depth, bpp = Math.Max(1, bitsPerPixel / 8), stride = (width * bitsPerPixel + 7) / 8;
-            if (raw.Length < height * (stride + 1)) return false;
-            var prev = new byte[stride];
-            var cur = new byte[stride];
-            pixels = new Color32[width * height];
-            for (int row = 0; row < height; row++)
-            {
-                int filter = raw[row * (stride + 1)];
-                Array.Copy(raw, row * (stride + 1) + 1, cur, 0, stride);
-                for (int i = 0; i < stride; i++)
-                {
-                    int a = i >= bpp ? cur[i - bpp] : 0, b = prev[i], c = i >= bpp ? prev[i - bpp] : 0;
-                    cur[i] = (byte)(cur[i] + filter switch { 1 => a, 2 => b, 3 => (a + b) / 2, 4 => Paeth(a, b, c), _ => 0 });
-                }
-                int y = height - 1 - row;
-                for (int x = 0; x < width; x++) pixels[y * width + x] = Pixel(cur, x, colorType, depth, channels, palette, trns);
-                (prev, cur) = (cur, prev);
-            }
-            return true;
-        }
-
-        static Color32 Pixel(byte[] row, int x, int colorType, int depth, int channels, byte[] palette, byte[] trns)
-        {
-            int Sample(int ch)
-            {
-                if (depth == 8) return row[x * channels + ch];
-                if (depth == 16) return row[(x * channels + ch) * 2];
-                int bitIndex = x * depth, v = (row[bitIndex / 8] >> (8 - depth - bitIndex % 8)) & ((1 << depth) - 1);
-                return colorType == 3 ? v : v * 255 / ((1 << depth) - 1);
-            }
-            switch (colorType)
-            {
-                case 0:
-                    { byte g = (byte)Sample(0); return new Color32(g, g, g, (byte)(trns != null && trns.Length >= 2 && depth <= 8 && g == trns[1] ? 0 : 255)); }
-                case 2:
-                    return new Color32((byte)Sample(0), (byte)Sample(1), (byte)Sample(2), 255);
-                case 3:
-                    {
-                        int i = Sample(0);
-                        if (palette == null || i * 3 + 2 >= palette.Length) return new Color32(0, 0, 0, 255);
-                        return new Color32(palette[i * 3], palette[i * 3 + 1], palette[i * 3 + 2], trns != null && i < trns.Length ? trns[i] : (byte)255);
-                    }
-                case 4:
-                    { byte g = (byte)Sample(0); return new Color32(g, g, g, (byte)Sample(1)); }
-                default:
-                    return new Color32((byte)Sample(0), (byte)Sample(1), (byte)Sample(2), (byte)Sample(3));
-            }
-        }
-
-        static int Paeth(int a, int b, int c)
-        {
-            int p = a + b - c, pa = Math.Abs(p - a), pb = Math.Abs(p - b), pc = Math.Abs(p - c);
-            return pa <= pb && pa <= pc ? a : pb <= pc ? b : c;
-        }
-
-        static int BigEndian(byte[] d, int i) { return (d[i] << 24) | (d[i + 1] << 16) | (d[i + 2] << 8) | d[i + 3]; }
+        internal static readonly byte[] Signature = { 137, 80, 78, 71, 13, 10, 26, 10 };
 
         public static byte[] Encode(int width, int height, Color32[] pixels)
         {
