@@ -66,6 +66,9 @@ public class MainMenuTests : GameTest
         foreach (string line in (Anna + "click Canvas/Menu/Options; set " + W + "Music 60; set " + W + "SFX 20").Split("; "))
             Program.Run(line);
         Assert.Equal((-20f, -40f), Mixer());
+        Program.Run("tap " + W + "SFX"); // a released slider plays the test sound at its volume
+        SoundManager.GetInstance().testMixer.audioMixer.GetFloat("TestVolume", out float test);
+        Assert.Equal(-40f, (float)Math.Round(test, 3));
         Program.Run("set " + W + "Sound false");
         Assert.Equal((-80f, -80f), Mixer());
     }
