@@ -41,7 +41,7 @@ public class OrdersTests : GameTest
     {
         string[] shows = Play("tap Level/bush; wait 0.3; show Kernel/Orders; show Kernel/Life/prototypes; show Kernel/UICanvas/Life/ui-hint; "
             + "tap Level/rubble; wait 0.3; show Kernel/Orders; show " + Hud + "/materials; "
-            + "tap Level/tree; wait 1; show Kernel/Orders; show Level/root; tap Level/tree; wait 2; show Kernel/Orders; show Level/root");
+            + "tap Level/tree; wait 1; show Kernel/Orders; show Level/root; tap Level/tree/crown; wait 2; show Kernel/Orders; show Level/root");
         // The bush behind the oak: the "no path" hint, footsteps up to the oak, an arrow on it, the "no" marker.
         Assert.Contains("task-marker-no(Clone) (16, 1)", shows[1]);
         Assert.DoesNotContain("task-marker(Clone)", shows[1]);
@@ -52,7 +52,7 @@ public class OrdersTests : GameTest
         Assert.Contains("task-marker-no(Clone) (12, -3)", shows[4]);
         Assert.DoesNotContain("task-marker(Clone)", shows[4]);
         Assert.Contains("\"0\"", shows[5]);
-        // The oak: a marker, the worker sets out; tapped again the marker goes and the worker turns back.
+        // The oak: a marker, the worker sets out; tapped again (its crown) the marker goes and the worker turns back.
         Assert.Contains("task-marker(Clone) (12, 1)", shows[6]);
         Assert.DoesNotContain("task-marker(Clone)", shows[8]);
         Assert.True(Worker(shows[7]).x > 4.5f && Worker(shows[9]).x < Worker(shows[7]).x, shows[7] + shows[9]);
@@ -62,8 +62,8 @@ public class OrdersTests : GameTest
     public void J14_OneWorkerTakesTwoOrdersInTurnAndCarriesEachHome()
     {
         string[] shows = Play("tap Level/tree; tap Level/mine; wait 0.3; show Kernel/Orders; "
-            + "wait 3; show Kernel/UICanvas/Orders; show Kernel/Orders; show Level/root; wait 3; show Level/root; "
-            + "wait 3; show " + Hud + "; wait 18; show " + Hud + "; show Level/root");
+            + "wait 3; show Kernel/UICanvas/Orders; show Kernel/Orders; show Level; wait 3; show Level/root; "
+            + "wait 3; show " + Hud + "; wait 18; show " + Hud + "; show Level");
         // Numbered markers: the oak first, the mine queued second.
         Assert.Matches("task-marker\\(Clone\\) \\(12, 9\\)\\s+index \\(12, 9\\) \"2\"", shows[1]);
         Assert.Matches("task-marker\\(Clone\\) \\(12, 1\\)\\s+index \\(12, 1\\) \"1\"", shows[1]);
@@ -71,12 +71,14 @@ public class OrdersTests : GameTest
         Assert.Contains("simplebar(Clone) (12, 1)", shows[2]);
         Assert.Contains("task-marker(Clone) (12, 9)", shows[3]);
         Assert.Equal(new Vector2(8, 0), Worker(shows[4]));
+        Assert.Matches("clip-0 .*\\s+disabled", shows[4]); // the hut's slot: its worker is out
         // The logs go down to the storage, then the HUD shows them and the worker climbs to the mine.
         Assert.True(Worker(shows[5]).y < -3, shows[5]);
         Assert.Matches("materials \\(80, 690\\)\\s+Image \\(80, 690\\)\\s+Text \\(80, 690\\) \"3\"", shows[6]);
         Assert.Matches("gold \\(140, 690\\)\\s+Image \\(140, 690\\)\\s+Text \\(140, 690\\) \"0\"", shows[6]);
         Assert.Matches("gold \\(140, 690\\)\\s+Image \\(140, 690\\)\\s+Text \\(140, 690\\) \"3\"", shows[7]);
         Assert.Equal(new Vector2(3, 0), Worker(shows[8])); // home
+        Assert.Matches("clip-0 .*\\s+enabled", shows[8]);
     }
 
     [Fact]
