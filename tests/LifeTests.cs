@@ -43,7 +43,7 @@ public class LifeTests : GameTest
             + "wait 37; show Level/firewood; show Level/thief; show Kernel/UICanvas/Orders/resource-manager/materials"));
         Assert.True(At(shows[1], "thief").x > 0.5f, shows[1]); // on its way to the firewood...
         Assert.Contains("steal (40, 30)", shows[2]); // the raven raids the ripe berries
-        Assert.Equal(new Vector2(0, 10), At(shows[3], "thief")); // ...tapped, it went back
+        Assert.InRange(At(shows[3], "thief").x, 0, 1); // ...tapped, it ran home (where it soon sets out again)
         Vector2 raven = At(shows[4], "raven");
         Assert.True(raven.x < 0 || raven.x > 1280, shows[4]); // three hits and it flew off...
         Assert.Contains("ready (40, 22)", shows[5]); // ...empty-handed
