@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using GartaLin;
@@ -25,14 +24,6 @@ public class LifeTests : GameTest
     {
         using var player = new Player();
         return Play(player, 3, commands);
-    }
-
-    /// <summary>Where the object NAME stands in a "show".</summary>
-    static Vector2 At(string show, string name)
-    {
-        Match m = Regex.Match(show, "^ *" + Regex.Escape(name) + @" \((-?[\d.]+), (-?[\d.]+)\)", RegexOptions.Multiline);
-        Assert.True(m.Success, name + " in " + show);
-        return new Vector2(float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture), float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture));
     }
 
     [Fact]

@@ -2,7 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
+using System.Text.RegularExpressions;
 using Assets.Game.Components;
 using GartaLin;
 using GartaLin.Classes;
@@ -130,6 +132,14 @@ public abstract class GameTest : IDisposable
     {
         Paid(prefs, level);
         Boot(ToMap + "click Canvas/level" + level + "; " + commands);
+    }
+
+    /// <summary>Where the object NAME stands in a "show".</summary>
+    protected static Vector2 At(string show, string name)
+    {
+        Match m = Regex.Match(show, "^ *" + Regex.Escape(name) + @" \((-?[\d.]+), (-?[\d.]+)\)", RegexOptions.Multiline);
+        Assert.True(m.Success, name + " in " + show);
+        return new Vector2(float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture), float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture));
     }
 
     protected static T Service<T>() where T : class { return uFrameKernel.Container.Resolve<T>(); }
