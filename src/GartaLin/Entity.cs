@@ -75,8 +75,12 @@ namespace GartaLin
         /// <summary>The level's world holds still while its pause menu is on screen (also under the options or a prompt opened from it).</summary>
         public virtual bool IsNeedUpdate()
         {
-            PauseService pause = uFrameKernel.IsKernelLoaded ? uFrameKernel.Container.Resolve<PauseService>() : null;
-            return uFrameKernel.IsKernelLoaded && sceneLoaded && (pause == null || !pause.btnContinue.gameObject.activeInHierarchy);
+            if (!uFrameKernel.IsKernelLoaded || !sceneLoaded)
+            {
+                return false;
+            }
+            PauseService pause = uFrameKernel.Container.Resolve<PauseService>();
+            return pause == null || !pause.btnContinue.gameObject.activeInHierarchy;
         }
 
         public override void Update()
