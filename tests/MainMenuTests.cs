@@ -108,6 +108,13 @@ public class MainMenuTests : GameTest
         UserProfile bob = saved.GetCurrentProfile(false);
         Assert.Equal(("Bob", eGameMode.RELAX, true), (bob.name, bob.GetGameMode(), bob.GetStorageBool("played")));
         Assert.Equal(40f, UserProfileManager.GetStorageFloat("music_volume"));
+
+        // A saved profile or the settings cut short: that profile starts afresh, the settings from none.
+        foreach (string key in new[] { "Bob/profile.dat", "settings.dat" }) PlayerPrefs.SetString(key, PlayerPrefs.GetString(key).Substring(0, 8));
+        saved = new UserProfileManager();
+        Assert.Equal(new[] { "Anna", "Bob" }, Array.ConvertAll(saved.profiles, p => p.name));
+        Assert.Equal(("Anna", false), (saved.GetCurrentProfile(false).name, saved.GetProfile("Bob").GetStorageBool("played")));
+        Assert.Equal(0f, UserProfileManager.GetStorageFloat("music_volume"));
     }
 
     [Fact]

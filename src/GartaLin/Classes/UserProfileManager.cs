@@ -29,7 +29,7 @@ namespace GartaLin.Classes
                     {
                         string prefName = loadedProfiles [i] + "/profile.dat";
                         if (PlayerPrefs.HasKey (prefName)) {
-                            profiles [i] = BinarySerializer.Deserialize<UserProfile> (PlayerPrefs.GetString (prefName) );
+                            profiles [i] = BinarySerializer.Deserialize<UserProfile> (PlayerPrefs.GetString (prefName) ) ?? new UserProfile (loadedProfiles [i]);
                         } else {
                             profiles [i] = new UserProfile (loadedProfiles [i]);
                         }
@@ -41,7 +41,7 @@ namespace GartaLin.Classes
 
             if(PlayerPrefs.HasKey("settings.dat"))
             {
-                storage = BinarySerializer.Deserialize<Hashtable>(PlayerPrefs.GetString("settings.dat"));
+                storage = BinarySerializer.Deserialize<Hashtable>(PlayerPrefs.GetString("settings.dat")) ?? new Hashtable();
 
                 Debug.Log("Deserialize storage: " + storage.Count);
             }
@@ -157,13 +157,13 @@ namespace GartaLin.Classes
 
         public void Reload ()
         {
-            if (!System.IO.File.Exists (GetSaveDirectory () + "profiles.dat"))
+            if (!PlayerPrefs.HasKey ("profiles.dat"))
                 return;
             
-            string[] saveFileNames = BinarySerializer.Deserialize (GetSaveDirectory () + "profiles.dat") as string[];
-            profiles = new UserProfile[saveFileNames.Length];
-            for (int i = 0; i < saveFileNames.Length; i++) {
-                profiles [i] = BinarySerializer.Deserialize (GetSaveDirectory () + System.IO.Path.Combine (GetHash (saveFileNames [i]), "profile.dat")) as UserProfile;
+            List<string> saveFileNames = BinarySerializer.Deserialize<List<string>> (PlayerPrefs.GetString ("profiles.dat"));
+            profiles = new UserProfile[saveFileNames.Count];
+            for (int i = 0; i < saveFileNames.Count; i++) {
+                profiles [i] = BinarySerializer.Deserialize<UserProfile> (PlayerPrefs.GetString (saveFileNames [i] + "/profile.dat")) ?? new UserProfile (saveFileNames [i]);
             }
         }
 
