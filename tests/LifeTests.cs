@@ -356,6 +356,20 @@ public class LifeTests : GameTest
     }
 
     [Fact]
+    public void ASoundBackInThePoolLeavesTheOnesStillPlayingInIt()
+    {
+        Boot("wait 8");
+        SoundManager sounds = SoundManager.GetInstance();
+        var first = sounds.PlaySound("put_resource");
+        var second = sounds.PlaySound("ambient_river", true);
+        first.Stop();
+        Engine.Frame(); // the first goes back to the pool
+        sounds.poolManager.Clear();
+        Engine.Frame();
+        Assert.True(first == null && second == null); // the pool held both, and cleared both
+    }
+
+    [Fact]
     public void ADialogueNodeIsIconTextAndPanel_NodesOfAnotherShapeAreSkipped()
     {
         Boot(3, Start + "tap 640 360; tap 640 360; tap 640 360");

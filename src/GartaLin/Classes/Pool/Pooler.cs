@@ -52,6 +52,7 @@ namespace GartaLin.Classes.Pool
         public void Release(T instance)
         {
             instance.OnPoolRelease();
+            container[Array.IndexOf(container, instance)] = container[currentIndex - 1];
             container[currentIndex - 1] = instance;
             currentIndex--;
         }
