@@ -26,6 +26,7 @@ public class FSM_PlayFXByTime : FsmStateAction
     /// and the action never finishes.
     /// </summary>
     private Entity entity;
+    private float left;
 
     public override void Reset()
     {
@@ -40,11 +41,9 @@ public class FSM_PlayFXByTime : FsmStateAction
         if (entity == null)
             return;
 
-        // The FsmFloat itself is decremented, so a variable shared with the FSM ends up slightly
-        // below zero.
-        time.Value -= Time.deltaTime;
+        left -= Time.deltaTime;
 
-        if (time.Value < 0f)
+        if (left < 0f)
         {
             Vector3 fx = fxPosition.Value.sqrMagnitude > 0 ? fxPosition.Value : entity.transform.position;
             entity.Publish(new PlayFXCmd()
@@ -62,5 +61,7 @@ public class FSM_PlayFXByTime : FsmStateAction
     {
         if (go.Value != null)
             entity = go.Value.GetComponent<Entity>();
+        // Counted down on a copy, so each entry of the state waits the whole time again.
+        left = time.Value;
     }
 }

@@ -9,6 +9,7 @@ public class Fsm_ChangeStateByTime : FsmStateAction
 	public FsmGameObject go 	= new FsmGameObject();
 	public FsmFloat      time 	= new FsmFloat();
     public FsmInt        idx    = new FsmInt();
+	private float        left;
 
 	public override void Reset()
 	{
@@ -19,13 +20,18 @@ public class Fsm_ChangeStateByTime : FsmStateAction
         idx.Value   = 0;
 	}
 	
+	public override void OnEnter()
+	{
+		left = time.Value;
+	}
+
 	public override void OnUpdate()
 	{	
 		if (this.go.Value == null) return;
 		
-		time.Value -= Time.deltaTime;
+		left -= Time.deltaTime;
 		
-		if (this.time.Value < 0)
+		if (this.left < 0)
 		{
 			this.go.Value.SendMessage("SendMessageSetState", this.idx.Value, SendMessageOptions.DontRequireReceiver);
 			this.Finish();

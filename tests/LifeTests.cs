@@ -356,6 +356,42 @@ public class LifeTests : GameTest
     }
 
     [Fact]
+    public void TheCouriersTimedActionsWaitTheirTimeAtEachEntry_ARoofWithoutARendererDoesNotHoldItsState()
+    {
+        Boot(3, Start);
+        var timed = new GameObject("timed");
+        timed.SetActive(false);
+        var fsm = timed.AddComponent<PlayMakerFSM>();
+        HutongGames.PlayMaker.FsmState State(string name, string ev, string to, params HutongGames.PlayMaker.FsmStateAction[] actions)
+        {
+            var state = new HutongGames.PlayMaker.FsmState { name = name, transitions = { new HutongGames.PlayMaker.FsmTransition { eventName = ev, toState = to } } };
+            state.actions.AddRange(actions);
+            return state;
+        }
+        var roof = new HutongGames.PlayMaker.Actions.FSM_RemoveRoofByTime();
+        roof.fsmGameObject.Value = timed; // no SpriteRenderer
+        var fx = new FSM_PlayFXByTime();
+        (fx.go.Value, fx.time.Value, fx.fxName.Value) = (GameObject.Find("Level/courier"), 1, "fx-stars");
+        var repair = new Fsm_ChangeStateByTime();
+        (repair.go.Value, repair.time.Value) = (timed, 1);
+        fsm.states = new System.Collections.Generic.List<HutongGames.PlayMaker.FsmState>
+            { State("roof", "FINISHED", "fx", roof), State("fx", "FINISHED", "repair", fx), State("repair", "FINISHED", "idle", repair), State("idle", "AGAIN", "fx") };
+        timed.SetActive(true);
+        Engine.RunSeconds(0.1f);
+        Assert.Equal("fx", fsm.ActiveStateName);
+        Engine.RunSeconds(2.2f);
+        Assert.Equal("idle", fsm.ActiveStateName);
+
+        fsm.SendEvent("AGAIN"); // entered again: each waits its whole second once more
+        Engine.RunSeconds(0.5f);
+        Assert.Equal("fx", fsm.ActiveStateName);
+        Engine.RunSeconds(1);
+        Assert.Equal("repair", fsm.ActiveStateName);
+        Engine.RunSeconds(1);
+        Assert.Equal("idle", fsm.ActiveStateName);
+    }
+
+    [Fact]
     public void ASoundBackInThePoolLeavesTheOnesStillPlayingInIt()
     {
         Boot("wait 8");

@@ -1,7 +1,7 @@
 /*
  * On entry, caches the SpriteRenderer of the chosen object and its two timeouts. On the next
  * update it hands them to the LevelRuleController resolved from the uFrame container, which
- * performs the removal with those values, and then finishes.
+ * performs the removal with those values, and then finishes; without a renderer it just finishes.
  */
 using HutongGames.PlayMaker;
 using GartaLin.Components;
@@ -30,6 +30,7 @@ namespace HutongGames.PlayMaker.Actions
 
         public override void OnEnter()
         {
+            renderer = null;
             if (fsmGameObject.Value != null)
             {
                 renderer = fsmGameObject.Value.GetComponent<SpriteRenderer>();
@@ -49,8 +50,8 @@ namespace HutongGames.PlayMaker.Actions
                 // The wait timeout is passed before the main timeout, the reverse of the field
                 // order.
                 uFrameKernel.Container.Resolve<LevelRuleController>().RemoveRoof(fsmGameObject.Value, renderer, waitTimeout, timeout);
-                Finish();
             }
+            Finish();
         }
     }
 }
