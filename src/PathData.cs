@@ -52,10 +52,10 @@ public class PathData : MonoBehaviour
 				{
 					int count = 0;
 					for (int i = 0; i < 4; i++) if (to.HaveEntryPoint(i)) count++;
-					if (count > 1)
+					if (count > 0)
 					{
 						entryIndex = 0;
-						var dist = Vector2.Distance(to.GetEntryPoint(entryIndex), result.walkPoints[result.walkPoints.Length - 1]);
+						var dist = to.HaveEntryPoint(entryIndex) ? Vector2.Distance(to.GetEntryPoint(entryIndex), result.walkPoints[result.walkPoints.Length - 1]) : float.MaxValue;
 						for (int i = 1; i < 4; i++)
 						{
 							if (to.HaveEntryPoint(i))

@@ -92,7 +92,7 @@ public class BuildingsTests : GameTest
     public void J20_TheHermitTradesFoodForGoldOnce_TheTraderTakesFoodAndMaterialsForGoldAgainAndAgain()
     {
         string[] shows = Play("show Level/trader; tap Level/hermit; wait 0.3; show Kernel/Orders; tap Level/haystack; tap Level/woodpile; wait 14; "
-            + "tap Level/hermit; tap Level/trader; wait 0.3; show " + Hud + "; wait 30; show " + Hud + "; "
+            + "tap Level/hermit; tap Level/trader; wait 0.3; show " + Hud + "; wait 34; show " + Hud + "; "
             + "tap Level/hermit; wait 0.3; show Kernel/Orders; tap Level/raspberry; wait 10; tap Level/trader; wait 0.3; show Kernel/Orders");
         Assert.Matches("big \\(12, -3.5\\)\\s+requare_0 \\(12, -3.5\\)\\s+requare_1 \\(12, -3.5\\)\\s+produce_0", shows[1]); // two wanted, one given
         Assert.Contains("task-marker-no(Clone) (12, 5)", shows[2]); // no food yet

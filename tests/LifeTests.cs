@@ -68,7 +68,7 @@ public class LifeTests : GameTest
     public void J34_HoldingShowsTheHint_ArrowsAndMarkersPoint_TheWorkFxStopsWithTheWork()
     {
         string[] shows = Shows(Run(Start + Intro + "hold Level/firewood 1; show " + Hint + "; hold Level/fence 1; show " + Hint + "; "
-            + "show Kernel/Life/prototypes; wait 10.5; show Kernel/Life/fx; wait 4; show Kernel/Life/fx"));
+            + "show Kernel/Life/prototypes; wait 15.5; show Kernel/Life/fx; wait 4; show Kernel/Life/fx"));
         Assert.Contains("header (190, 7) \"Firewood\"", shows[1]); // kept 40 px inside the screen
         Assert.Contains("\"Dry firewood. Thieves go for it first.\"", shows[1]);
         Assert.Contains("produce-text (190, 7) \"Gives:\"", shows[1]);
@@ -212,7 +212,7 @@ public class LifeTests : GameTest
         Assert.Contains("Help the shaman", shows[1]);
         Assert.Contains("FSM bell: state gather", log.Substring(log.IndexOf("> tap Level/bell")));
         Assert.DoesNotContain("goal(Clone)", shows[2]); // every goal done: the level is won and its clock stopped
-        Assert.Contains("time (120, 680) \"01:19\"", shows[2]);
+        Assert.Contains("time (120, 680) \"01:36\"", shows[2]);
     }
 
     [Fact]

@@ -156,10 +156,13 @@ public class OrdersTests : GameTest
         Assert.True(Clear(main, bush));
         Assert.Equal(eAvailableStatus.PENDING, tasks.GetPathAvailableStatus(main, bush));
 
-        // A walk home from afar ends at the house's entry point.
-        var walk = new PathAdvancedRequestEvent { from = GameObject.Find("Level/storage"), to = main, slot = 0 };
-        Publish(walk);
-        Assert.Equal(new Vector2(3, 0), (Vector2)walk.result.walkPoints.Last());
+        // A walk home from afar ends at the house's entry point, also when the entry is left to choose (-1): it has only the one.
+        foreach (int slot in new[] { 0, -1 })
+        {
+            var walk = new PathAdvancedRequestEvent { from = GameObject.Find("Level/storage"), to = main, slot = slot };
+            Publish(walk);
+            Assert.Equal(new Vector2(3, 0), (Vector2)walk.result.walkPoints.Last());
+        }
     }
 
     [Fact]
