@@ -227,9 +227,9 @@ public class IniDataAcessor
     }
 
     /// <summary>
-    /// Returns def when the section, key or value is missing. Otherwise it uses double.Parse, which
-    /// follows the current culture's number format and throws FormatException on text it cannot
-    /// read.
+    /// Returns def when the section, key or value is missing. Otherwise it uses double.Parse with the
+    /// invariant culture, so "1.5" reads the same on every machine, and throws FormatException on
+    /// text it cannot read.
     /// </summary>
     public double GetDouble(string section, string key, double def = 0)
     {
@@ -249,7 +249,7 @@ public class IniDataAcessor
             return def;
         }
 
-        return double.Parse(val);
+        return double.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public float GetFloat(string section, string key, float def = 0)
@@ -278,10 +278,10 @@ public class IniDataAcessor
 
         if (splitParse.Length == 2)
         {
-            return UnityEngine.Random.Range(float.Parse(splitParse[0]), float.Parse(splitParse[1]));
+            return UnityEngine.Random.Range(float.Parse(splitParse[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(splitParse[1], System.Globalization.CultureInfo.InvariantCulture));
         }
 
-        return float.Parse(val);
+        return float.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     /// <summary>

@@ -279,6 +279,15 @@ public class BuildingsTests : GameTest
         Engine.RunSeconds(3);
         Assert.Equal(time + 2, clock.GetLevelTime());
         Assert.False(spells.IsSpellRunning(eSpellType.FREEZE_TIME));
+
+        // Run fast: 1.5 times the run speed of 2, read alike where the decimal mark is a comma.
+        WorkerEntity worker = workers.GetAllWorkers().Single();
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try { worker.LoadConfig(); }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+        Cast(0);
+        Assert.Equal(3f, worker.GetRunSpeed());
     }
 
     [Fact]

@@ -35,7 +35,7 @@ namespace GartaLin.Utils {
 
         public static float GetFloatAttribute(this XmlNode self, string name, float defaultValue = 0f) {
             if (self.Attributes[name] != null) {
-                return float.Parse(self.Attributes[name].Value);
+                return float.Parse(self.Attributes[name].Value, System.Globalization.CultureInfo.InvariantCulture);
             }
             return defaultValue;
         }
