@@ -38,10 +38,16 @@ public class IniDataAcessor
     /// Copies every key of includeSection into section unless section already has it or the key is
     /// include, then follows includeSection's own include. For A include=B and B include=C, A first
     /// receives B's keys, then those keys of C that neither A nor B supplied. A section's own keys
-    /// therefore win over included ones, and nearer includes win over farther ones.
+    /// therefore win over included ones, and nearer includes win over farther ones. An include that
+    /// names no section adds nothing.
     /// </summary>
     public void RecursiveProcessIncludes(SectionData section, string includeSection)
     {
+        if (!data.Sections.ContainsSection(includeSection))
+        {
+            return;
+        }
+
         foreach (KeyData key in data[includeSection])
         {
             if (key.KeyName != "include" && !data[section.SectionName].ContainsKey(key.KeyName))

@@ -32,6 +32,6 @@ public class SpriteFader : MonoBehaviour
 		
 	private void OnColorUpdate(float value)
 	{
-		spriteRenderer.color = new Color(1f, 1f, 1f, value);
+		spriteRenderer.color = new Color(spriteRenderer.color.r, spriteRenderer.color.g, spriteRenderer.color.b, value);
 	}
 }

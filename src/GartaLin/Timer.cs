@@ -28,7 +28,7 @@ namespace GartaLin {
                 timeout -= dt;
                 
                 if (timeout <= 0f) {
-                    timeout = maxTimeout - timeout;
+                    timeout = maxTimeout + timeout;
                     if (count > 0)
                         count--;
                     ret = true;

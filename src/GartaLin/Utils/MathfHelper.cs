@@ -21,7 +21,7 @@ namespace GartaLin.Utils {
 			    duration -= priorities[index];
 			    index++;
 		    }
-		    return index - 1;
+		    return index > 0 ? index - 1 : 0;
 	    }
     }
 }
