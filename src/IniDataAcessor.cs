@@ -38,10 +38,16 @@ public class IniDataAcessor
     /// Copies every key of includeSection into section unless section already has it or the key is
     /// include, then follows includeSection's own include. For A include=B and B include=C, A first
     /// receives B's keys, then those keys of C that neither A nor B supplied. A section's own keys
-    /// therefore win over included ones, and nearer includes win over farther ones.
+    /// therefore win over included ones, and nearer includes win over farther ones. An include that
+    /// names no section adds nothing.
     /// </summary>
     public void RecursiveProcessIncludes(SectionData section, string includeSection)
     {
+        if (!data.Sections.ContainsSection(includeSection))
+        {
+            return;
+        }
+
         foreach (KeyData key in data[includeSection])
         {
             if (key.KeyName != "include" && !data[section.SectionName].ContainsKey(key.KeyName))
@@ -227,9 +233,9 @@ public class IniDataAcessor
     }
 
     /// <summary>
-    /// Returns def when the section, key or value is missing. Otherwise it uses double.Parse, which
-    /// follows the current culture's number format and throws FormatException on text it cannot
-    /// read.
+    /// Returns def when the section, key or value is missing. Otherwise it uses double.Parse with the
+    /// invariant culture, so "1.5" reads the same on every machine, and throws FormatException on
+    /// text it cannot read.
     /// </summary>
     public double GetDouble(string section, string key, double def = 0)
     {
@@ -249,7 +255,7 @@ public class IniDataAcessor
             return def;
         }
 
-        return double.Parse(val);
+        return double.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public float GetFloat(string section, string key, float def = 0)
@@ -278,10 +284,10 @@ public class IniDataAcessor
 
         if (splitParse.Length == 2)
         {
-            return UnityEngine.Random.Range(float.Parse(splitParse[0]), float.Parse(splitParse[1]));
+            return UnityEngine.Random.Range(float.Parse(splitParse[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(splitParse[1], System.Globalization.CultureInfo.InvariantCulture));
         }
 
-        return float.Parse(val);
+        return float.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     /// <summary>

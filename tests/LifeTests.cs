@@ -68,7 +68,7 @@ public class LifeTests : GameTest
     public void J34_HoldingShowsTheHint_ArrowsAndMarkersPoint_TheWorkFxStopsWithTheWork()
     {
         string[] shows = Shows(Run(Start + Intro + "hold Level/firewood 1; show " + Hint + "; hold Level/fence 1; show " + Hint + "; "
-            + "show Kernel/Life/prototypes; wait 10.5; show Kernel/Life/fx; wait 4; show Kernel/Life/fx"));
+            + "show Kernel/Life/prototypes; wait 15.5; show Kernel/Life/fx; wait 4; show Kernel/Life/fx"));
         Assert.Contains("header (190, 7) \"Firewood\"", shows[1]); // kept 40 px inside the screen
         Assert.Contains("\"Dry firewood. Thieves go for it first.\"", shows[1]);
         Assert.Contains("produce-text (190, 7) \"Gives:\"", shows[1]);
@@ -212,7 +212,7 @@ public class LifeTests : GameTest
         Assert.Contains("Help the shaman", shows[1]);
         Assert.Contains("FSM bell: state gather", log.Substring(log.IndexOf("> tap Level/bell")));
         Assert.DoesNotContain("goal(Clone)", shows[2]); // every goal done: the level is won and its clock stopped
-        Assert.Contains("time (120, 680) \"01:19\"", shows[2]);
+        Assert.Contains("time (120, 680) \"01:36\"", shows[2]);
     }
 
     [Fact]
@@ -353,6 +353,56 @@ public class LifeTests : GameTest
         Engine.RunSeconds(15);
         Assert.Equal("bonfire", State("Level/night"));
         Assert.Equal(0.6f, Camera.main.GetComponent<NightEffect>().brightness, 3);
+    }
+
+    [Fact]
+    public void TheCouriersTimedActionsWaitTheirTimeAtEachEntry_ARoofWithoutARendererDoesNotHoldItsState()
+    {
+        Boot(3, Start);
+        var timed = new GameObject("timed");
+        timed.SetActive(false);
+        var fsm = timed.AddComponent<PlayMakerFSM>();
+        HutongGames.PlayMaker.FsmState State(string name, string ev, string to, params HutongGames.PlayMaker.FsmStateAction[] actions)
+        {
+            var state = new HutongGames.PlayMaker.FsmState { name = name, transitions = { new HutongGames.PlayMaker.FsmTransition { eventName = ev, toState = to } } };
+            state.actions.AddRange(actions);
+            return state;
+        }
+        var roof = new HutongGames.PlayMaker.Actions.FSM_RemoveRoofByTime();
+        roof.fsmGameObject.Value = timed; // no SpriteRenderer
+        var fx = new FSM_PlayFXByTime();
+        (fx.go.Value, fx.time.Value, fx.fxName.Value) = (GameObject.Find("Level/courier"), 1, "fx-stars");
+        var repair = new Fsm_ChangeStateByTime();
+        (repair.go.Value, repair.time.Value) = (timed, 1);
+        fsm.states = new System.Collections.Generic.List<HutongGames.PlayMaker.FsmState>
+            { State("roof", "FINISHED", "fx", roof), State("fx", "FINISHED", "repair", fx), State("repair", "FINISHED", "idle", repair), State("idle", "AGAIN", "fx") };
+        timed.SetActive(true);
+        Engine.RunSeconds(0.1f);
+        Assert.Equal("fx", fsm.ActiveStateName);
+        Engine.RunSeconds(2.2f);
+        Assert.Equal("idle", fsm.ActiveStateName);
+
+        fsm.SendEvent("AGAIN"); // entered again: each waits its whole second once more
+        Engine.RunSeconds(0.5f);
+        Assert.Equal("fx", fsm.ActiveStateName);
+        Engine.RunSeconds(1);
+        Assert.Equal("repair", fsm.ActiveStateName);
+        Engine.RunSeconds(1);
+        Assert.Equal("idle", fsm.ActiveStateName);
+    }
+
+    [Fact]
+    public void ASoundBackInThePoolLeavesTheOnesStillPlayingInIt()
+    {
+        Boot("wait 8");
+        SoundManager sounds = SoundManager.GetInstance();
+        var first = sounds.PlaySound("put_resource");
+        var second = sounds.PlaySound("ambient_river", true);
+        first.Stop();
+        Engine.Frame(); // the first goes back to the pool
+        sounds.poolManager.Clear();
+        Engine.Frame();
+        Assert.True(first == null && second == null); // the pool held both, and cleared both
     }
 
     [Fact]
