@@ -11,7 +11,7 @@ using Xunit;
 
 /// <summary>Thieves, ravens, walkers, ambient life, sound, hints, tutorial, dialogues, cutscenes and FSM actions on level3
 /// (J24, J26, J34-J40), then the rules they rest on: the thief's target, the raven's hits against time, the animals' timing,
-/// FSM transitions on game events, dialogue nodes, the tutorial's input filter, the hint's shortfalls.</summary>
+/// the guard's bell, FSM transitions on game events, dialogue nodes, the tutorial's input filter, the hint's shortfalls.</summary>
 public class LifeTests : GameTest
 {
     /// <summary>Briefing closed and the level started; the intro dialogue is up.</summary>
@@ -228,6 +228,20 @@ public class LifeTests : GameTest
     }
 
     // ---- the rules, in this process on the real level
+
+    [Fact]
+    public void TheGuardGoesOnAtTheBellEvenWhenItRingsBeforeHeReachesTheTree()
+    {
+        Boot(3, Start);
+        var guard = Find<CharacterPathCleanerByMessage>("Level/guard");
+        guard.brain.Reset();
+        guard.mover.Clear();
+        guard.OnPathLoaded(); // he sets out for the fallen tree once more...
+        Assert.True(Service<TaskService>().TryPushTask(Find<ResourceMapEntity>("Level/bell"))); // ...and the bell is ordered first
+        Engine.RunSeconds(40);
+        Assert.True(Vector2.Distance(new Vector2(50, 60), guard.transform.position) < 0.01f, guard.transform.position.ToString());
+        Assert.Null(GameObject.Find("Level/fallen-tree"));
+    }
 
     [Fact]
     public void TheThiefGoesForTheFirstTargetThatIsOnWithAClearWay_AndStealsItUnlessAWorkerWorksIt()

@@ -1,8 +1,9 @@
+using GartaLin.Classes;
 using UnityEngine;
 using Xunit;
 
 /// <summary>Level4's path objects, ice and fire, mud, walkers and the knight (J16, J25, J26), as a paid player reaches them
-/// from the map.</summary>
+/// from the map, then the rules they rest on: the knight's animation events.</summary>
 public class MechanicsTests : GameTest
 {
     /// <summary>From the map into level4, the briefing closed and the level started.</summary>
@@ -92,5 +93,17 @@ public class MechanicsTests : GameTest
         Assert.InRange(At(shows[2], "knight").x, 0f, 4f); // on his way to the second
         Assert.DoesNotContain("thorn-2", shows[3]);
         Assert.Equal(new Vector2(12, 28), At(shows[4], "knight"));
+    }
+
+    // ---- the rules, in this process on the real level
+
+    [Fact]
+    public void TheKnightTakesAnAnimationEventBeforeHisFirstThorn_AndStillClearsHisWay()
+    {
+        Boot(4, "wait 1");
+        var knight = Find<CharacterKnight15>("Level/knight");
+        knight.OnAnimatorEvent("hit"); // his cap-smashing action fires it: no thorn to pass it to yet
+        Engine.RunSeconds(20);
+        Assert.True(Vector2.Distance(new Vector2(12, 28), knight.transform.position) < 0.01f, knight.transform.position.ToString());
     }
 }

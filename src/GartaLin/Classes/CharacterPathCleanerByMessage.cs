@@ -53,7 +53,10 @@ namespace GartaLin.Classes
 		public override void OnAnimatorEvent(string ev)
 		{
 			base.OnAnimatorEvent(ev);
-			currentTask.OnWorkerAnimatorEvent(ev);
+			if (currentTask != null)
+			{
+				currentTask.OnWorkerAnimatorEvent(ev);
+			}
 		}
 
 		public void OnPathLoaded()
@@ -78,7 +81,6 @@ namespace GartaLin.Classes
 							brain.PushTask(new CharacterTaskMoveTo(obstacle, 0));
 							brain.PushTask(new CharacterFunctionTask(x1 =>
 							{
-								isWaiting = true;
 								currentTask = target as ITaskTarget;
 							}));
 							brain.PushTask(new CharacterFunctionTask(x2 =>
@@ -92,6 +94,7 @@ namespace GartaLin.Classes
 							}));
 							brain.PushTask(new CharacterFunctionTask(x2 =>
 							{
+								isWaiting = true;
 								this.GetComponent<Animator>().SetBool("action", false);
 							}));
 							brain.PushTask(new CharacterFunctionTask(x2 =>
