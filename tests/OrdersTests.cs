@@ -14,7 +14,8 @@ using Xunit;
 using Path = GartaLin.Classes.Path.Path;
 
 /// <summary>Orders, workers, resources and paths on level1 (J13-J16, J25), then the rules they rest on:
-/// path search and blocking, the order queue, the required resources, the cap, workers by type.</summary>
+/// path search and blocking, the order queue, the required resources, the cap, workers by type, regrowing,
+/// the work's looped sound, a mover without an animator.</summary>
 public class OrdersTests : GameTest
 {
     /// <summary>From the map into level1, briefing and spell tutorial closed, the level started.</summary>
@@ -322,5 +323,57 @@ public class OrdersTests : GameTest
         Assert.Same(tree, hero.GetCurrentTask().target);
         Assert.Null(worker.GetCurrentTask());
         Assert.Equal(new[] { hero }, workers.GetWorkersForTaskTarget(tree));
+    }
+
+    [Fact]
+    public void APickedBushIsReadyAgainAfterItsRestoreTime_EvenWithNone_OneRegrowingAtLoadShowsItsStage()
+    {
+        Boot(1, Start);
+        var tasks = Service<TaskService>();
+        var bush = Find<ResourceRestoreable>("Level/bush");
+        Publish(new PathRemoveObjectLinkCmd { target = GameObject.Find("Level/tree") });
+        bush.restoreTime = 0;
+        Assert.True(tasks.TryPushTask(bush));
+        for (int i = 0; i < 3000 && tasks.GetTaskForTarget(bush) != null; i++) Engine.Frame();
+        Engine.RunSeconds(0.1f);
+        Assert.Equal(ResourceRestoreable.eState.READY, bush.state);
+
+        var copy = ((GameObject)UnityEngine.Object.Instantiate(bush.gameObject)).GetComponent<ResourceRestoreable>();
+        copy.state = ResourceRestoreable.eState.RESTORE;
+        copy.simplebarService = null; // unset, as on an object the scene loads
+        Engine.RunSeconds(0.1f);
+        Assert.True(copy.transform.Find("stage-1").gameObject.activeSelf); // the stage before ready
+    }
+
+    [Fact]
+    public void ALoopedWorkSoundStopsWhenTheWorkIsDone()
+    {
+        Boot(1, Start);
+        var tasks = Service<TaskService>();
+        var tree = Find<ResourceMapEntity>("Level/tree");
+        IniDataAcessor table = ConfigDatabase.instance.GetTable("mapobjects");
+        table.SetParam(tree.GetConfigKey(), "soundkey", "put_resource");
+        table.SetParam(tree.GetConfigKey(), "soundmode", "1");
+        try
+        {
+            bool Looping() { return SoundManager.GetInstance().playingSounds.Any(a => a.GetSource().loop && a.GetSource().isPlaying); }
+            Assert.True(tasks.TryPushTask(tree));
+            for (int i = 0; i < 3000 && !Looping(); i++) Engine.Frame();
+            Assert.True(Looping()); // while the oak is felled
+            for (int i = 0; i < 3000 && tasks.GetTaskForTarget(tree) != null; i++) Engine.Frame();
+            Assert.False(Looping());
+        }
+        finally { ConfigDatabase.instance = null; } // the next boot reads the tables afresh
+    }
+
+    [Fact]
+    public void AMoverWithoutAnAnimatorStillWalksItsTargets()
+    {
+        Boot(1, Start);
+        var mover = new GameObject("cart").AddComponent<Mover>();
+        mover.Push(new MoverTargetPosition(new Vector3(2, 0, 0)));
+        mover.LookAt(new Vector3(2, 0, 0));
+        Engine.RunSeconds(2);
+        Assert.True(Vector2.Distance(new Vector2(2, 0), mover.transform.position) < 0.01f, mover.transform.position.ToString());
     }
 }

@@ -165,6 +165,10 @@ namespace GartaLin
 		/// <param name="to">To.</param>
 		public virtual void SetOrientation(Vector3 from, Vector3 to)
 		{
+			if (animator == null)
+			{
+				return;
+			}
 			Vector2 currentOrientation = (to - from);
 			currentOrientation.Normalize();
 			// Blends from the previous facing by deltaTime * lerpSpeed, about 0.17 of the way per
@@ -251,6 +255,10 @@ namespace GartaLin
 		/// <param name="target">Target.</param>
 		public virtual void LookAt(Vector3 target)
 		{
+			if (animator == null)
+			{
+				return;
+			}
 			Vector2 orientation = (target - this.transform.position);
 			orientation.Normalize();
 			this.animator.SetFloat("v_orientation", orientation.y);

@@ -73,10 +73,9 @@ namespace GartaLin.Classes
                     }
                 }
             });
+            simplebarService = uFrameKernel.Container.Resolve<SimplebarService>();
             InitializeStates();
             SetState();
-
-            simplebarService = uFrameKernel.Container.Resolve<SimplebarService>();
         }
 
         public virtual void InitializeStates()
@@ -162,7 +161,7 @@ namespace GartaLin.Classes
             if (timeout > 0)
             {
                 timeout -= Time.deltaTime;
-                if (timeout < 0)
+                if (timeout <= 0)
                 {
                     Publish(new HideSimplebarCmd
                     {
@@ -244,7 +243,7 @@ namespace GartaLin.Classes
             });
 
             state = eState.RESTORE;
-            timeout = restoreTime;
+            timeout = restoreTime > 0f ? restoreTime : 0.01f;
             SetState();
 
             if (fsm != null)

@@ -10,6 +10,8 @@ namespace GartaLin.Classes.CharacterActions {
 
 		SpellService spellService;
 
+		GartaLin.Components.AudioPoolable loopSound;
+
 		MapEntity.eVirtualSortingLayer defaultVirtualSortingLayer;
 
 		public override bool Update ()
@@ -33,7 +35,10 @@ namespace GartaLin.Classes.CharacterActions {
 				var soundKey = task.target.GetInteractSoundKey();
 				var soundMode = task.target.GetInteractSoundMode();
 				if (!string.IsNullOrEmpty(soundKey)) {
-					SoundManager.GetInstance().PlaySound(task.target.GetPosition(), soundKey, soundMode == eSoundMode.LOOP, soundMode == eSoundMode.SINGLE ? timeout : -1);
+					var sound = SoundManager.GetInstance().PlaySound(task.target.GetPosition(), soundKey, soundMode == eSoundMode.LOOP, soundMode == eSoundMode.SINGLE ? timeout : -1);
+					if (soundMode == eSoundMode.LOOP) {
+						loopSound = sound;
+					}
 				}
 			}
 			spellService = uFrame.Kernel.uFrameKernel.Container.Resolve<SpellService>();
@@ -78,6 +83,9 @@ namespace GartaLin.Classes.CharacterActions {
 				}
 			}
 			character.GetComponent<Animator>().SetBool("action", false);
+			if (loopSound != null) {
+				loopSound.Stop();
+			}
 
 			if (task.target is MineBuilding && (task.target as MineBuilding).isInvisibleInteract) {
 				
