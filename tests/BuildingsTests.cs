@@ -11,7 +11,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Buildings, production, the radio tower, traders, special objects and spells on level2 (J17-J21, J32),
-/// then the rules they rest on: build cost and level cap, the production cycle, spell thresholds and timing,
+/// then the rules they rest on: build cost and level cap, a house's workers at load, the production cycle, spell thresholds and timing,
 /// each spell's effect, the bomb's countdown.</summary>
 public class BuildingsTests : GameTest
 {
@@ -170,6 +170,24 @@ public class BuildingsTests : GameTest
     }
 
     [Fact]
+    public void ABuiltHouseOnLoadCountsOnlyItsOwnWorkers_AHouseWithoutAWorkerPrefabLoadsToo()
+    {
+        Boot(2, Start);
+        var cottage = Find<LivingBuilding>("Level/cottage");
+        var workers = Service<WorkerManager>();
+        // A second house, built, on the level: the lodge's worker is not its own, so it brings one.
+        ((GameObject)UnityEngine.Object.Instantiate(cottage.gameObject)).GetComponent<LivingBuilding>().level = 1;
+        Engine.RunSeconds(1);
+        Assert.Equal(2, workers.GetAllWorkers().Count);
+
+        var bare = ((GameObject)UnityEngine.Object.Instantiate(cottage.gameObject)).GetComponent<LivingBuilding>();
+        bare.workerPrefab = null;
+        Engine.RunSeconds(1);
+        Assert.True(bare.transform.Find("upgrade-marker-disabled").gameObject.activeSelf); // loaded to the end
+        Assert.Equal(2, workers.GetAllWorkers().Count);
+    }
+
+    [Fact]
     public void AGatheredCropGrowsBackThroughTheFieldsStagesInTheRestoreTime_FastOutputHalvesIt()
     {
         Boot(2, Start);
@@ -190,6 +208,21 @@ public class BuildingsTests : GameTest
         Publish(new PushPointsEvent { points = 100 });
         Publish(new StartSpellCmd { spellType = eSpellType.FAST_RESOURCES_OUTPUT, index = 4 });
         Assert.InRange(RunUntil(() => Crop() != null), 4.9f, 5.1f);
+    }
+
+    [Fact]
+    public void AProducingBuildingWithNoFoundationRunsItsCycleWithoutFailing()
+    {
+        Boot(2, Start);
+        var farm = Find<ProducingBuilding>("Level/farm");
+        farm.foundation = null; // none assigned, none found tagged
+        farm.StartProducing();
+        var log = new System.IO.StringWriter();
+        System.IO.TextWriter console = Console.Out;
+        Console.SetOut(log);
+        try { Engine.RunSeconds(12); } // farm__1's 10 s and more
+        finally { Console.SetOut(console); }
+        Assert.DoesNotContain("Exception", log.ToString());
     }
 
     [Fact]

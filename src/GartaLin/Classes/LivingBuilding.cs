@@ -38,8 +38,8 @@ namespace GartaLin.Classes
 		{
 			base.OnLevelInitialize ();
 
-			int dozingWorkersCount = FindObjectsOfType<WorkerEntity>().Where(x => x.workerType == workerPrefab.GetComponent<WorkerEntity>().workerType &&
-				(workerPrefab.GetComponent<WorkerEntity>().home == null || workerPrefab.GetComponent<WorkerEntity>().home == this))
+			int dozingWorkersCount = FindObjectsOfType<WorkerEntity>().Where(x => workerPrefab != null && x.workerType == workerPrefab.GetComponent<WorkerEntity>().workerType &&
+				(x.home == null || x.home == this))
 				.Count();
 			int toCreateCount = level - dozingWorkersCount;
 			for (int i=0;i<toCreateCount;i++)

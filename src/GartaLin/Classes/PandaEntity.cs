@@ -111,7 +111,7 @@ namespace GartaLin.Classes
 
 				GartaLin.Services.SoundManager.GetInstance().PlaySound("impossible_task");
 
-				GameObject blocker = path.GetBlockerObject();
+				GameObject blocker = path != null ? path.GetBlockerObject() : null;
 				if (blocker != null)
 				{
 					iTween.PunchScale(blocker, iTween.Hash("amount", Vector3.one * 0.3f));

@@ -229,7 +229,10 @@ namespace GartaLin.Classes
                     }
 
                     //Update state. Process line
-                    foundation.SetState(1.0f - (currentTime / restoreTime));
+                    if (foundation != null)
+                    {
+                        foundation.SetState(1.0f - (currentTime / restoreTime));
+                    }
 
                     if (currentTime <= 0.0f)
                     {
