@@ -47,7 +47,6 @@ namespace UnityEngine
         [SerializeField] int m_LayerCount = 1;
         [SerializeField] float[] m_LayerWeights;
         [SerializeField] float m_Speed = 1f;
-        public float playbackTime;
 
         Dictionary<int, float> floats = new Dictionary<int, float>();
         Dictionary<int, bool> bools = new Dictionary<int, bool>();

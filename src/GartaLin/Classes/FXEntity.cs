@@ -69,10 +69,10 @@ namespace GartaLin.Classes
             {
                 pSystems[i].Stop(true);
                 pSystems[i].Play(true);
-                if (shakeCamera)
-                {
-                    Camera.main.SendMessage("Shake", SendMessageOptions.DontRequireReceiver);
-                }
+            }
+            if (shakeCamera)
+            {
+                Camera.main.SendMessage("Shake", SendMessageOptions.DontRequireReceiver);
             }
         }
 

@@ -55,7 +55,7 @@ namespace GartaLin.Classes {
             var weight = float.MinValue;
 
             for (int i = 0; i < worker.mover.animator.layerCount; i++) {
-                if (weight > worker.mover.animator.GetLayerWeight(i)) {
+                if (weight <= worker.mover.animator.GetLayerWeight(i)) {
                     weight = worker.mover.animator.GetLayerWeight(i);
                     currentLayer = i;
                 }

@@ -29,7 +29,7 @@ namespace GartaLin.Classes
                 v[i].z = 1;
             }
 
-            float distance = Vector2.Distance(v[1], v[3]);
+            float distance = Vector2.Distance(v[0], v[3]);
 
             float w = Mathf.Lerp(0, distance, manaBarImage.fillAmount);
 

@@ -15,6 +15,7 @@ namespace GartaLin.Classes
 
         public override void Update()
         {
+            base.Update();
             timeout -= Time.deltaTime;
         }
 

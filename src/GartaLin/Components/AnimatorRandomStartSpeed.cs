@@ -12,7 +12,7 @@ namespace GartaLin.Components
         {
             var anim = GetComponent<Animator>();
 
-            anim.playbackTime = Random.Range(0f, maxRandomTime);
+            anim.Update(Random.Range(0f, maxRandomTime));
             anim.speed = Random.Range(1f - speedRandomAmount, 1f + speedRandomAmount);
         }
     }

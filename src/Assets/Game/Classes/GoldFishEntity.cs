@@ -69,7 +69,7 @@ namespace Assets.Game.Classes {
             }
 
 
-            var distance = Vector2.Distance(corners[1], corners[3]);
+            var distance = Vector2.Distance(corners[0], corners[3]);
 
             var w = Mathf.Lerp(0, distance, ui.fillAmount);
 
