@@ -69,6 +69,9 @@ public class MainMenuTests : GameTest
         Program.Run("tap " + W + "SFX"); // a released slider plays the test sound at its volume
         SoundManager.GetInstance().testMixer.audioMixer.GetFloat("TestVolume", out float test);
         Assert.Equal(-40f, (float)Math.Round(test, 3));
+        int sources = UnityEngine.Object.FindObjectsOfType<AudioSource>().Length;
+        for (int i = 0; i < 16; i++) { Program.Run("tap " + W + "SFX"); Program.Run("wait 1.1"); }
+        Assert.Equal(sources, UnityEngine.Object.FindObjectsOfType<AudioSource>().Length); // each test sound went back to the pool
         Program.Run("set " + W + "Sound false");
         Assert.Equal((-80f, -80f), Mixer());
     }

@@ -39,6 +39,8 @@ namespace GartaLin.Services
             s.GetSource().outputAudioMixerGroup = testMixer;
             s.GetSource().loop = false;
             s.GetSource().Play();
+
+            playingSounds.Add(s);
         }
 
         public static SoundManager GetInstance()
