@@ -74,6 +74,8 @@ public class MainMenuTests : GameTest
         Assert.Equal(sources, UnityEngine.Object.FindObjectsOfType<AudioSource>().Length); // each test sound went back to the pool
         Program.Run("set " + W + "Sound false");
         Assert.Equal((-80f, -80f), Mixer());
+        Program.Run("set " + W + "Sound true");
+        Assert.Equal((-20f, -40f), Mixer());
     }
 
     static (float, float) Mixer()

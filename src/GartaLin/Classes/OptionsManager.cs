@@ -75,6 +75,11 @@ namespace GartaLin.Classes
 					GartaLin.Services.SoundManager.GetInstance().musicMixer.audioMixer.SetFloat("MusicVolume", -80);
 					GartaLin.Services.SoundManager.GetInstance().sfxMixer.audioMixer.SetFloat("SFXVolume", -80);
 				}
+				else
+				{
+					GartaLin.Services.SoundManager.GetInstance().musicMixer.audioMixer.SetFloat("MusicVolume", PreprocessVolume(MusicVolume / 100f));
+					GartaLin.Services.SoundManager.GetInstance().sfxMixer.audioMixer.SetFloat("SFXVolume", PreprocessVolume(SFXVolume / 100f));
+				}
 			}
 		}
 
