@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using GartaLin;
+using GartaLin.Components;
 using uFrame.Kernel;
 using UnityEngine;
 using Xunit;
@@ -50,6 +51,17 @@ public class LevelTests : GameTest
         Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(log, "Load scene level1").Count);
         Assert.Contains("LevelSkipped {level=1}", log);
         Assert.DoesNotContain("level2 is not an interactable button", log);
+    }
+
+    [Fact]
+    public void TheBriefingShownAgainShowsEachGoal()
+    {
+        Boot(1, "wait 4");
+        var briefing = Find<UIBriefingPanel>("Kernel/UICanvas/Core/ui-briefing-panel");
+        briefing.ShowWithCallback(null, "", "", new[] { "a" });
+        briefing.Close();
+        briefing.ShowWithCallback(null, "", "", new[] { "a", "b", "c" });
+        Assert.True(briefing.transform.Find("main_container/container/goals/goal2").gameObject.activeSelf);
     }
 
     [Fact]

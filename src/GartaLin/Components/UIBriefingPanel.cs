@@ -44,6 +44,7 @@ namespace GartaLin.Components
 			for (int i = 0; i < transform.childCount; i++)
 			{
 				if(i < goals.Length){
+					transform.GetChild(i).gameObject.SetActive(true);
 					transform.GetChild(i).GetComponentInChildren<Text>(true).text = goals[i];
 				}
 				else{
