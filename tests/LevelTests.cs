@@ -54,7 +54,7 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void TheBriefingShownAgainShowsEachGoal()
+    public void TheBriefingShownAgainShowsEachGoal_TheOptionsWindowOpenedWithoutItsFramePopsNoOther()
     {
         Boot(1, "wait 4");
         var briefing = Find<UIBriefingPanel>("Kernel/UICanvas/Core/ui-briefing-panel");
@@ -62,6 +62,11 @@ public class LevelTests : GameTest
         briefing.Close();
         briefing.ShowWithCallback(null, "", "", new[] { "a", "b", "c" });
         Assert.True(briefing.transform.Find("main_container/container/goals/goal2").gameObject.activeSelf);
+        InputService input = Service<InputService>();
+        input.Push("pause");
+        UIOptionsWindow.instance.Show();
+        UIOptionsWindow.instance.Discard();
+        Assert.Equal("pause", input.GetCurrentFrame());
     }
 
     [Fact]

@@ -88,8 +88,8 @@ namespace GartaLin.Components
 
 		public void ShowInGame()
 		{
-			// Only this entry point pushes the "options" input context. Hide pops one context
-			// whenever it runs, however the window was opened.
+			// Only this entry point pushes the "options" input context; Hide pops it only when it is
+			// the current one, so a window opened with Show leaves the other contexts alone.
 			uFrameKernel.Container.Resolve<InputService>().Push("options");
 			Show();
 		}
@@ -101,7 +101,7 @@ namespace GartaLin.Components
             if(uFrameKernel.Container != null)
 			{
                 InputService inputService = uFrameKernel.Container.Resolve<InputService>();
-                if (inputService != null)
+                if (inputService != null && inputService.GetCurrentFrame() == "options")
                     inputService.Pop();
             }
 			
