@@ -160,6 +160,8 @@ namespace GartaLin.Services
 
         public IEnumerator WinCoroutine()
         {
+            isFinishAnimationComplete = false;
+
             var scene = GameObject.FindObjectOfType<Cutscene>();
             if (scene != null)
             {
@@ -250,6 +252,7 @@ namespace GartaLin.Services
                     yield return new WaitForSeconds(0.4f);
                 }
             }
+            unlockedAchievements.Clear();
 
             Debug.Log("Current game mode is: " + gameMode + " stars count: " + starsCount);
             uiWinPanel.ShowAdvanced(starsCount, time, points, realTime);
