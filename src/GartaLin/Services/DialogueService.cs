@@ -71,7 +71,7 @@ namespace GartaLin.Services
                 }
             }
 
-            if (showQueue.Count > 0)
+            if (showQueue.Count > 0 && !panelTransform.gameObject.activeSelf)
             {
                 ShowTooltip(showQueue[0].icon, showQueue[0].text, showQueue[0].p, addInputLayer);
                 showQueue.RemoveAt(0);
