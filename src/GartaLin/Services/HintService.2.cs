@@ -99,7 +99,7 @@ namespace GartaLin.Services
             Resource[] stack = cmd.overrideStack == null ? cmd.target.GetStack() : cmd.overrideStack;
 
 
-            if (string.IsNullOrEmpty(header) && !cmd.showHeader)
+            if (string.IsNullOrEmpty(header) || !cmd.showHeader)
             {
                 headerTransform.gameObject.SetActive(false);
             }
