@@ -329,6 +329,7 @@ namespace GartaLin.Services
             int currentLevel = uFrameKernel.Container.Resolve<LevelSettingsService>().currentLevel;
 
             File.WriteAllBytes(PathUtils.GetPath(string.Format("../Guides/{0}_{1}.png", currentLevel, currentGuide)), texture.EncodeToPNG());
+            Destroy(texture);
 
             for (int i = 0; i < rectangles.Count; i++)
             {
