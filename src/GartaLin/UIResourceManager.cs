@@ -39,7 +39,7 @@ namespace GartaLin
             {
                 foreach (var r in x.resources)
                 {
-                    var idx = (int)r.Type;
+                    var idx = Array.FindIndex(uiSlots, slot => slot.rType == r.Type);
                     if (idx > -1 && idx < uiSlots.Length)
                     {
                         if (r.Count > 0)
@@ -54,7 +54,7 @@ namespace GartaLin
             {
                 foreach (var r in x.resources)
                 {
-                    var idx = (int)r.Type;
+                    var idx = Array.FindIndex(uiSlots, slot => slot.rType == r.Type);
                     if (idx > -1 && idx < uiSlots.Length)
                     {
                         if (r.Count > 0)
