@@ -162,6 +162,7 @@ namespace GartaLin.Services
 
             arrow.transform.localScale = Vector3.one * scale;
             arrow.transform.position = target.GetHintPosition();
+            arrow.transform.localRotation = Quaternion.identity;
 
             SpriteRenderer sr = arrow.GetComponentInChildren<SpriteRenderer>();
 
@@ -196,6 +197,7 @@ namespace GartaLin.Services
             if (arrowDictionary.ContainsKey(guid))
             {
                 var arrow = arrowDictionary[guid];
+                arrowDictionary.Remove(guid);
                 SpriteRenderer sr = arrow.GetComponentInChildren<SpriteRenderer>();
 
                 sr.color = Color.white;
@@ -217,7 +219,6 @@ namespace GartaLin.Services
                 }
 
                 poolService.Release(arrow);
-                arrowDictionary.Remove(guid);
             }
         }
 
@@ -255,7 +256,7 @@ namespace GartaLin.Services
                 if (i % 2 == 0)
                 {
                     var scl = fstep.transform.localScale;
-                    scl.x *= -1;
+                    scl.x = -Mathf.Abs(scl.x);
                     fstep.transform.localScale = scl;
                 }
                 else
