@@ -11,7 +11,7 @@ using Xunit;
 
 /// <summary>Thieves, ravens, walkers, ambient life, sound, hints, tutorial, dialogues, cutscenes and FSM actions on level3
 /// (J24, J26, J34-J40), then the rules they rest on: the thief's target, the raven's hits against time, the animals' timing,
-/// the guard's bell, FSM transitions on game events, dialogue nodes, the tutorial's input filter, the hint's shortfalls.</summary>
+/// the guard's bell, the cleaner's animation events, FSM transitions on game events, dialogue nodes, the tutorial's input filter, the hint's shortfalls.</summary>
 public class LifeTests : GameTest
 {
     /// <summary>Briefing closed and the level started; the intro dialogue is up.</summary>
@@ -241,6 +241,15 @@ public class LifeTests : GameTest
         Engine.RunSeconds(40);
         Assert.True(Vector2.Distance(new Vector2(50, 60), guard.transform.position) < 0.01f, guard.transform.position.ToString());
         Assert.Null(GameObject.Find("Level/fallen-tree"));
+    }
+
+    [Fact]
+    public void TheCleanerTakesAnAnimationEventBeforeHisFirstStone_AndStillClearsIt()
+    {
+        Boot(3, "wait 1");
+        Find<CharacterPathCleaner>("Level/cleaner").OnAnimatorEvent("hit"); // no stone to pass it to yet
+        Engine.RunSeconds(40);
+        Assert.Null(GameObject.Find("Level/stone"));
     }
 
     [Fact]

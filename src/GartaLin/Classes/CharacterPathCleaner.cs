@@ -24,7 +24,10 @@ namespace GartaLin.Classes
         public override void OnAnimatorEvent(string ev)
         {
             base.OnAnimatorEvent(ev);
-			currentTask.OnWorkerAnimatorEvent(ev);
+			if (currentTask != null)
+			{
+				currentTask.OnWorkerAnimatorEvent(ev);
+			}
 		}
 
 		public void OnPathLoaded()
