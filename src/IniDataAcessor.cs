@@ -39,11 +39,12 @@ public class IniDataAcessor
     /// include, then follows includeSection's own include. For A include=B and B include=C, A first
     /// receives B's keys, then those keys of C that neither A nor B supplied. A section's own keys
     /// therefore win over included ones, and nearer includes win over farther ones. An include that
-    /// names no section adds nothing.
+    /// names no section, or one already in the chain, adds nothing.
     /// </summary>
-    public void RecursiveProcessIncludes(SectionData section, string includeSection)
+    public void RecursiveProcessIncludes(SectionData section, string includeSection, HashSet<string> visited = null)
     {
-        if (!data.Sections.ContainsSection(includeSection))
+        visited = visited ?? new HashSet<string> { section.SectionName };
+        if (!data.Sections.ContainsSection(includeSection) || !visited.Add(includeSection))
         {
             return;
         }
@@ -56,10 +57,11 @@ public class IniDataAcessor
             }
         }
 
-        // Recursion ends at the first section in the chain that has no include key.
+        // Recursion ends at the first section in the chain that has no include key, or whose
+        // include is already in the chain.
         if (data[includeSection].ContainsKey("include"))
         {
-            RecursiveProcessIncludes(section, data[includeSection]["include"]);
+            RecursiveProcessIncludes(section, data[includeSection]["include"], visited);
         }
     }
 
