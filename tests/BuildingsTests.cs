@@ -131,15 +131,6 @@ public class BuildingsTests : GameTest
 
     // ---- the rules, in this process on the real level
 
-    /// <summary>Runs frames until DONE holds, at most SECONDS; the seconds it took.</summary>
-    static float RunUntil(Func<bool> done, float seconds = 30)
-    {
-        float t = 0;
-        for (; !done() && t < seconds; t += Engine.FrameTime) Engine.Frame();
-        Assert.True(done(), "not within " + seconds + " s");
-        return t;
-    }
-
     [Fact]
     public void EachLevelCostsItsPriceOnTheOrderUpToTheCap_ThenNothingMoreIsOffered()
     {
@@ -217,12 +208,7 @@ public class BuildingsTests : GameTest
         var farm = Find<ProducingBuilding>("Level/farm");
         farm.foundation = null; // none assigned, none found tagged
         farm.StartProducing();
-        var log = new System.IO.StringWriter();
-        System.IO.TextWriter console = Console.Out;
-        Console.SetOut(log);
-        try { Engine.RunSeconds(12); } // farm__1's 10 s and more
-        finally { Console.SetOut(console); }
-        Assert.DoesNotContain("Exception", log.ToString());
+        Assert.DoesNotContain("Exception", Log(() => Engine.RunSeconds(12))); // farm__1's 10 s and more
     }
 
     [Fact]

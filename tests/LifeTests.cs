@@ -278,7 +278,7 @@ public class LifeTests : GameTest
         firewood.ToggleEnabled(true);
         var tasks = Service<TaskService>();
         Assert.True(tasks.TryPushTask(firewood));
-        for (int i = 0; i < 3000 && tasks.GetTaskForTarget(firewood).status != Task.eTaskStatus.RUNNING; i++) Engine.Frame();
+        RunUntil(() => tasks.GetTaskForTarget(firewood).status == Task.eTaskStatus.RUNNING, 50);
         thief.brain.Reset();
         thief.mover.Clear();
         thief.transform.position = firewood.GetEntryPoint(0);

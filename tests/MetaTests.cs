@@ -212,12 +212,7 @@ public class MetaTests : GameTest
 
     static string Console(string line)
     {
-        var log = new StringWriter();
-        TextWriter old = System.Console.Out;
-        System.Console.SetOut(log);
-        try { WBConsole.ExecuteLine(line); }
-        finally { System.Console.SetOut(old); }
-        return log.ToString();
+        return Log(() => WBConsole.ExecuteLine(line));
     }
 
     /// <summary>The rules of data/StreamingAssets/data/achievements.xml in the level's AchievementService (internal: reached by name).</summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using GartaLin;
@@ -293,12 +292,7 @@ public class OrdersTests : GameTest
     /// <summary>What "show PATH" prints, in this process.</summary>
     static string Show(string path)
     {
-        var output = new StringWriter();
-        TextWriter console = Console.Out;
-        Console.SetOut(output);
-        try { Program.Run("show " + path); }
-        finally { Console.SetOut(console); }
-        return output.ToString();
+        return Log(() => Program.Run("show " + path));
     }
 
     [Fact]
@@ -337,7 +331,7 @@ public class OrdersTests : GameTest
         Publish(new PathRemoveObjectLinkCmd { target = GameObject.Find("Level/tree") });
         bush.restoreTime = 0;
         Assert.True(tasks.TryPushTask(bush));
-        for (int i = 0; i < 3000 && tasks.GetTaskForTarget(bush) != null; i++) Engine.Frame();
+        RunUntil(() => tasks.GetTaskForTarget(bush) == null, 50);
         Engine.RunSeconds(0.1f);
         Assert.Equal(ResourceRestoreable.eState.READY, bush.state);
 
@@ -361,9 +355,8 @@ public class OrdersTests : GameTest
         {
             bool Looping() { return SoundManager.GetInstance().playingSounds.Any(a => a.GetSource().loop && a.GetSource().isPlaying); }
             Assert.True(tasks.TryPushTask(tree));
-            for (int i = 0; i < 3000 && !Looping(); i++) Engine.Frame();
-            Assert.True(Looping()); // while the oak is felled
-            for (int i = 0; i < 3000 && tasks.GetTaskForTarget(tree) != null; i++) Engine.Frame();
+            RunUntil(Looping, 50); // while the oak is felled
+            RunUntil(() => tasks.GetTaskForTarget(tree) == null, 50);
             Assert.False(Looping());
         }
         finally { ConfigDatabase.instance = null; } // the next boot reads the tables afresh

@@ -142,6 +142,26 @@ public abstract class GameTest : IDisposable
         return new Vector2(float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture), float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture));
     }
 
+    /// <summary>Runs frames until DONE holds, at most SECONDS; the seconds it took.</summary>
+    protected static float RunUntil(Func<bool> done, float seconds = 30)
+    {
+        float t = 0;
+        for (; !done() && t < seconds; t += Engine.FrameTime) Engine.Frame();
+        Assert.True(done(), "not within " + seconds + " s");
+        return t;
+    }
+
+    /// <summary>What RUN prints to the log, in this process.</summary>
+    protected static string Log(Action run)
+    {
+        var log = new StringWriter();
+        TextWriter old = Console.Out;
+        Console.SetOut(log);
+        try { run(); }
+        finally { Console.SetOut(old); }
+        return log.ToString();
+    }
+
     protected static T Service<T>() where T : class { return uFrameKernel.Container.Resolve<T>(); }
 
     protected static T Find<T>(string path) where T : Component { return GameObject.Find(path).GetComponent<T>(); }
