@@ -108,11 +108,11 @@ namespace GartaLin.Classes {
 			SetIsAvailable(uFrame.Kernel.uFrameKernel.Container.Resolve<ResourceManager>().HasResources(require));
 		}
 
-		public virtual void SetIsAvailable (bool flag)
+		public virtual void SetIsAvailable (bool isAvailable)
 		{
 			if (upgradeMarkerDisabled != null && upgradeMarkerEnabled != null) {
-				upgradeMarkerEnabled.gameObject.SetActive(flag && level < maxLevel);			
-				upgradeMarkerDisabled.gameObject.SetActive(!flag && level < maxLevel);			
+				upgradeMarkerEnabled.gameObject.SetActive(isAvailable && level < maxLevel);			
+				upgradeMarkerDisabled.gameObject.SetActive(!isAvailable && level < maxLevel);			
 			}
 		}
 

@@ -142,9 +142,9 @@ namespace GartaLin.Classes {
 			}
 		}
 
-		public void Pause (bool toggle)
+		public void Pause (bool paused)
 		{
-			isPaused = toggle;
+			isPaused = paused;
 		}
 
 		public override void OnTaskFinished ()

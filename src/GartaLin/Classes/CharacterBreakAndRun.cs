@@ -30,14 +30,14 @@ namespace GartaLin.Classes
 			{
 				if (targets[i] != null)
 				{
-					ResourceRepairable r = targets[i].GetComponent<ResourceRepairable>();
-					if (r != null)
+					ResourceRepairable repairable = targets[i].GetComponent<ResourceRepairable>();
+					if (repairable != null)
 					{
-						r.LevelDown();
+						repairable.LevelDown();
 
 						cmd = new PlayFXCmd()
 						{
-							position = r.GetFXPosition(),
+							position = repairable.GetFXPosition(),
 							fxName = "fx-barrier-big-fin"
 						};
 						Publish(cmd);
@@ -61,22 +61,22 @@ namespace GartaLin.Classes
 			}
 			mover.LookAt(transform.position + Vector3.down);
 			brain.PushTask(new CharacterTaskTimeout(1.3f));
-			brain.PushTask(new CharacterFunctionTask(x1 =>
+			brain.PushTask(new CharacterFunctionTask(x =>
 			{
 				GetComponent<Animator>().SetBool("action", true);
 			}));
 			brain.PushTask(new CharacterTaskTimeout(1.0f));
-			brain.PushTask(new CharacterFunctionTask(x1 =>
+			brain.PushTask(new CharacterFunctionTask(x =>
 			{
 				Hit();
 			}));
 			brain.PushTask(new CharacterTaskTimeout(0.3f));
-			brain.PushTask(new CharacterFunctionTask(x1 =>
+			brain.PushTask(new CharacterFunctionTask(x =>
 			{
 				GetComponent<Animator>().SetBool("action", false);
 			}));
 			brain.PushTask(new CharacterTaskMoveTo(exitTarget, 0));
-			brain.PushTask(new CharacterFunctionTask(x1 =>
+			brain.PushTask(new CharacterFunctionTask(x =>
 			{
 				foreach (GameObject door in doors)
 				{

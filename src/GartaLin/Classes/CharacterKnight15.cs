@@ -50,32 +50,32 @@ namespace GartaLin.Classes
 		{
 			mover.LookAt(transform.position + Vector3.down);
 			brain.PushTask(new CharacterTaskTimeout(0.8f));
-			brain.PushTask(new CharacterFunctionTask(x1 =>
+			brain.PushTask(new CharacterFunctionTask(x =>
 			{
 				GetComponent<Animator>().SetBool("action", true);
 			}));
 			brain.PushTask(new CharacterTaskTimeout(1.0f));
-			brain.PushTask(new CharacterFunctionTask(x1 =>
+			brain.PushTask(new CharacterFunctionTask(x =>
 			{
 				Hit();
 			}));
 			brain.PushTask(new CharacterTaskTimeout(0.3f));
-			brain.PushTask(new CharacterFunctionTask(x1 =>
+			brain.PushTask(new CharacterFunctionTask(x =>
 			{
 				GetComponent<Animator>().SetBool("action", false);
 			}));
 
 			for (int i = 0; i < targets.Length; i++)
 			{
-				var aa = new PathRequestEvent()
+				var request = new PathRequestEvent()
 				{
 					from = gameObject,
 					to = targets[i]
 				};
-				Publish(aa);
-				if (aa.result != null && aa.result.IsValid())
+				Publish(request);
+				if (request.result != null && request.result.IsValid())
 				{
-					List<GameObject> objectsList = aa.result.GetAllBlockerObjects();
+					List<GameObject> objectsList = request.result.GetAllBlockerObjects();
 					for (int j = 0; j < objectsList.Count; j++)
 					{
 						GameObject obstacle = objectsList[j];
@@ -83,25 +83,25 @@ namespace GartaLin.Classes
 						{
 							var target = obstacle.GetComponent<ITaskTarget>();
 							brain.PushTask(new CharacterTaskMoveTo(obstacle, 0));
-							brain.PushTask(new CharacterFunctionTask(x2 =>
+							brain.PushTask(new CharacterFunctionTask(x =>
 							{
 								isWaiting = true;
 								currentTask = target as ITaskTarget;
 							}));
-							brain.PushTask(new CharacterFunctionTask(x2 =>
+							brain.PushTask(new CharacterFunctionTask(x =>
 							{
 								this.GetComponent<Animator>().SetBool("action", true);
 
 							}));
-							brain.PushTask(new CharacterTaskWaitCondition(x2 =>
+							brain.PushTask(new CharacterTaskWaitCondition(x =>
 							{
 								return !isWaiting;
 							}));
-							brain.PushTask(new CharacterFunctionTask(x2 =>
+							brain.PushTask(new CharacterFunctionTask(x =>
 							{
 								this.GetComponent<Animator>().SetBool("action", false);
 							}));
-							brain.PushTask(new CharacterFunctionTask(x2 =>
+							brain.PushTask(new CharacterFunctionTask(x =>
 							{
 								((target as ResourceMapEntity)).SimulateTaskComplete();
 

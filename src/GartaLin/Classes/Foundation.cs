@@ -25,9 +25,9 @@ namespace GartaLin.Classes
             return base.Start();
         }
 
-        public void toggleFx(bool flag) {
+        public void toggleFx(bool isOn) {
             if (readyFX != null) {
-                if (flag)
+                if (isOn)
                     readyFX.StartEmission();
                 else
                     readyFX.StopEmission();

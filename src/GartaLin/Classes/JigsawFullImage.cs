@@ -8,9 +8,9 @@ using Random = UnityEngine.Random;
 namespace GartaLin.Classes {
     class JigsawFullImage : MonoBehaviour {
         public void Awake() {
-            var levelN = int.Parse(Application.loadedLevelName.Split('_')[1]);
+            var puzzleNumber = int.Parse(Application.loadedLevelName.Split('_')[1]);
 
-            var isCompleted = UserProfileManager.GetInstance().GetCurrentProfile().IsPuzzleCompleted(levelN);
+            var isCompleted = UserProfileManager.GetInstance().GetCurrentProfile().IsPuzzleCompleted(puzzleNumber);
 
             if (!isCompleted) {
                 var renderer = GetComponent<SpriteRenderer>();

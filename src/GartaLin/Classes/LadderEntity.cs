@@ -18,13 +18,13 @@ namespace GartaLin.Classes {
             base.OnPathLoaded();
             var path = uFrameKernel.Container.Resolve<PathService>();
 
-            var colliaedPoints = new RequestAnnouncedPointsCmd {
+            var request = new RequestAnnouncedPointsCmd {
                 target = gameObject
             };
 
-            Publish(colliaedPoints);
+            Publish(request);
 
-            attachedPoints = colliaedPoints.result;
+            attachedPoints = request.result;
         }
 
         public PathPoint GetOppositePoint(PathPoint point) {
@@ -33,15 +33,15 @@ namespace GartaLin.Classes {
 
         public void OnPathCompleted(Hashtable data) {
             var mover = data["mover"] as Mover;
-            var screwPoint = data["point"] as PathPoint;
+            var reachedPoint = data["point"] as PathPoint;
 
-            if (mover.NextPointIs(GetOppositePoint(screwPoint))) {
+            if (mover.NextPointIs(GetOppositePoint(reachedPoint))) {
                 mover.TogglePause(true);
 
 
                 mover.SkipPoint();
                 
-                StartCoroutine(_MoveOnLadder(mover.GetComponent<WorkerEntity>(),GetOppositePoint(screwPoint)));
+                StartCoroutine(_MoveOnLadder(mover.GetComponent<WorkerEntity>(),GetOppositePoint(reachedPoint)));
             }
         }
 
@@ -63,7 +63,7 @@ namespace GartaLin.Classes {
 
             if (worker.mover.animator.HasState(currentLayer, Animator.StringToHash("LadderUp")) && worker.mover.animator.HasState(currentLayer, Animator.StringToHash("LadderDown"))) {
 
-                bool haveBug = worker.mover.animator.GetFloat("have_bag") > 0.01;
+                bool haveBag = worker.mover.animator.GetFloat("have_bag") > 0.01;
 
                 var direction = (point.transform.position - worker.GetPosition());
                 direction.Normalize();
@@ -72,13 +72,13 @@ namespace GartaLin.Classes {
 
                 if (transform.localScale.x < 0) {
                     if (dot > 0) {
-                        if (haveBug) {
+                        if (haveBag) {
                             worker.mover.animator.CrossFade("LadderBagUp", 0, currentLayer);
                         } else {
                             worker.mover.animator.CrossFade("LadderUp", 0, currentLayer);
                         }
                     } else {
-                        if (haveBug) {
+                        if (haveBag) {
                             worker.mover.animator.CrossFade("LadderBagDown", 0, currentLayer);
                         } else {
                             worker.mover.animator.CrossFade("LadderDown", 0, currentLayer);
@@ -86,13 +86,13 @@ namespace GartaLin.Classes {
                     }
                 } else {
                     if (dot > 0) {
-                        if (haveBug) {
+                        if (haveBag) {
                             worker.mover.animator.CrossFade("LadderBagUpFlip", 0, currentLayer);
                         } else {
                             worker.mover.animator.CrossFade("LadderUpFlip", 0, currentLayer);
                         }
                     } else {
-                        if (haveBug) {
+                        if (haveBag) {
                             worker.mover.animator.CrossFade("LadderBagDownFlip", 0, currentLayer);
                         } else {
                             worker.mover.animator.CrossFade("LadderDownFlip", 0, currentLayer);

@@ -171,10 +171,10 @@ namespace GartaLin.Classes
 			return false;
 		}
 
-		public void SetSkin(int i)
+		public void SetSkin(int skinIndex)
 		{
 			foreach (var curWorker in allworkers) {
-				curWorker.SetSkinIndex(i);
+				curWorker.SetSkinIndex(skinIndex);
 			}
 		}
 	}

@@ -35,10 +35,10 @@ namespace GartaLin.Classes.AnimalActions
 
         private bool success;
 
-        public RavenStealing(float stealingTime, int count)
+        public RavenStealing(float stealingTime, int awayCount)
         {
             this.stealingTime = stealingTime;
-            this.awayCount = count;
+            this.awayCount = awayCount;
 
             this.timeout = 0f;
             this.count = 0;
@@ -153,11 +153,11 @@ namespace GartaLin.Classes.AnimalActions
                     // Hits past the limit are ignored, so count never goes past awayCount.
                     if(count >= awayCount) { break; }
                     currentState = eState.HIT;
-                    RavenBird hit = character as RavenBird;
-                    if (hit != null && !hit.hitAnimator.gameObject.activeSelf)
+                    RavenBird raven = character as RavenBird;
+                    if (raven != null && !raven.hitAnimator.gameObject.activeSelf)
                     {
                         HideAllStates();
-                        hit.hitAnimator.gameObject.SetActive(true);
+                        raven.hitAnimator.gameObject.SetActive(true);
                     }
                     count += 1;
                     break;
@@ -178,11 +178,11 @@ namespace GartaLin.Classes.AnimalActions
         private void EnableStealing()
         {
             currentState = eState.STEAL;
-            RavenBird steal = character as RavenBird;
-            if (steal != null && !steal.stealAnimator.gameObject.activeSelf)
+            RavenBird raven = character as RavenBird;
+            if (raven != null && !raven.stealAnimator.gameObject.activeSelf)
             {
                 HideAllStates();
-                steal.stealAnimator.gameObject.SetActive(true);
+                raven.stealAnimator.gameObject.SetActive(true);
             }
         }
     }

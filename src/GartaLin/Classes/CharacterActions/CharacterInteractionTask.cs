@@ -67,19 +67,19 @@ namespace GartaLin.Classes.CharacterActions {
 			character.sortingLayer = defaultVirtualSortingLayer;
 			if (task.slotIndex == 0 && !(task.target is BaseBuilding)) {
 				var produce = task.target.GetProduce();
-				var one = new Resource[produce.Length];
-				for (var i = 0; i < one.Length; i++) {
-					one[i] = produce[i].Clone();
+				var bag = new Resource[produce.Length];
+				for (var i = 0; i < bag.Length; i++) {
+					bag[i] = produce[i].Clone();
 				}
 				if (spellService.IsSpellRunning(GartaLin.Services.eSpellType.BAG_BONUS)) {
-					for (var i = 0; i < one.Length; i++) {
-						if (one[i].Type == Resource.eType.FOOD || one[i].Type == Resource.eType.GOLD || one[i].Type == Resource.eType.MATERIALS) {
-							one[i].Count += ConfigDatabase.instance.GetSection("globalsettings","global").GetInt("spell.bag_bonus.count", 1);
+					for (var i = 0; i < bag.Length; i++) {
+						if (bag[i].Type == Resource.eType.FOOD || bag[i].Type == Resource.eType.GOLD || bag[i].Type == Resource.eType.MATERIALS) {
+							bag[i].Count += ConfigDatabase.instance.GetSection("globalsettings","global").GetInt("spell.bag_bonus.count", 1);
 						}
 					}
 				}
-				if (one != null && one.Length > 0 && character is WorkerEntity) {
-					(character as WorkerEntity).SetCarrying(one);
+				if (bag != null && bag.Length > 0 && character is WorkerEntity) {
+					(character as WorkerEntity).SetCarrying(bag);
 				}
 			}
 			character.GetComponent<Animator>().SetBool("action", false);
