@@ -9,7 +9,7 @@ namespace GartaLin.Classes {
 
 	public class BaseBuilding : ResourceMapEntity {
 
-		public SpriteRenderer levelUpdatepriteRenderer;
+		public SpriteRenderer levelUpgradeSpriteRenderer;
 
 		
 		public int level = 0;
@@ -45,16 +45,16 @@ namespace GartaLin.Classes {
 			this.OnEvent<EventPathChanged>()
 				.Subscribe(OnPathChanged);
 
-			if(levelUpdatepriteRenderer != null)
+			if(levelUpgradeSpriteRenderer != null)
 			{
-				Color color = levelUpdatepriteRenderer.color;
+				Color color = levelUpgradeSpriteRenderer.color;
 				color.a = 0;
-				levelUpdatepriteRenderer.color = color;
-				levelUpdatepriteRenderer.sortingLayerID = SortingLayer.NameToID("SpriteUI");
+				levelUpgradeSpriteRenderer.color = color;
+				levelUpgradeSpriteRenderer.sortingLayerID = SortingLayer.NameToID("SpriteUI");
 
-				for(int i = 0 ; i < levelUpdatepriteRenderer.transform.childCount ; i ++)
+				for(int i = 0 ; i < levelUpgradeSpriteRenderer.transform.childCount ; i ++)
 				{
-					Transform child = levelUpdatepriteRenderer.transform.GetChild(i);
+					Transform child = levelUpgradeSpriteRenderer.transform.GetChild(i);
 					starsSpriteRenderers.Add(child.name, child.GetComponent<SpriteRenderer>());
 					SpriteRenderer star = child.GetComponent<SpriteRenderer>();
 					star.sortingLayerID = SortingLayer.NameToID("SpriteUI");
@@ -167,10 +167,10 @@ namespace GartaLin.Classes {
 			ResetConfig();
 			LoadConfig();
 			CheckIsAvailable();	
-			if(levelUpdatepriteRenderer != null && level != 0)
+			if(levelUpgradeSpriteRenderer != null && level != 0)
 			{
-				levelUpdatepriteRenderer.gameObject.SetActive(true);
-				StartCoroutine(LevelUpdradeAnimation());
+				levelUpgradeSpriteRenderer.gameObject.SetActive(true);
+				StartCoroutine(LevelUpgradeAnimation());
 			}
 		}
 
@@ -272,16 +272,16 @@ namespace GartaLin.Classes {
 			return Utils.Template._(description, dictionary);
 		}
 
-		IEnumerator LevelUpdradeAnimation()
+		IEnumerator LevelUpgradeAnimation()
 		{
-			Publish(new PlayFXCmd(){position = levelUpdatepriteRenderer.transform.position, fxName = "fx-build-up"});
-			Color color = levelUpdatepriteRenderer.color;
+			Publish(new PlayFXCmd(){position = levelUpgradeSpriteRenderer.transform.position, fxName = "fx-build-up"});
+			Color color = levelUpgradeSpriteRenderer.color;
 			float sumTime = 0;
 			while(sumTime <= 1)
 			{
 				sumTime += Time.deltaTime * 2f;
                 color.a = Mathf.Clamp01(sumTime);
-                levelUpdatepriteRenderer.color = color;
+                levelUpgradeSpriteRenderer.color = color;
 
 				for(int i=1; i<= level; i++)
 				{
@@ -304,7 +304,7 @@ namespace GartaLin.Classes {
 			{
 				sumTime += Time.deltaTime * 2f;
                 color.a = Mathf.Clamp01(1 - sumTime);
-                levelUpdatepriteRenderer.color = color;
+                levelUpgradeSpriteRenderer.color = color;
 
 				for(int i=1; i<= level; i++)
 				{

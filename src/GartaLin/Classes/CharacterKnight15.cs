@@ -12,7 +12,7 @@ namespace GartaLin.Classes
 		//---------
 		public GameObject cap;
 		//---
-		private ITaskTarget currentTask;
+		private ITaskTarget currentTarget;
 		bool isWaiting = true;
 		public override void Awake()
 		{
@@ -27,9 +27,9 @@ namespace GartaLin.Classes
 		public override void OnAnimatorEvent(string ev)
 		{
 			base.OnAnimatorEvent(ev);
-			if (currentTask != null)
+			if (currentTarget != null)
 			{
-				currentTask.OnWorkerAnimatorEvent(ev);
+				currentTarget.OnWorkerAnimatorEvent(ev);
 			}
 		}
 
@@ -86,7 +86,7 @@ namespace GartaLin.Classes
 							brain.PushTask(new CharacterFunctionTask(x =>
 							{
 								isWaiting = true;
-								currentTask = target as ITaskTarget;
+								currentTarget = target as ITaskTarget;
 							}));
 							brain.PushTask(new CharacterFunctionTask(x =>
 							{

@@ -10,7 +10,7 @@ namespace GartaLin.Classes
 	{
 		public GameObject[] targets;
 		//---
-		private ITaskTarget currentTask;
+		private ITaskTarget currentTarget;
 		public override void Awake()
 		{
 			base.Awake();
@@ -24,9 +24,9 @@ namespace GartaLin.Classes
         public override void OnAnimatorEvent(string ev)
         {
             base.OnAnimatorEvent(ev);
-			if (currentTask != null)
+			if (currentTarget != null)
 			{
-				currentTask.OnWorkerAnimatorEvent(ev);
+				currentTarget.OnWorkerAnimatorEvent(ev);
 			}
 		}
 
@@ -52,7 +52,7 @@ namespace GartaLin.Classes
 							brain.PushTask(new CharacterTaskMoveTo(obstacle, 0));
 							brain.PushTask(new CharacterFunctionTask(x =>
 							{
-								currentTask = target as ITaskTarget;
+								currentTarget = target as ITaskTarget;
 							}));
 							brain.PushTask(new CharacterFunctionTask(x =>
 							{

@@ -10,7 +10,7 @@ namespace GartaLin.Classes
 	{
 		public GameObject[] skipTriggers;
 		public GameObject[] targets;
-		private ITaskTarget currentTask;
+		private ITaskTarget currentTarget;
 		bool isWaiting = true;
 		public override void Awake()
 		{
@@ -53,9 +53,9 @@ namespace GartaLin.Classes
 		public override void OnAnimatorEvent(string ev)
 		{
 			base.OnAnimatorEvent(ev);
-			if (currentTask != null)
+			if (currentTarget != null)
 			{
-				currentTask.OnWorkerAnimatorEvent(ev);
+				currentTarget.OnWorkerAnimatorEvent(ev);
 			}
 		}
 
@@ -81,7 +81,7 @@ namespace GartaLin.Classes
 							brain.PushTask(new CharacterTaskMoveTo(obstacle, 0));
 							brain.PushTask(new CharacterFunctionTask(x =>
 							{
-								currentTask = target as ITaskTarget;
+								currentTarget = target as ITaskTarget;
 							}));
 							brain.PushTask(new CharacterFunctionTask(x =>
 							{

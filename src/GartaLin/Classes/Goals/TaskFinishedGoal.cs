@@ -8,7 +8,7 @@ namespace GartaLin.Classes.Goals {
 
         string[] guids;
 
-        List<string> dGuids;
+        List<string> remainingGuids;
 
         int count;
 
@@ -18,7 +18,7 @@ namespace GartaLin.Classes.Goals {
             guids = accessor.GetStringArray("param");
             count = guids.Length;
             ev = accessor.GetString("event", string.Empty);
-            dGuids = new List<string>(guids);
+            remainingGuids = new List<string>(guids);
         }
 
         public override bool IsComplete() {
@@ -32,9 +32,9 @@ namespace GartaLin.Classes.Goals {
         public override void OnEvent(string ev, object[] data) {
             base.OnEvent(ev, data);
             if (this.ev == ev.ToLower()) {
-                if (data.Length > 0 && data[0] is string && dGuids.Contains(data[0] as string)) {
+                if (data.Length > 0 && data[0] is string && remainingGuids.Contains(data[0] as string)) {
                     count--;
-                    dGuids.Remove(data[0] as string);
+                    remainingGuids.Remove(data[0] as string);
                 }
             }
         }
@@ -44,10 +44,10 @@ namespace GartaLin.Classes.Goals {
             var returns = new List<GameObject>();
 
             for (int i = 0; i < all.Length; i++) {
-                for (int j = 0; j < dGuids.Count; j++) {
+                for (int j = 0; j < remainingGuids.Count; j++) {
 
 
-                    if (all[i].guid == dGuids[j])
+                    if (all[i].guid == remainingGuids[j])
                         returns.Add(all[i].gameObject);
                 }
             }
