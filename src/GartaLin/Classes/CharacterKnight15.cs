@@ -86,7 +86,7 @@ namespace GartaLin.Classes
 							brain.PushTask(new CharacterFunctionTask(x =>
 							{
 								isWaiting = true;
-								currentTarget = target as ITaskTarget;
+								currentTarget = target;
 							}));
 							brain.PushTask(new CharacterFunctionTask(x =>
 							{
@@ -103,7 +103,7 @@ namespace GartaLin.Classes
 							}));
 							brain.PushTask(new CharacterFunctionTask(x =>
 							{
-								((target as ResourceMapEntity)).SimulateTaskComplete();
+								(target as ResourceMapEntity).SimulateTaskComplete();
 
 							}));
 						}

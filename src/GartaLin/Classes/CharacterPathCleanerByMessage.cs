@@ -81,7 +81,7 @@ namespace GartaLin.Classes
 							brain.PushTask(new CharacterTaskMoveTo(obstacle, 0));
 							brain.PushTask(new CharacterFunctionTask(x =>
 							{
-								currentTarget = target as ITaskTarget;
+								currentTarget = target;
 							}));
 							brain.PushTask(new CharacterFunctionTask(x =>
 							{
@@ -99,7 +99,7 @@ namespace GartaLin.Classes
 							}));
 							brain.PushTask(new CharacterFunctionTask(x =>
 							{
-								((target as ResourceMapEntity)).SimulateTaskComplete();
+								(target as ResourceMapEntity).SimulateTaskComplete();
 
 							}));
 						}

@@ -22,11 +22,10 @@ namespace GartaLin.Classes
                     return;
                 }
 
-                var go = well;
-                if (go != null)
+                if (well != null)
                 {
-                    go.SendMessage("PunchHighlight", SendMessageOptions.DontRequireReceiver);
-                    iTween.PunchScale(go, iTween.Hash("amount", Vector3.one * .1f));
+                    well.SendMessage("PunchHighlight", SendMessageOptions.DontRequireReceiver);
+                    iTween.PunchScale(well, iTween.Hash("amount", Vector3.one * .1f));
                 }
 
                 Publish(new ShowHintCmd

@@ -106,7 +106,7 @@ namespace GartaLin.Classes {
                 
                 var needStop = true;
                 
-                while ((needStop)) {
+                while (needStop) {
 
                     var normTime = worker.mover.animator.GetCurrentAnimatorStateInfo(currentLayer).normalizedTime;
                     if (normTime >= 1) {

@@ -93,7 +93,7 @@ namespace GartaLin.Classes
 
 		private void CreateWorker(int i)
 		{
-			GameObject worker = Object.Instantiate(workerPrefab, this.GetEntryPoint(0), Quaternion.identity) as GameObject;
+			GameObject worker = Object.Instantiate(workerPrefab, this.GetEntryPoint(0), Quaternion.identity);
 			worker.transform.parent = GameObject.Find("root").transform;
 			
 			worker.GetComponent<WorkerEntity>().home = this;

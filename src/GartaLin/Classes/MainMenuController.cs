@@ -85,11 +85,11 @@ namespace GartaLin.Classes
         public void Exit()
         {
             SoundManager.GetInstance().PlaySound("assign", false, -1f);
-            UIPromptWindow.instance.ShowPrompt(TR._("ui.mainmenu.prompt.sureexit"), new Action(() =>
+            UIPromptWindow.instance.ShowPrompt(TR._("ui.mainmenu.prompt.sureexit"), () =>
             {
                 Application.Quit();
 
-            }), new Action(() => { }));
+            }, () => { });
         }
     }
 }

@@ -95,7 +95,7 @@ namespace GartaLin.Classes
                 this.currentState = eState.EMPTY;
                 SetState(0);
                 base.OnTaskFinished();
-                base.gameObject.SendMessage("DisableHighlighting", SendMessageOptions.DontRequireReceiver);
+                gameObject.SendMessage("DisableHighlighting", SendMessageOptions.DontRequireReceiver);
             }
         }
     }
