@@ -49,7 +49,7 @@ namespace GartaLin.Classes
 
         IEnumerator _Init()
         {
-            PathService service = uFrame.Kernel.uFrameKernel.Container.Resolve<PathService>((string)null, false, new object[0]);
+            PathService service = uFrame.Kernel.uFrameKernel.Container.Resolve<PathService>();
             while (!service.IsReady())
             {
                 yield return null;

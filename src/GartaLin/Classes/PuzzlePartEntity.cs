@@ -17,7 +17,7 @@ namespace GartaLin.Classes
 
             this.OnEvent<LevelSettingsServiceLoadedEvent>().Subscribe(x =>
             {
-                var currLevelNum = uFrame.Kernel.uFrameKernel.Container.Resolve<LevelSettingsService>((string)null, false, new object[0]).currentLevel;
+                var currLevelNum = uFrame.Kernel.uFrameKernel.Container.Resolve<LevelSettingsService>().currentLevel;
 
                 partId = GetPartId(currLevelNum);
 

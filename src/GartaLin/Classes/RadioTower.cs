@@ -101,14 +101,14 @@ namespace GartaLin.Classes
 
 
 
-            this.taskService = uFrame.Kernel.uFrameKernel.Container.Resolve<TaskService>((string)null, false, new object[0]);
+            this.taskService = uFrame.Kernel.uFrameKernel.Container.Resolve<TaskService>();
         }
 
         public override void KernelLoaded()
         {
             base.KernelLoaded();
-            this.simplebarService = uFrame.Kernel.uFrameKernel.Container.Resolve<GartaLin.Services.SimplebarService>((string)null, false, new object[0]);
-            this.spellService = uFrame.Kernel.uFrameKernel.Container.Resolve<GartaLin.Services.SpellService>((string)null, false, new object[0]);
+            this.simplebarService = uFrame.Kernel.uFrameKernel.Container.Resolve<GartaLin.Services.SimplebarService>();
+            this.spellService = uFrame.Kernel.uFrameKernel.Container.Resolve<GartaLin.Services.SpellService>();
 
             fastResourcesOutputMultiplier = ConfigDatabase.instance.GetSection("globalsettings", "global").GetFloat("spell.fast_resources_output.multiplier", 1.0f);
 
