@@ -172,9 +172,9 @@ namespace GartaLin.Classes
 
 			set
 			{
-				string[] val = value.Split('x');
-				int width = int.Parse(val[0]);
-				int height = int.Parse(val[1]);
+				string[] size = value.Split('x');
+				int width = int.Parse(size[0]);
+				int height = int.Parse(size[1]);
 				UserProfileManager.storage["Resolution"] = value;
 
 			}
@@ -257,15 +257,15 @@ namespace GartaLin.Classes
 			for (int i = 0; i < properties.Length; i++)
 			{
 				var prop = properties[i];
-				var atrs = prop.GetCustomAttributes(typeof(BaseOption), true);                
-                for (int j = 0; j < atrs.Length; j++)
+				var attributes = prop.GetCustomAttributes(typeof(BaseOption), true);                
+                for (int j = 0; j < attributes.Length; j++)
 				{
-					var at = atrs[j];
-					if (at is BaseOption)
+					var attribute = attributes[j];
+					if (attribute is BaseOption)
 					{
-						if (string.IsNullOrEmpty(tag) || tag == (at as BaseOption).GetTag())
+						if (string.IsNullOrEmpty(tag) || tag == (attribute as BaseOption).GetTag())
 						{
-							result.Add(new OptionBinding(prop, at as BaseOption, type));
+							result.Add(new OptionBinding(prop, attribute as BaseOption, type));
 						}
 						else
 						{
@@ -285,10 +285,10 @@ namespace GartaLin.Classes
 				if (Fullscreen)
 				{
 					PlayerPrefs.SetInt("UnitySelectMonitor", newMonitorIndex);
-					Display mon = Display.displays[newMonitorIndex];
-					int w = mon.systemWidth;
-					int h = mon.systemHeight;
-					Resolution =  w + "x" + h;
+					Display display = Display.displays[newMonitorIndex];
+					int width = display.systemWidth;
+					int height = display.systemHeight;
+					Resolution =  width + "x" + height;
 				}
 			}
 			else
@@ -319,18 +319,18 @@ namespace GartaLin.Classes
 						switchIdx = 0;
 					}
 					PlayerPrefs.SetInt("UnitySelectMonitor", switchIdx);
-					Display mon = Display.displays[switchIdx];
-					int resWidth = mon.systemWidth;
-					int resHeight = mon.systemHeight;
+					Display display = Display.displays[switchIdx];
+					int resWidth = display.systemWidth;
+					int resHeight = display.systemHeight;
 					Resolution = resWidth + "x" + resHeight;
 
 					yield return SwitchDisplay(switchIdx);
 
 					switchIdx = idx;
 					PlayerPrefs.SetInt("UnitySelectMonitor", switchIdx);
-					mon = Display.displays[switchIdx];
-					resWidth = mon.systemWidth;
-					resHeight = mon.systemHeight;
+					display = Display.displays[switchIdx];
+					resWidth = display.systemWidth;
+					resHeight = display.systemHeight;
 					Resolution = resWidth + "x" + resHeight;
 
 					yield return SwitchDisplay(switchIdx);

@@ -20,7 +20,7 @@ namespace GartaLin.Classes
 
 		public override bool IsWorkAvailable()
 		{
-			TaskService ts = uFrame.Kernel.uFrameKernel.Container.Resolve<TaskService>();
+			TaskService taskService = uFrame.Kernel.uFrameKernel.Container.Resolve<TaskService>();
 			return base.IsWorkAvailable() && home != null;
 		}
 
@@ -39,9 +39,9 @@ namespace GartaLin.Classes
 			var result = base.IsOutlineAvailable();
 			if(result != eAvailableStatus.UNAVAILABLE)
 			{
-				TaskService ts = uFrame.Kernel.uFrameKernel.Container.Resolve<TaskService>();
+				TaskService taskService = uFrame.Kernel.uFrameKernel.Container.Resolve<TaskService>();
 				
-				var pathResult = ts.GetPathAvailableStatus(gameObject, home.gameObject);
+				var pathResult = taskService.GetPathAvailableStatus(gameObject, home.gameObject);
 				return pathResult;
 
 			}
@@ -50,25 +50,25 @@ namespace GartaLin.Classes
 
 		public override bool IsWorkAvailableForBot()
 		{
-			var path = new PathRequestEvent() { from = gameObject, to = home.gameObject };
+			var pathRequest = new PathRequestEvent() { from = gameObject, to = home.gameObject };
 
-			Publish(path);
+			Publish(pathRequest);
 
-			return base.IsWorkAvailableForBot() && path.result != null && path.result.IsValid() && !path.result.IsBlocked();
+			return base.IsWorkAvailableForBot() && pathRequest.result != null && pathRequest.result.IsValid() && !pathRequest.result.IsBlocked();
 		}
 
 		public override bool CanTransiteToPending()
 		{
-			TaskService ts = uFrame.Kernel.uFrameKernel.Container.Resolve<TaskService>();
+			TaskService taskService = uFrame.Kernel.uFrameKernel.Container.Resolve<TaskService>();
 
-			var path = new PathRequestEvent() { from = gameObject, to = home.gameObject };
+			var pathRequest = new PathRequestEvent() { from = gameObject, to = home.gameObject };
 
-			Publish(path);
+			Publish(pathRequest);
 
 
-			var res = path.result;
+			var res = pathRequest.result;
 
-			var status = ts.GetPathAvailableStatus(res);
+			var status = taskService.GetPathAvailableStatus(res);
 
 			Debug.Log(status);
 
@@ -79,20 +79,20 @@ namespace GartaLin.Classes
 		{
 			if (home == null) return eAvailableStatus.UNAVAILABLE;
 
-			TaskService ts = uFrame.Kernel.uFrameKernel.Container.Resolve<TaskService>();
+			TaskService taskService = uFrame.Kernel.uFrameKernel.Container.Resolve<TaskService>();
 
-			var pathResponse = new PathRequestEvent() { from = gameObject, to = home.gameObject };
+			var pathRequest = new PathRequestEvent() { from = gameObject, to = home.gameObject };
 
-			Publish(pathResponse);
+			Publish(pathRequest);
 
-			GartaLin.Classes.Path.Path path = pathResponse.result;
+			GartaLin.Classes.Path.Path path = pathRequest.result;
 
-			var isValid = pathResponse.result != null && pathResponse.result.IsValid() && !pathResponse.result.IsBlocked();
+			var isValid = pathRequest.result != null && pathRequest.result.IsValid() && !pathRequest.result.IsBlocked();
 			
 
 
 
-			var status = ts.GetPathAvailableStatus(path);
+			var status = taskService.GetPathAvailableStatus(path);
 
 			if(status == eAvailableStatus.UNAVAILABLE)
 			{

@@ -7,13 +7,13 @@ namespace GartaLin.Classes
     {
         public void OnPathCompleted(Hashtable data)
         {
-            var m = data["mover"] as Mover;
-            var p = data["point"] as PathPoint;
+            var mover = data["mover"] as Mover;
+            var point = data["point"] as PathPoint;
 
-            if (m.GetNextPoint() != null)
+            if (mover.GetNextPoint() != null)
             {
-                m.transform.position = m.GetNextPoint().GetPosition();
-                m.SkipPoint();
+                mover.transform.position = mover.GetNextPoint().GetPosition();
+                mover.SkipPoint();
             }
         }
     }

@@ -52,12 +52,12 @@ namespace GartaLin.Classes
 
             if (foundation == null)
             {
-                var f = GameObject.FindGameObjectsWithTag("Foundation").OrderBy(x => Vector3.Distance(x.transform.position, transform.position)).FirstOrDefault();
+                var nearestFoundation = GameObject.FindGameObjectsWithTag("Foundation").OrderBy(x => Vector3.Distance(x.transform.position, transform.position)).FirstOrDefault();
 
-                if (f != null)
+                if (nearestFoundation != null)
                 {
 
-                    foundation = f.GetComponent<Foundation>();
+                    foundation = nearestFoundation.GetComponent<Foundation>();
                 }
 
 

@@ -128,10 +128,10 @@ namespace GartaLin.Classes
             this.OnEvent<SetEnableEvent>().Subscribe(x =>
             {
                 if (guid == x.guid) return;
-                var cList = GetComponentsInChildren<Collider2D>(true);
-                for (int i = 0; i < cList.Length; i++)
+                var colliders = GetComponentsInChildren<Collider2D>(true);
+                for (int i = 0; i < colliders.Length; i++)
                 {
-                    cList[i].enabled = x.enabled;
+                    colliders[i].enabled = x.enabled;
                 }
             });
         }
@@ -257,10 +257,10 @@ namespace GartaLin.Classes
         {
             base.LoadConfig();
             workerType = (WorkerEntity.eWorkerType)Enum.Parse(typeof(WorkerEntity.eWorkerType), config.GetString("workertype", "WORKER"), true);
-            var rep = config.GetString("repairtext", string.Empty);
-            if (!string.IsNullOrEmpty(rep))
+            var configRepairText = config.GetString("repairtext", string.Empty);
+            if (!string.IsNullOrEmpty(configRepairText))
             {
-                repairText = rep;
+                repairText = configRepairText;
             }
             finalSound = config.GetString("soundfinal", string.Empty);
             hitSound = config.GetString("soundhit", string.Empty);
@@ -345,14 +345,14 @@ namespace GartaLin.Classes
             if (isEnabled)
             {
                 float timeOffset = Time.realtimeSinceStartup - latestClickTime;
-                TaskService tService = uFrameKernel.Container.Resolve<TaskService>();
-                Task currentTask = tService.GetTaskForTarget(this);
+                TaskService taskService = uFrameKernel.Container.Resolve<TaskService>();
+                Task currentTask = taskService.GetTaskForTarget(this);
 
                 if (currentTask == null)
                 {
                     latestClickTime = Time.realtimeSinceStartup;
 
-                    bool success = tService.TryPushTask(this);
+                    bool success = taskService.TryPushTask(this);
                     if (success)
                     {
                         PunchUp();
@@ -671,11 +671,11 @@ namespace GartaLin.Classes
                     if (tag.IndexOf(',') > -1)
                     {
                         var statTags = tag.Split(',');
-                        foreach (var stag in statTags)
+                        foreach (var statTag in statTags)
                         {
                             Publish(new AchievementCounterEvent()
                             {
-                                ev = string.Format("TASK_COMPLETED_{0}", stag).ToUpper(),
+                                ev = string.Format("TASK_COMPLETED_{0}", statTag).ToUpper(),
                                 count = 1
                             });
                         }

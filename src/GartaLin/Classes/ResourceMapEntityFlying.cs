@@ -41,8 +41,8 @@ namespace GartaLin.Classes
                 position = transform.position,
                 fxName = "fx-resources-gold"
             });
-            var wManager = uFrameKernel.Container.Resolve<GartaLin.Services.WorkerManager>();
-            var workers = wManager.GetWorkersForTaskTarget(this);
+            var workerManager = uFrameKernel.Container.Resolve<GartaLin.Services.WorkerManager>();
+            var workers = workerManager.GetWorkersForTaskTarget(this);
             if (workers.Length > 0)
             {
                 isLerpState = true;

@@ -87,8 +87,8 @@ namespace GartaLin.Classes
             var list = new List<Transform>();
             for (int i = 0; i < transform.childCount; i++)
             {
-                var t = transform.GetChild(i);
-                list.Add(t);
+                var child = transform.GetChild(i);
+                list.Add(child);
                 list[i].gameObject.SetActive(false);
             }
             stateTransforms = list.ToArray();

@@ -124,21 +124,21 @@ namespace GartaLin.Classes
                     UnityEngine.Debug.LogError("Transforms is null for: " + name);
                 }
                 float clipFactor = Mathf.Clamp01(1 - timeout / (restoreTime > 0f ? restoreTime : 0.01f));
-                int m = Mathf.RoundToInt((stateTransforms.Length - 2) * clipFactor);
+                int stateIndex = Mathf.RoundToInt((stateTransforms.Length - 2) * clipFactor);
 
                 for (int i = 0; i < stateTransforms.Length; i++)
                 {
-                    bool value = i == m;
+                    bool value = i == stateIndex;
                     if (stateTransforms[i].gameObject.activeSelf != value)
                         stateTransforms[i].gameObject.SetActive(value);
                 }
 
-                if (m == 1)
+                if (stateIndex == 1)
                 {
                     index++;
                 }
 
-                if (!string.IsNullOrEmpty(onRestoreFXEffect) && !started && m == 1 && (index > 10))
+                if (!string.IsNullOrEmpty(onRestoreFXEffect) && !started && stateIndex == 1 && (index > 10))
                 {
                     Publish(new PlayFXCmd
                     {

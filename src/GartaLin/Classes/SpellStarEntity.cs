@@ -21,19 +21,19 @@ namespace GartaLin.Classes
 
             Image manaBarImage = GameObject.FindObjectOfType<UISpellPanel>().fillImage;
 
-            Vector3[] v = new Vector3[4];
-            manaBarImage.rectTransform.GetWorldCorners(v);
+            Vector3[] corners = new Vector3[4];
+            manaBarImage.rectTransform.GetWorldCorners(corners);
 
-            for (int i = 0; i < v.Length; i++)
+            for (int i = 0; i < corners.Length; i++)
             {
-                v[i].z = 1;
+                corners[i].z = 1;
             }
 
-            float distance = Vector2.Distance(v[0], v[3]);
+            float distance = Vector2.Distance(corners[0], corners[3]);
 
-            float w = Mathf.Lerp(0, distance, manaBarImage.fillAmount);
+            float fillWidth = Mathf.Lerp(0, distance, manaBarImage.fillAmount);
 
-            Vector3 mpos = new Vector3(v[0].x + w, (v[0].y + v[1].y) / 2f, 0f);
+            Vector3 mpos = new Vector3(corners[0].x + fillWidth, (corners[0].y + corners[1].y) / 2f, 0f);
 
             Vector3 position = mpos;
 

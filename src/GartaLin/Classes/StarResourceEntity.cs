@@ -58,7 +58,7 @@ namespace GartaLin.Classes
         {
             spriteRenderer.sprite = spriteByType[(int)starType];
 
-            int s = Random.Range(0f, 1f) > 0.5f ? 1 : -1;
+            int direction = Random.Range(0f, 1f) > 0.5f ? 1 : -1;
             float x_pos = Random.Range(0.2f, 0.5f);
             float y_pos = Random.Range(0.5f, 1);
             float delta_y_pos = Random.Range(-1f, 0.1f);
@@ -69,8 +69,8 @@ namespace GartaLin.Classes
                "easetype", "easeOutBack",
                "path", new Vector3[] {
                         transform.position,
-                        transform.position + ( s * x_pos ) * Vector3.right + Vector3.up * y_pos,
-                        transform.position + ( s * x_pos ) * Vector3.right * 2f + delta_y_pos * Vector3.up
+                        transform.position + ( direction * x_pos ) * Vector3.right + Vector3.up * y_pos,
+                        transform.position + ( direction * x_pos ) * Vector3.right * 2f + delta_y_pos * Vector3.up
                }));
 
             iTween.ScaleTo(gameObject, iTween.Hash(

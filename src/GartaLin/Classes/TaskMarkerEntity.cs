@@ -34,9 +34,9 @@ namespace GartaLin.Classes
             }
         }
 
-        public void SetNormal(bool flag)
+        public void SetNormal(bool isNormal)
         {
-            spriteRenderer.sprite = flag ? this.normal : queued;
+            spriteRenderer.sprite = isNormal ? this.normal : queued;
         }
 
         public void SetIndex(int idx)

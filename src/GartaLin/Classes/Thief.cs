@@ -21,7 +21,7 @@ namespace GartaLin.Classes
         private Vector3 homePosition;
         private GameObject homeObject;
 
-        private Timer cTimer;
+        private Timer checkTimer;
         public float minCheckTimeout = 15f;
         public float maxCheckTimeout = 30f;
 
@@ -86,14 +86,14 @@ namespace GartaLin.Classes
         {
             if (state == eState.FREE && isThiefActivated)
             {
-                if (cTimer == null)
+                if (checkTimer == null)
                 {
-                    cTimer = new Timer(UnityEngine.Random.Range(minCheckTimeout, maxCheckTimeout));
+                    checkTimer = new Timer(UnityEngine.Random.Range(minCheckTimeout, maxCheckTimeout));
                 }
 
-                if (cTimer.Tick(-1f))
+                if (checkTimer.Tick(-1f))
                 {
-                    cTimer.Restart(UnityEngine.Random.Range(minCheckTimeout, maxCheckTimeout));
+                    checkTimer.Restart(UnityEngine.Random.Range(minCheckTimeout, maxCheckTimeout));
 
                     for (int i = 0; i < targets.Length; i++)
                     {

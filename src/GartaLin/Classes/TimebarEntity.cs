@@ -15,10 +15,10 @@ namespace GartaLin.Classes
 			target = null;
 		}
 
-		public void UpdateProgress(float val)
+		public void UpdateProgress(float progress)
 		{
-			val = Mathf.Clamp01(val);
-			fill.fillAmount = val;
+			progress = Mathf.Clamp01(progress);
+			fill.fillAmount = progress;
 		}
 
 		public override void OnPoolFetch ()

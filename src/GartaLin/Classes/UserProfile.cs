@@ -197,12 +197,12 @@ namespace GartaLin.Classes
 
         public void IncreaseCounter(string ev, int count)
         {
-            int cnt = 0;
+            int current = 0;
             if (storage.ContainsKey(ev))
             {
-                cnt = (int)storage[ev];
+                current = (int)storage[ev];
             }
-            storage[ev] = cnt + count;
+            storage[ev] = current + count;
         }
 
         /// <summary>

@@ -112,14 +112,14 @@ public class WorkerEntity : CharacterEntity
         base.OnDestroy();
     }
 
-    public void SetAlpha(float v)
+    public void SetAlpha(float alpha)
     {
         for (int i = 0; i < spriteRenderers.Length; i++)
         {
-            var c = spriteRenderers[i].color;
-            c.a = v;
+            var color = spriteRenderers[i].color;
+            color.a = alpha;
 
-            spriteRenderers[i].color = c;
+            spriteRenderers[i].color = color;
         }
     }
 
@@ -209,9 +209,9 @@ public class WorkerEntity : CharacterEntity
             brain.PushTask(new CharacterFunctionTask(character =>
             {
                 (character as WorkerEntity).workerStatus = eWorkerStatus.BUSY;
-                var a = character.GetComponent<Animator>();
-                a.SetBool("action", false);               
-                a.SetBool("dancing", true);
+                var characterAnimator = character.GetComponent<Animator>();
+                characterAnimator.SetBool("action", false);               
+                characterAnimator.SetBool("dancing", true);
             }));
 
             brain.PushTask(new CharacterTaskTimeout(UnityEngine.Random.Range(1, 2.5f)));
@@ -227,9 +227,9 @@ public class WorkerEntity : CharacterEntity
             }
             else
             {
-                var p = new PathRequestEvent() { from = FindObjectOfType<MainBuilding>().gameObject, to = exitObject.gameObject };
-                Publish(p);
-                if (p.result != null && p.result.IsValid() && !p.result.IsBlocked())
+                var pathRequest = new PathRequestEvent() { from = FindObjectOfType<MainBuilding>().gameObject, to = exitObject.gameObject };
+                Publish(pathRequest);
+                if (pathRequest.result != null && pathRequest.result.IsValid() && !pathRequest.result.IsBlocked())
                 {
                     brain.PushTask(new CharacterFunctionTask(character =>
                     {
@@ -250,16 +250,16 @@ public class WorkerEntity : CharacterEntity
                         brain.PushTask(new CharacterTaskEnterHome());
                         brain.PushTask(new CharacterFunctionTask(x =>
                         {
-                            var m = home.GetComponent<Mover>();
-                            if (m != null)
+                            var homeMover = home.GetComponent<Mover>();
+                            if (homeMover != null)
                             {
-                                m.MoveTo(exitObject.gameObject);
+                                homeMover.MoveTo(exitObject.gameObject);
                             }
                         }));
                         brain.PushTask(new CharacterTaskWaitCondition(x =>
                         {
-                            var m = home.GetComponent<Mover>();
-                            if (m == null || !m.IsHaveTarget())
+                            var homeMover = home.GetComponent<Mover>();
+                            if (homeMover == null || !homeMover.IsHaveTarget())
                             {
                                 return true;
                             }
@@ -682,14 +682,14 @@ public class WorkerEntity : CharacterEntity
 
     public virtual int GetSkinIndex()
     {
-        float v = float.MinValue;
+        float maxWeight = float.MinValue;
         int idx = 0;
         for (int i = 0; i < animator.layerCount; i++)
         {
-            if(v <= animator.GetLayerWeight(i))
+            if(maxWeight <= animator.GetLayerWeight(i))
             {
                 idx = i;
-                v = animator.GetLayerWeight(i);
+                maxWeight = animator.GetLayerWeight(i);
             }
         }
 

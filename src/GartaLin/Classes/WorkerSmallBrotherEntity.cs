@@ -13,9 +13,9 @@ namespace GartaLin.Classes
         {
             base.KernelLoaded();
 
-            int index = uFrame.Kernel.uFrameKernel.Container.Resolve<LevelSettingsService>().currentLevel;
+            int currentLevel = uFrame.Kernel.uFrameKernel.Container.Resolve<LevelSettingsService>().currentLevel;
 
-            if (index > 10)
+            if (currentLevel > 10)
             {
                 SetSkinIndex(1);
             }

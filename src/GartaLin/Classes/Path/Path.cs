@@ -107,15 +107,15 @@ namespace GartaLin.Classes.Path
 			if (walkPoints.Length < 1) return new Vector3[0];
 
 			var result = new List<Vector3>();
-			int wpi = 0;
-			Vector3 current = walkPoints[wpi];
-			while (wpi < walkPoints.Length - 1 && (wpi < 1 || points[wpi].GetObjectCount() == 0))
+			int walkPointIndex = 0;
+			Vector3 current = walkPoints[walkPointIndex];
+			while (walkPointIndex < walkPoints.Length - 1 && (walkPointIndex < 1 || points[walkPointIndex].GetObjectCount() == 0))
 			{
 				result.Add(current);
-				current = Vector3.MoveTowards(current, walkPoints[wpi + 1], step);
-				if(Vector2.Distance(current, walkPoints[wpi + 1]) < step)
+				current = Vector3.MoveTowards(current, walkPoints[walkPointIndex + 1], step);
+				if(Vector2.Distance(current, walkPoints[walkPointIndex + 1]) < step)
 				{
-					wpi++;
+					walkPointIndex++;
 				}
 			}
 			return result.ToArray();

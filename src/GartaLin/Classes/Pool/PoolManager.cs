@@ -44,9 +44,9 @@ namespace GartaLin.Classes.Pool
 
         public void Clear()
         {
-            foreach(var p in pools)
+            foreach(var pool in pools)
             {
-                p.Value.Clear();
+                pool.Value.Clear();
             }
 
             pools.Clear();
