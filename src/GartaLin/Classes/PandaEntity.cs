@@ -41,8 +41,7 @@ namespace GartaLin.Classes
 			{
 				TaskService taskService = uFrame.Kernel.uFrameKernel.Container.Resolve<TaskService>();
 				
-				var pathResult = taskService.GetPathAvailableStatus(gameObject, home.gameObject);
-				return pathResult;
+				return taskService.GetPathAvailableStatus(gameObject, home.gameObject);
 
 			}
 			return result;
@@ -66,9 +65,7 @@ namespace GartaLin.Classes
 			Publish(pathRequest);
 
 
-			var res = pathRequest.result;
-
-			var status = taskService.GetPathAvailableStatus(res);
+			var status = taskService.GetPathAvailableStatus(pathRequest.result);
 
 			Debug.Log(status);
 

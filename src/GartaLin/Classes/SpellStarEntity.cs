@@ -33,9 +33,7 @@ namespace GartaLin.Classes
 
             float fillWidth = Mathf.Lerp(0, distance, manaBarImage.fillAmount);
 
-            Vector3 mpos = new Vector3(corners[0].x + fillWidth, (corners[0].y + corners[1].y) / 2f, 0f);
-
-            Vector3 position = mpos;
+            Vector3 position = new Vector3(corners[0].x + fillWidth, (corners[0].y + corners[1].y) / 2f, 0f);
 
 
             Vector3 beginPosition = trail.transform.position;

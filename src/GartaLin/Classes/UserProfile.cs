@@ -121,9 +121,7 @@ namespace GartaLin.Classes
 
         public bool IsPuzzleCollected(string partId)
         {
-            bool expected = true;
-            bool result = storage.ContainsKey("puzzle_" + partId) && (bool)storage["puzzle_" + partId] == expected;
-            return result;
+            return storage.ContainsKey("puzzle_" + partId) && (bool)storage["puzzle_" + partId];
         }
 
         public bool IsPuzzleCompleted(int puzzleNumber)

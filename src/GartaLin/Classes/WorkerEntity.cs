@@ -391,10 +391,9 @@ public class WorkerEntity : CharacterEntity
         {
             idleTimer.Restart(UnityEngine.Random.Range(idleTimerMin, idleTimerMax));
 
-            var count = idleCount;
             try
             {
-                this.animator.SetFloat("idle_type", UnityEngine.Random.Range(0, count));
+                this.animator.SetFloat("idle_type", UnityEngine.Random.Range(0, idleCount));
                 this.animator.SetTrigger("idle");
             }
             catch(Exception)
