@@ -133,7 +133,7 @@ namespace GartaLin.Classes
 
 			brain.PushTask(new GartaLin.Classes.CharacterActions.CharacterFunctionTask((x) =>
 			{
-				(x as WorkerEntity).overrideMovingState = 2;
+				(x as WorkerEntity).overrideMovingState = (int)WorkerEntity.eMovingState.PANDA;
 				foreach (var spriteRenderer in spriteRenderers)
 				{
 					spriteRenderer.enabled = false;
