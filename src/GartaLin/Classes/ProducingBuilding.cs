@@ -10,7 +10,7 @@ namespace GartaLin.Classes
         public GameObject iceGameObject;
         public string specialSound;
 
-        public Vector3 fxSpellPisionon;
+        public Vector3 fxSpellPosition;
 
         public Foundation foundation;
 
@@ -119,7 +119,7 @@ namespace GartaLin.Classes
                     Publish(new GartaLin.Services.PlayFXCmd()
                     {
                         fxName = "fx-resources-fast",
-                        position = transform.position + (fxSpellPisionon.sqrMagnitude < 0.01f ? Vector3.up / 2.0f : fxSpellPisionon),
+                        position = transform.position + (fxSpellPosition.sqrMagnitude < 0.01f ? Vector3.up / 2.0f : fxSpellPosition),
                         owner = this,//Owner (who send/own this fx event)
                         timeout = 0
                     });
