@@ -19,10 +19,10 @@ namespace GartaLin.Components
 		}
 
 		public void ShowAdvanced(string achievementText){
-			string[] strings = achievementText.Split(new char[]{':'});
-			if(strings.Length > 1){
-				titleText.text = strings[0];
-				descriptionText.text = strings[1];
+			string[] parts = achievementText.Split(new char[]{':'});
+			if(parts.Length > 1){
+				titleText.text = parts[0];
+				descriptionText.text = parts[1];
 			}
 			Show();
 		}

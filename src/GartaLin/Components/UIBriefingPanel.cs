@@ -40,15 +40,15 @@ namespace GartaLin.Components
 			closeCallback = callback;
 			base.transform.Find("main_container/header_text").GetComponentInChildren<Text>(true).text = header;
 			base.transform.Find("main_container/container/discription").GetComponentInChildren<Text>(true).text = description;
-			Transform transform = base.transform.Find("main_container/container/goals");
-			for (int i = 0; i < transform.childCount; i++)
+			Transform goalsContainer = base.transform.Find("main_container/container/goals");
+			for (int i = 0; i < goalsContainer.childCount; i++)
 			{
 				if(i < goals.Length){
-					transform.GetChild(i).gameObject.SetActive(true);
-					transform.GetChild(i).GetComponentInChildren<Text>(true).text = goals[i];
+					goalsContainer.GetChild(i).gameObject.SetActive(true);
+					goalsContainer.GetChild(i).GetComponentInChildren<Text>(true).text = goals[i];
 				}
 				else{
-					transform.GetChild(i).gameObject.SetActive(false);
+					goalsContainer.GetChild(i).gameObject.SetActive(false);
 				}
 			}
 			Show();

@@ -14,20 +14,20 @@ namespace GartaLin.Components
 			disabled = transform.Find("disabled").gameObject;
 		}
 		
-		public void ToggleVisible(bool flag)
+		public void ToggleVisible(bool visible)
 		{
-			this.gameObject.SetActive(flag);
+			this.gameObject.SetActive(visible);
 		}
 
-		public void ToggleEnabled(bool flag)
+		public void ToggleEnabled(bool isEnabled)
 		{
 			if(enabled == null || disabled == null){
 				enabled = transform.Find("enabled").gameObject;
 				disabled = transform.Find("disabled").gameObject;
 			}
 			if(enabled != null && disabled != null){
-				enabled.SetActive(flag);
-				disabled.SetActive(!flag);
+				enabled.SetActive(isEnabled);
+				disabled.SetActive(!isEnabled);
 			}
 		}
 	}

@@ -20,7 +20,7 @@ namespace GartaLin.Components
     {
         public BaseGoal goal;
         
-        private Timer cTimer = new Timer(1, -1);
+        private Timer highlightTimer = new Timer(1, -1);
         private Text header;
         private Image normal;
         private Image check;
@@ -62,7 +62,7 @@ namespace GartaLin.Components
         public void Update()
         {
             rectTransform.localScale = Vector3.one;
-            if (isHighlight && cTimer.Tick())
+            if (isHighlight && highlightTimer.Tick())
             {
                 goal.OnHighlightTick();
             }

@@ -10,7 +10,7 @@ namespace GartaLin.Components
         UIHintResourceSlot[] slots;
         private ResourceManager _resourceManager;
         private WorkerManager _workerManager;
-        readonly Color mColor = new Color(36/255f, 9/255f, 1/255f, 255f);
+        readonly Color textColor = new Color(36/255f, 9/255f, 1/255f, 255f);
 
         public ResourceManager resourceManager
         {
@@ -44,7 +44,7 @@ namespace GartaLin.Components
             slot.gameObject.SetActive(true);
             slot.SetText("1");
             slot.SetIcon("Icons/SimpleResources/" + workerType.ToString().ToLower());
-            slot.SetTextColor(mColor);
+            slot.SetTextColor(textColor);
 
             if (!workerManager.IsHaveWorker(workerType))
             {
@@ -64,8 +64,8 @@ namespace GartaLin.Components
 
           void MarkBuilding(WorkerEntity.eWorkerType workerType)
         {
-            var arr = FindObjectsOfType<LivingBuilding>();
-            foreach (var livingBuilding in arr)
+            var buildings = FindObjectsOfType<LivingBuilding>();
+            foreach (var livingBuilding in buildings)
             {
                 
             }
@@ -84,7 +84,7 @@ namespace GartaLin.Components
                         slots[i].gameObject.SetActive(true);
                         slots[i].SetText("" + resources[i].Count);
                         slots[i].SetIcon("Icons/SimpleResources/" + resources[i].Type.ToString().ToLower());
-                        slots[i].SetTextColor(mColor);
+                        slots[i].SetTextColor(textColor);
 
                         if (checkResources)
                         {
@@ -110,7 +110,7 @@ namespace GartaLin.Components
                         slots[i].gameObject.SetActive(true);
                         slots[i].SetText("" + resources[i - 1].Count);
                         slots[i].SetIcon("Icons/SimpleResources/" + resources[i - 1].Type.ToString().ToLower());
-                        slots[i].SetTextColor(mColor);
+                        slots[i].SetTextColor(textColor);
 
                         if (checkResources)
                         {

@@ -98,15 +98,15 @@ namespace GartaLin.Components
 				this.fillImage.fillAmount = changed.points / 150.0f; // 150 points to fill bar
 			});
 
-			this.OnEvent<UISpellSlotSetActiveEvent>().Subscribe( mEvent => {
+			this.OnEvent<UISpellSlotSetActiveEvent>().Subscribe( setActiveEvent => {
 
-				if( slots.Length > mEvent.index )
+				if( slots.Length > setActiveEvent.index )
 				{
-					slots[mEvent.index].active.fillAmount = mEvent.isActive ? 0 : 1;
-					if( slots[mEvent.index].state != UISpellSlot.eState.RUNNING ) 
+					slots[setActiveEvent.index].active.fillAmount = setActiveEvent.isActive ? 0 : 1;
+					if( slots[setActiveEvent.index].state != UISpellSlot.eState.RUNNING ) 
 					{
-						slots[mEvent.index].SetState( mEvent.isActive ? UISpellSlot.eState.UNAVAILABLE : UISpellSlot.eState.AVAILABLE );
-						if( !mEvent.isActive )
+						slots[setActiveEvent.index].SetState( setActiveEvent.isActive ? UISpellSlot.eState.UNAVAILABLE : UISpellSlot.eState.AVAILABLE );
+						if( !setActiveEvent.isActive )
 							SoundManager.GetInstance().PlaySound( "bonus_ready" );
 					}
 				}
@@ -126,9 +126,9 @@ namespace GartaLin.Components
 				return;
 			});
 
-			this.OnEvent<UISpellSloDisableEvent>().Subscribe( mEvent => {
+			this.OnEvent<UISpellSloDisableEvent>().Subscribe( disableEvent => {
 
-				slots[mEvent.index].gameObject.SetActive( mEvent.isActive );
+				slots[disableEvent.index].gameObject.SetActive( disableEvent.isActive );
 				return;
 			});
 
@@ -142,18 +142,18 @@ namespace GartaLin.Components
 
 		private void AlignMedal( RectTransform medal, Vector2 anchoredPosition, Vector2 sizeDelta, float progress )
 		{
-			Vector2 _v2 = medal.anchoredPosition;
+			Vector2 position = medal.anchoredPosition;
 
 			if( this.workingMode == eSpellPanelMode.HORIZONTAL )
 			{
-				_v2.x = -(anchoredPosition.x - sizeDelta.x * progress);
-				medal.anchoredPosition = _v2;
+				position.x = -(anchoredPosition.x - sizeDelta.x * progress);
+				medal.anchoredPosition = position;
 			}
 			else 
 			{
-				_v2 = medal.anchoredPosition;
-				_v2.y = sizeDelta.y * progress + anchoredPosition.y;
-				medal.anchoredPosition = _v2;
+				position = medal.anchoredPosition;
+				position.y = sizeDelta.y * progress + anchoredPosition.y;
+				medal.anchoredPosition = position;
 			}
 		}
 

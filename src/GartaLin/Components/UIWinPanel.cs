@@ -98,9 +98,9 @@ namespace GartaLin.Components
                 });
 
                 if (currentLevel < 10) {
-                    string[] collection2 = {"ADJUST_EVENT_TOKEN_0", "ADJUST_EVENT_TOKEN_1", "ADJUST_EVENT_TOKEN_2", "ADJUST_EVENT_TOKEN_3", "ADJUST_EVENT_TOKEN_4", "ADJUST_EVENT_TOKEN_5", "ADJUST_EVENT_TOKEN_6", "ADJUST_EVENT_TOKEN_7", "ADJUST_EVENT_TOKEN_8", "ADJUST_EVENT_TOKEN_9" };
+                    string[] adjustEventTokens = {"ADJUST_EVENT_TOKEN_0", "ADJUST_EVENT_TOKEN_1", "ADJUST_EVENT_TOKEN_2", "ADJUST_EVENT_TOKEN_3", "ADJUST_EVENT_TOKEN_4", "ADJUST_EVENT_TOKEN_5", "ADJUST_EVENT_TOKEN_6", "ADJUST_EVENT_TOKEN_7", "ADJUST_EVENT_TOKEN_8", "ADJUST_EVENT_TOKEN_9" };
                 
-                    com.adjust.sdk.Adjust.trackEvent(new com.adjust.sdk.AdjustEvent(collection2[currentLevel]));
+                    com.adjust.sdk.Adjust.trackEvent(new com.adjust.sdk.AdjustEvent(adjustEventTokens[currentLevel]));
                     
                 }
                 else
@@ -112,8 +112,8 @@ namespace GartaLin.Components
                 }
             }
 
-            string _currentTime = this.FormatTime( realTime );
-            this.currentTimeText.text = Utils.Template._( TR._("ui.winpanel.currenttimetext"), new Dictionary<string, string>() { { "time", _currentTime } } );
+            string currentTime = this.FormatTime( realTime );
+            this.currentTimeText.text = Utils.Template._( TR._("ui.winpanel.currenttimetext"), new Dictionary<string, string>() { { "time", currentTime } } );
 
             Show();
             this.StartCoroutine(this.WinPanelShow( starCount, uFrameKernel.Container.Resolve<LevelTimeService>().GetTimePoints(), uFrameKernel.Container.Resolve<LevelTimeService>().GetResourcesPoints() ) );
@@ -134,12 +134,12 @@ namespace GartaLin.Components
 
         private IEnumerator _BlackFade()
         {
-            var group = transform.Find("black-panel").GetComponent<CanvasGroup>();
-            group.alpha = 0;
+            var blackPanel = transform.Find("black-panel").GetComponent<CanvasGroup>();
+            blackPanel.alpha = 0;
 
-            while (group.alpha < 1)
+            while (blackPanel.alpha < 1)
             {
-                group.alpha += Time.deltaTime * 0.5f;
+                blackPanel.alpha += Time.deltaTime * 0.5f;
                 yield return null;
             }
         }
