@@ -30,7 +30,7 @@ namespace GartaLin.Components
 			{
 				this.cachedWidth = Screen.width;
 				this.cachedHeight = Screen.height;
-				this.fitter.aspectRatio = Mathf.Clamp((float)this.cachedWidth / (float)this.cachedHeight, this.min, this.max);
+				this.fitter.aspectRatio = Mathf.Clamp((float)this.cachedWidth / this.cachedHeight, this.min, this.max);
 			}
 		}
 	}

@@ -9,7 +9,7 @@ namespace GartaLin.Components
 
 		private void Awake ()
 		{
-			GetComponent<Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(this.OnButtonClick));
+			GetComponent<Button>().onClick.AddListener(this.OnButtonClick);
 		}
 
 		private void OnButtonClick ()

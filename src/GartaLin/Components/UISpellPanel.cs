@@ -40,8 +40,7 @@ namespace GartaLin.Components
 
 		public Sprite GetSpellSprite( eSpellType spellType )
 		{
-			Sprite result = this.OnSprites.Where( x => x.name == spellType.ToString().ToLower() + "_on" ).FirstOrDefault();
-			return result;
+			return this.OnSprites.Where( x => x.name == spellType.ToString().ToLower() + "_on" ).FirstOrDefault();
 		}
 
 		public new void Awake()

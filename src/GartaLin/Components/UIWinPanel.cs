@@ -60,8 +60,7 @@ namespace GartaLin.Components
             while( sec.Length < 2 )
                 sec     = "0" + sec;
 
-            string _time = string.Format( "{0}:{1}", mins, sec );
-            return _time;
+            return string.Format( "{0}:{1}", mins, sec );
         }
 
         public void ShowAdvanced( int starCount, int time, int points, int realTime )
