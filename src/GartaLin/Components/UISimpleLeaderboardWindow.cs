@@ -46,7 +46,7 @@ namespace GartaLin.Components
 		{
 			// Exactly five rows are always written. The record array and all three column arrays
 			// need at least five entries, or an index out of range is thrown.
-			for (int i = 0; i < 5; ++i)
+			for (int i = 0; i < UILeaderboardWindow.c_min_rows; ++i)
 			{
 				profileColumn[i].text = records[i].profile;
 				// The same current flag sets the style in all three columns, so the whole row is

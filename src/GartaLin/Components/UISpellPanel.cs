@@ -94,7 +94,7 @@ namespace GartaLin.Components
 
 			this.OnEvent<SpellPointsChanged>().Subscribe( changed => {
 
-				this.fillImage.fillAmount = changed.points / 150.0f; // 150 points to fill bar
+				this.fillImage.fillAmount = changed.points / SpellService.maxPoints; // 150 points to fill bar
 			});
 
 			this.OnEvent<UISpellSlotSetActiveEvent>().Subscribe( setActiveEvent => {
@@ -115,7 +115,7 @@ namespace GartaLin.Components
 
 				if( this.slots.Length > change.index )
 				{
-					float medalPos = change.points / 150.0f;
+					float medalPos = change.points / SpellService.maxPoints;
 					this.AlignMedal( this.slots[change.index].GetComponent<RectTransform>(), this.fillImage.rectTransform.anchoredPosition, this.fillImage.rectTransform.sizeDelta, medalPos  );
 					this.slots[change.index].spellType = change.type;
 					this.slots[change.index].inactive.sprite = this.OffSprites.Where( x => x.name == change.type.ToString().ToLower() + "_off" ).ToArray()[0];
