@@ -141,8 +141,8 @@ namespace GartaLin.Services
         {
             Vector3[] corners = new Vector3[4];
             window.GetWorldCorners(corners);
-            Vector3 leftOffsetWorld = Camera.main.ScreenToWorldPoint(new Vector3(40F, 0));
-            Vector3 rightOffsetWordl = Camera.main.ScreenToWorldPoint(new Vector3((Screen.width - 40F), (Screen.height - 40F)));
+            Vector3 leftOffsetWorld = Camera.main.ScreenToWorldPoint(new Vector3(left_offset_c, 0));
+            Vector3 rightOffsetWordl = Camera.main.ScreenToWorldPoint(new Vector3((Screen.width - right_offset_c), (Screen.height - top_offset_c)));
             float distance = 0;
             for (int i = 0; (i < corners.Length); i++)
             {
