@@ -68,11 +68,11 @@ namespace GartaLin.Services
         {
             if (args.Length > 1)
             {
-                string multiplierStr = (args[1]) as string;
-                bool multiplier = false;
-                if (bool.TryParse(multiplierStr, out multiplier))
+                string isEnabledStr = (args[1]) as string;
+                bool isEnabled = false;
+                if (bool.TryParse(isEnabledStr, out isEnabled))
                 {
-                    uFrameKernel.Container.Resolve<BotService>().Toggle(multiplier);
+                    uFrameKernel.Container.Resolve<BotService>().Toggle(isEnabled);
                 }
                 else
                 {

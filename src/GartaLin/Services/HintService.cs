@@ -218,15 +218,15 @@ namespace GartaLin.Services
             Vector3[] worldCorners = new Vector3[4];
             hintRectTransform.GetWorldCorners(worldCorners);
 
-            Vector3 maxtSoftLimit = Camera.main.ScreenToWorldPoint(new Vector3(left_offset_c, 0.0f));
-            Vector3 minSoftLimit = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width - right_offset_c, Screen.height - top_offset_c));
+            Vector3 lowerLeftLimit = Camera.main.ScreenToWorldPoint(new Vector3(left_offset_c, 0.0f));
+            Vector3 upperRightLimit = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width - right_offset_c, Screen.height - top_offset_c));
 
             float offset = 0.0f;
 
             //fit top
             for (int i = 0; i < worldCorners.Length; i++)
             {
-                float topLimit = minSoftLimit.y;
+                float topLimit = upperRightLimit.y;
                 if (worldCorners[i].y > topLimit)
                 {
                     var newOffset = worldCorners[i].y - topLimit;
@@ -248,7 +248,7 @@ namespace GartaLin.Services
 
             for (int i = 0; i < worldCorners.Length; i++)
             {
-                float leftLimit = maxtSoftLimit.x;
+                float leftLimit = lowerLeftLimit.x;
                 if (worldCorners[i].x < leftLimit)
                 {
                     var newOffset = -worldCorners[i].x + leftLimit;
@@ -270,7 +270,7 @@ namespace GartaLin.Services
 
             for (int i = 0; i < worldCorners.Length; i++)
             {
-                float rightLimit = minSoftLimit.x;
+                float rightLimit = upperRightLimit.x;
                 if (worldCorners[i].x > rightLimit)
                 {
                     var newOffset = worldCorners[i].x - rightLimit;

@@ -129,12 +129,12 @@ namespace GartaLin.Services
             uFrameKernel.Instance.Publish(new LevelGameWin());
         }
 
-        internal void RemoveRoof(GameObject value, SpriteRenderer renderer, float waitTimeout, float timeout)
+        internal void RemoveRoof(GameObject roof, SpriteRenderer renderer, float waitTimeout, float timeout)
         {
-            StartCoroutine(_RemoveRoof(value, renderer, waitTimeout, timeout));
+            StartCoroutine(_RemoveRoof(roof, renderer, waitTimeout, timeout));
         }
 
-        IEnumerator _RemoveRoof(GameObject go, SpriteRenderer renderer, float waitTimeout, float timeout)
+        IEnumerator _RemoveRoof(GameObject roof, SpriteRenderer renderer, float waitTimeout, float timeout)
         {
             var maxTimeout = timeout;
 
@@ -155,7 +155,7 @@ namespace GartaLin.Services
                 yield return null;
             }
 
-            go.SetActive(false);
+            roof.SetActive(false);
         }
 
         public IEnumerator WinCoroutine()

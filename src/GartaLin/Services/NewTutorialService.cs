@@ -101,10 +101,10 @@ namespace GartaLin.Services
         
         public ResourceMapEntity target;
         
-        public TutorialTargetResourceMapEntity(ResourceMapEntity go, string message) : 
+        public TutorialTargetResourceMapEntity(ResourceMapEntity entity, string message) : 
                 base(message)
         {
-            target = go;
+            target = entity;
         }
         
         public override GameObject GetTargetGameObject()
@@ -142,11 +142,11 @@ namespace GartaLin.Services
             Vector3[] corners = new Vector3[4];
             window.GetWorldCorners(corners);
             Vector3 leftOffsetWorld = Camera.main.ScreenToWorldPoint(new Vector3(left_offset_c, 0));
-            Vector3 rightOffsetWordl = Camera.main.ScreenToWorldPoint(new Vector3((Screen.width - right_offset_c), (Screen.height - top_offset_c)));
+            Vector3 rightOffsetWorld = Camera.main.ScreenToWorldPoint(new Vector3((Screen.width - right_offset_c), (Screen.height - top_offset_c)));
             float distance = 0;
             for (int i = 0; (i < corners.Length); i++)
             {
-                float topOffsetWorld = rightOffsetWordl.y;
+                float topOffsetWorld = rightOffsetWorld.y;
                 if ((corners[i].y > topOffsetWorld))
                 {
                     float d = (corners[i].y - topOffsetWorld);
@@ -179,9 +179,9 @@ namespace GartaLin.Services
             distance = 0;
             for (int i = 0; (i < corners.Length); i++)
             {
-                if ((corners[i].x > rightOffsetWordl.x))
+                if ((corners[i].x > rightOffsetWorld.x))
                 {
-                    float d = (corners[i].x - rightOffsetWordl.x);
+                    float d = (corners[i].x - rightOffsetWorld.x);
                     if ((d > distance))
                     {
                         distance = d;

@@ -35,7 +35,7 @@ namespace GartaLin.Services
         /// True while the pause panel is shown. It makes the second of two Show or two Hide calls a
         /// no-op, so each side effect runs once per transition.
         /// </summary>
-        bool state = false;
+        bool isShown = false;
 
         public Button btnContinue;
         public Button btnOptions;
@@ -55,27 +55,27 @@ namespace GartaLin.Services
         {
             // Undoes each step of Show. A second Hide, such as Continue after Escape already
             // closed the panel, does nothing.
-            if(state)
+            if(isShown)
             {
                 SoundManager.GetInstance().Toggle(true);
                 inputService.Pop();
                 panelTransform.gameObject.SetActive(false);
                 Camera.main.GetComponent<Blur>().enabled = false;
                 RestoreObjects();
-                state = false;
+                isShown = false;
             }
         }
 
         public void Show()
         {
-            if(!state)
+            if(!isShown)
             {
                 SoundManager.GetInstance().Toggle(false);
                 inputService.Push("pause");
                 panelTransform.gameObject.SetActive(true);
                 Camera.main.GetComponent<Blur>().enabled = true;
                 HideObjects();
-                state = true;
+                isShown = true;
             }
         }
 
@@ -206,8 +206,8 @@ namespace GartaLin.Services
 
             // The current level number, used both as the analytics parameter and to pick the scene
             // that follows.
-            int currentScene = uFrameKernel.Container.Resolve<LevelSettingsService>().currentLevel;
-            Publish(new SendAnalyticsEvent() { name = "LevelSkipped", parameters = new Dictionary<string, object>() { { "level", currentScene.ToString() } } });
+            int currentLevel = uFrameKernel.Container.Resolve<LevelSettingsService>().currentLevel;
+            Publish(new SendAnalyticsEvent() { name = "LevelSkipped", parameters = new Dictionary<string, object>() { { "level", currentLevel.ToString() } } });
             // Publishes a zero score for the skipped level.
             Publish(new ScoreData() { starsCount = 0, time = 0, pointsCount = 0 });
 
@@ -227,7 +227,7 @@ namespace GartaLin.Services
 
             if (PreloaderService.instance != null)
             {
-                PreloaderService.instance.LoadScene(UIGlobalMapWindow.GetNextSceneAfterLevel(currentScene));
+                PreloaderService.instance.LoadScene(UIGlobalMapWindow.GetNextSceneAfterLevel(currentLevel));
             }
         }
 
