@@ -268,12 +268,12 @@ namespace GartaLin.Services
 
                     while (Input.GetMouseButton(0))
                     {
-                        Vector3 startPposition = Camera.main.ScreenToWorldPoint(startInput);
+                        Vector3 startPosition = Camera.main.ScreenToWorldPoint(startInput);
                         Vector3 currentInput = Input.mousePosition;
                         Vector3 currentPosition = Camera.main.ScreenToWorldPoint(currentInput);
 
-                        float sx = Mathf.Min(startPposition.x, currentPosition.x);
-                        float sy = Mathf.Max(startPposition.y, currentPosition.y);
+                        float sx = Mathf.Min(startPosition.x, currentPosition.x);
+                        float sy = Mathf.Max(startPosition.y, currentPosition.y);
 
                         float width = Mathf.Abs(startInput.x - currentInput.x);
                         float height = Mathf.Abs(startInput.y - currentInput.y);
@@ -298,10 +298,10 @@ namespace GartaLin.Services
                         Vector3[] world = new Vector3[4];
                         rectTransform.GetWorldCorners(world);
 
-                        float xMin = world.Select(x => x.x).Min();
-                        float yMin = world.Select(y => y.y).Min();
-                        float xMax = world.Select(x => x.x).Max();
-                        float yMax = world.Select(y => y.y).Max();
+                        float xMin = world.Select(corner => corner.x).Min();
+                        float yMin = world.Select(corner => corner.y).Min();
+                        float xMax = world.Select(corner => corner.x).Max();
+                        float yMax = world.Select(corner => corner.y).Max();
 
                         Vector3 mousePos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
                         if (mousePos.x > xMin && mousePos.x < xMax)

@@ -32,7 +32,7 @@ namespace GartaLin.Services
         {
             public string icon;
             public string text;
-            public int p;
+            public int windowIndex;
         }
 
         List<sDialogue> showQueue = new List<sDialogue>();
@@ -62,29 +62,29 @@ namespace GartaLin.Services
         {
             string[] nodes = ConfigDatabase.instance.GetSection("dialogues", name).GetStringArray("node");
 
-            foreach (string n in nodes)
+            foreach (string node in nodes)
             {
-                string[] data = n.Split(new char[] { ':' });
+                string[] data = node.Split(new char[] { ':' });
                 if (data.Length == 3)
                 {
-                    showQueue.Add(new sDialogue { icon = data[0], text = data[1], p = int.Parse(data[2]) });
+                    showQueue.Add(new sDialogue { icon = data[0], text = data[1], windowIndex = int.Parse(data[2]) });
                 }
             }
 
             if (showQueue.Count > 0 && !panelTransform.gameObject.activeSelf)
             {
-                ShowTooltip(showQueue[0].icon, showQueue[0].text, showQueue[0].p, addInputLayer);
+                ShowTooltip(showQueue[0].icon, showQueue[0].text, showQueue[0].windowIndex, addInputLayer);
                 showQueue.RemoveAt(0);
             }
         }
 
-        public void ShowTooltip(string icon, string text, int p, bool addInputLayer = true)
+        public void ShowTooltip(string icon, string text, int windowIndex, bool addInputLayer = true)
         {
             panelTransform.gameObject.SetActive(true);
 
             for (int i = 0; i < windows.Length; i++)
             {
-                windows[i].gameObject.SetActive(i == p);
+                windows[i].gameObject.SetActive(i == windowIndex);
                 windows[i].Setup("Icons/Dialogues/" + icon, text);
             }
 
@@ -139,7 +139,7 @@ namespace GartaLin.Services
 
                             if (showQueue.Count > 0)
                             {
-                                ShowTooltip(showQueue[0].icon, showQueue[0].text, showQueue[0].p);
+                                ShowTooltip(showQueue[0].icon, showQueue[0].text, showQueue[0].windowIndex);
                                 showQueue.RemoveAt(0);
                             }
                             else

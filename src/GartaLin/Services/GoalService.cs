@@ -38,9 +38,9 @@ namespace GartaLin.Services
             UIGoalEntity uiGoal = service.poolService.Fetch(service.poolName) as UIGoalEntity;
             uiGoal.goal = goal;
 
-            var gt = uiGoal.transform.localPosition;
-            gt.z = 0;
-            uiGoal.transform.localPosition = gt;
+            var localPosition = uiGoal.transform.localPosition;
+            localPosition.z = 0;
+            uiGoal.transform.localPosition = localPosition;
             uiGoal.transform.localScale = Vector3.one;
 
             service.currentUIGoals.Add(uiGoal);
@@ -71,9 +71,9 @@ namespace GartaLin.Services
             UIGoalEntity uiGoal = service.poolService.Fetch(service.poolName) as UIGoalEntity;
             uiGoal.goal = goal;
 
-            var gt = uiGoal.transform.localPosition;
-            gt.z = 0;
-            uiGoal.transform.localPosition = gt;
+            var localPosition = uiGoal.transform.localPosition;
+            localPosition.z = 0;
+            uiGoal.transform.localPosition = localPosition;
             uiGoal.transform.localScale = Vector3.one;
 
             service.currentUIGoals.Add(uiGoal);

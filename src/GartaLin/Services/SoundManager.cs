@@ -33,14 +33,14 @@ namespace GartaLin.Services
                 GartaLin.Classes.OptionsManager.PreprocessVolume(volume / 100.0f);
             testMixer.audioMixer.SetFloat("TestVolume", volumevalue);
 
-            AudioPoolable s = poolManager.Fetch(original.name);
+            AudioPoolable sound = poolManager.Fetch(original.name);
 
-            s.GetSource().clip = GetClipByName("test");
-            s.GetSource().outputAudioMixerGroup = testMixer;
-            s.GetSource().loop = false;
-            s.GetSource().Play();
+            sound.GetSource().clip = GetClipByName("test");
+            sound.GetSource().outputAudioMixerGroup = testMixer;
+            sound.GetSource().loop = false;
+            sound.GetSource().Play();
 
-            playingSounds.Add(s);
+            playingSounds.Add(sound);
         }
 
         public static SoundManager GetInstance()
@@ -114,42 +114,42 @@ namespace GartaLin.Services
 
         public AudioPoolable PlaySound(Vector3 position, string name, bool isLoop = false, float timeout = -1)
         {
-            AudioPoolable s = poolManager.Fetch(original.name);
+            AudioPoolable sound = poolManager.Fetch(original.name);
 
-            s.GetSource().clip = GetClipByName(name);
-            s.GetSource().outputAudioMixerGroup = sfxMixer;
-            s.GetSource().loop = isLoop;
-            s.GetSource().Play();
-            s.transform.position = position;
+            sound.GetSource().clip = GetClipByName(name);
+            sound.GetSource().outputAudioMixerGroup = sfxMixer;
+            sound.GetSource().loop = isLoop;
+            sound.GetSource().Play();
+            sound.transform.position = position;
 
-            playingSounds.Add(s);
+            playingSounds.Add(sound);
 
             if (timeout > 0)
             {
-                timeouts.Add(s, timeout);
+                timeouts.Add(sound, timeout);
             }
 
-            return s;
+            return sound;
         }
 
         public AudioPoolable PlaySound(string name, bool isLoop = false, float timeout = -1)
         {
-            AudioPoolable s = poolManager.Fetch(original.name);
+            AudioPoolable sound = poolManager.Fetch(original.name);
 
-            s.GetSource().clip = GetClipByName(name);
-            s.GetSource().outputAudioMixerGroup = sfxMixer;
-            s.GetSource().loop = isLoop;
-            s.GetSource().Play();
-            s.transform.position = Vector3.zero;
+            sound.GetSource().clip = GetClipByName(name);
+            sound.GetSource().outputAudioMixerGroup = sfxMixer;
+            sound.GetSource().loop = isLoop;
+            sound.GetSource().Play();
+            sound.transform.position = Vector3.zero;
 
-            playingSounds.Add(s);
+            playingSounds.Add(sound);
 
             if (timeout > 0)
             {
-                timeouts.Add(s, timeout);
+                timeouts.Add(sound, timeout);
             }
 
-            return s;
+            return sound;
         }
 
         public AudioClip GetClipByName(string name)
@@ -207,9 +207,9 @@ namespace GartaLin.Services
             }
         }
 
-        public void Toggle(bool flag)
+        public void Toggle(bool isOn)
         {
-            if (!flag)
+            if (!isOn)
             {
                 for (int i = 0; i < playingSounds.Count; i++)
                 {
@@ -232,10 +232,10 @@ namespace GartaLin.Services
 
         AudioPoolable PopulateFunction(AudioPoolable original)
         {
-            GameObject n = Instantiate(original.gameObject);
-            n.name = original.name;
-            n.transform.SetParent(original.transform.parent == null ? transform.Find(n.name) : original.transform.parent);
-            return n.GetComponent<AudioPoolable>();
+            GameObject copy = Instantiate(original.gameObject);
+            copy.name = original.name;
+            copy.transform.SetParent(original.transform.parent == null ? transform.Find(copy.name) : original.transform.parent);
+            return copy.GetComponent<AudioPoolable>();
         }
     }
 }
