@@ -340,8 +340,8 @@ public class IniDataAcessor
         // "-4", is read as a sign instead.
         if (val.Contains("-") && !val.StartsWith("-"))
         {
-            string[] result = val.Split('-');
-            return UnityEngine.Random.Range(int.Parse(result[0]), int.Parse(result[1]));
+            string[] bounds = val.Split('-');
+            return UnityEngine.Random.Range(int.Parse(bounds[0]), int.Parse(bounds[1]));
         }
 
         // The explicit NumberFormatInfo sets the negative sign to '-', so "-4" parses to -4

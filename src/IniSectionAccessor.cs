@@ -44,15 +44,15 @@ public class IniSectionAccessor : IStringStorage
 
     public int[] GetResourcesTMLib(string key)
     {
-        Resource[] resArr = GetResources(key);
+        Resource[] resources = GetResources(key);
         // The array has a fixed size of 9 and is indexed by each resource type's integer value.
         // Entries of the same type add up, so "5g, 3g" puts 8 in the GOLD slot.
-        int[] tmResArr = new int[9];
-        for (int i = 0; i < resArr.Length; i++)
+        int[] counts = new int[9];
+        for (int i = 0; i < resources.Length; i++)
         {
-            tmResArr[((int)resArr[i].Type)] += resArr[i].Count;
+            counts[((int)resources[i].Type)] += resources[i].Count;
         }
-        return tmResArr;
+        return counts;
     }
 
     public Resource[] GetResources(string key)

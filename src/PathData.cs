@@ -10,7 +10,7 @@ public class PathData : MonoBehaviour
 {
 	private PathPoint[] innerPoints;
 
-	private List<PathPoint> tmp = new List<PathPoint>(255);
+	private List<PathPoint> pathBuffer = new List<PathPoint>(255);
 
 	public void Awake()
 	{
@@ -41,8 +41,8 @@ public class PathData : MonoBehaviour
 	public Path SearchPathAdvanced(GameObject from, GameObject to, int entryIndex = 0)
 	{
 		PathPoint origPoint = GetBestPointFor(from);
-		PathPoint destionationPoint = GetBestPointFor(to);
-		var result = SearchPath(origPoint, destionationPoint);
+		PathPoint destinationPoint = GetBestPointFor(to);
+		var result = SearchPath(origPoint, destinationPoint);
 
 		if (result.IsValid())
 		{
@@ -120,25 +120,25 @@ public class PathData : MonoBehaviour
 	public Path SearchPathGameObject(GameObject from, GameObject to)
 	{
 		PathPoint origPoint = GetBestPointFor(from);
-		PathPoint destionationPoint = GetBestPointFor(to);
+		PathPoint destinationPoint = GetBestPointFor(to);
 
-		return SearchPathRaw(origPoint, destionationPoint);
+		return SearchPathRaw(origPoint, destinationPoint);
 	}
 
 	public bool CheckPathGameObject(GameObject from, GameObject to)
 	{
 		PathPoint origPoint = GetBestPointFor(from);
-		PathPoint destionationPoint = GetBestPointFor(to);
+		PathPoint destinationPoint = GetBestPointFor(to);
 
-		return CheckPathValidAndUnblocked(origPoint, destionationPoint);
+		return CheckPathValidAndUnblocked(origPoint, destinationPoint);
 	}
 
 	public Path SearchPath(object from, object to)
 	{
 		PathPoint origPoint = from is Vector3 ? GetNearestPathPoint((Vector3)from) : from as PathPoint;
-		PathPoint destionationPoint = to is Vector3 ? GetNearestPathPoint((Vector3)to) : to as PathPoint;
+		PathPoint destinationPoint = to is Vector3 ? GetNearestPathPoint((Vector3)to) : to as PathPoint;
 
-		return SearchPathRaw(origPoint, destionationPoint);
+		return SearchPathRaw(origPoint, destinationPoint);
 	}
 
 	private PathPoint GetNearestPathPoint(Vector3 position)
@@ -164,14 +164,14 @@ public class PathData : MonoBehaviour
 
 		FillRecursive(from, 0);
 
-		tmp.Clear();
+		pathBuffer.Clear();
 
-		BuildPath(from, to, tmp);
+		BuildPath(from, to, pathBuffer);
 
-		tmp.Reverse();
-		tmp.RemoveAt(tmp.Count - 1);
+		pathBuffer.Reverse();
+		pathBuffer.RemoveAt(pathBuffer.Count - 1);
 
-		var result = new Path() { points = tmp.ToArray() };
+		var result = new Path() { points = pathBuffer.ToArray() };
 		result.InitWalkpoints();
 		return result;
 	}
@@ -182,14 +182,14 @@ public class PathData : MonoBehaviour
 
 		FillRecursive(from, 0);
 
-		tmp.Clear();
+		pathBuffer.Clear();
 
-		BuildPath(from, to, tmp);
+		BuildPath(from, to, pathBuffer);
 
-		tmp.Reverse();
-		tmp.RemoveAt(tmp.Count - 1);
+		pathBuffer.Reverse();
+		pathBuffer.RemoveAt(pathBuffer.Count - 1);
 
-		bool result = IsValidAndNonBlocked(tmp);
+		bool result = IsValidAndNonBlocked(pathBuffer);
 		return result;
 	}
 
@@ -219,20 +219,20 @@ public class PathData : MonoBehaviour
 	{
 		path.Add(current);
 
-		int minW = current.searchWeight;
-		PathPoint min = null;
+		int minWeight = current.searchWeight;
+		PathPoint lightest = null;
 		for (int i = 0; i < current.links.Length; i++)
 		{
-			if (current.links[i].searchWeight < minW)
+			if (current.links[i].searchWeight < minWeight)
 			{
-				minW = current.links[i].searchWeight;
-				min = current.links[i];
+				minWeight = current.links[i].searchWeight;
+				lightest = current.links[i];
 			}
 		}
 
-		if (min != null)
+		if (lightest != null)
 		{
-			BuildPath(from, min, path);
+			BuildPath(from, lightest, path);
 		}
 	}
 
@@ -243,10 +243,10 @@ public class PathData : MonoBehaviour
 		for (int i = 0; i < point.links.Length; i++)
 		{
 			PathPoint next = point.links[i];
-			var currentW = weight + 1 + (next.objectLinks.Length > 0 ? 1 : 0) * 10000 + Mathf.RoundToInt(Vector3.Distance(next.cachedTransform.position, point.cachedTransform.position));
-			if (next.searchWeight == -1 || next.searchWeight > currentW)
+			var nextWeight = weight + 1 + (next.objectLinks.Length > 0 ? 1 : 0) * 10000 + Mathf.RoundToInt(Vector3.Distance(next.cachedTransform.position, point.cachedTransform.position));
+			if (next.searchWeight == -1 || next.searchWeight > nextWeight)
 			{
-				FillRecursive(next, currentW);
+				FillRecursive(next, nextWeight);
 			}
 		}
 	}

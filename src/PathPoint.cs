@@ -29,25 +29,25 @@ public class PathPoint : MonoBehaviour
 
 	public int GetObjectCount()
 	{
-		int num = 0;
-		foreach (GameObject gameObject in objectLinks)
+		int count = 0;
+		foreach (GameObject linked in objectLinks)
 		{
-			if (!(gameObject == null))
+			if (!(linked == null))
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public List<GameObject> GetObjects()
 	{
 		List<GameObject> list = new List<GameObject>();
-		foreach (GameObject gameObject in objectLinks)
+		foreach (GameObject linked in objectLinks)
 		{
-			if (!(gameObject == null))
+			if (!(linked == null))
 			{
-				list.Add(gameObject);
+				list.Add(linked);
 			}
 		}
 		return list;
@@ -55,11 +55,11 @@ public class PathPoint : MonoBehaviour
 
 	public GameObject GetObject()
 	{
-		foreach (GameObject gameObject in objectLinks)
+		foreach (GameObject linked in objectLinks)
 		{
-			if (gameObject != null)
+			if (linked != null)
 			{
-				return gameObject;
+				return linked;
 			}
 		}
 		return null;
@@ -77,12 +77,12 @@ public class PathPoint : MonoBehaviour
 		return Array.IndexOf(links, point) > -1;
 	}
 
-	public void CreateObjectLink(GameObject point)
+	public void CreateObjectLink(GameObject target)
 	{
-		if (Array.IndexOf(objectLinks, point) < 0)
+		if (Array.IndexOf(objectLinks, target) < 0)
 		{
 			Array.Resize(ref objectLinks, objectLinks.Length + 1);
-			objectLinks[objectLinks.Length - 1] = point;
+			objectLinks[objectLinks.Length - 1] = target;
 		}
 	}
 
@@ -98,36 +98,36 @@ public class PathPoint : MonoBehaviour
 		return null;
 	}
 
-	public void RemoveObjectLink(GameObject point)
+	public void RemoveObjectLink(GameObject target)
 	{
 		objectLinks = (from p in objectLinks
-		where p != point
+		where p != target
 		select p).ToArray<GameObject>();
 	}
 
-	public void CreateObjectWeakLink(GameObject point)
+	public void CreateObjectWeakLink(GameObject target)
 	{
-		if (Array.IndexOf(objectWeakLinks, point) < 0)
+		if (Array.IndexOf(objectWeakLinks, target) < 0)
 		{
 			Array.Resize(ref objectWeakLinks, objectWeakLinks.Length + 1);
-			objectWeakLinks[objectWeakLinks.Length - 1] = point;
+			objectWeakLinks[objectWeakLinks.Length - 1] = target;
 		}
 	}
 
-	public void RemoveObjectWeakLink(GameObject point)
+	public void RemoveObjectWeakLink(GameObject target)
 	{
 		objectWeakLinks = (from p in objectWeakLinks
-		where p != point
+		where p != target
 		select p).ToArray<GameObject>();
 	}
 
-	public bool HaveObjectWeakLink(GameObject point)
+	public bool HaveObjectWeakLink(GameObject target)
 	{
-		return Array.IndexOf(objectWeakLinks, point) > -1;
+		return Array.IndexOf(objectWeakLinks, target) > -1;
 	}
 
-	public bool HaveObjectLink(GameObject point)
+	public bool HaveObjectLink(GameObject target)
 	{
-		return Array.IndexOf(objectLinks, point) > -1;
+		return Array.IndexOf(objectLinks, target) > -1;
 	}
 }

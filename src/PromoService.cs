@@ -316,9 +316,9 @@ public class PromoService : MonoBehaviour
                     if (uFrameKernel.Instance != null)
                         uFrameKernel.Instance.Publish(new PromoLoadedEvent());
 
-                    MoreGamesButton gb = FindObjectOfType<MoreGamesButton>();
-                    if (gb != null)
-                        gb.SendMessage("PromoInit");
+                    MoreGamesButton moreGamesButton = FindObjectOfType<MoreGamesButton>();
+                    if (moreGamesButton != null)
+                        moreGamesButton.SendMessage("PromoInit");
                 }
             }
         }
@@ -346,8 +346,8 @@ public class PromoService : MonoBehaviour
     {
         if (!System.IO.Directory.Exists(GetAssetPath()))
             System.IO.Directory.CreateDirectory(GetAssetPath());
-        byte[] b = texture.EncodeToPNG();
-        System.IO.File.WriteAllBytes(GetCachePath(key), b);
+        byte[] png = texture.EncodeToPNG();
+        System.IO.File.WriteAllBytes(GetCachePath(key), png);
     }
 
     private string GetCachePath(string key)

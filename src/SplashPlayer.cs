@@ -38,10 +38,10 @@ public class SplashPlayer : MonoBehaviour {
     }
 
     public static Sprite GetSprite(string filename) {
-        Texture2D t = LoadTexturePNG(filename, TextureFormat.ARGB32, true);
-        if (t == null) return null;
-        Sprite s = Sprite.Create(t, new Rect(0, 0, t.width, t.height), Vector2.zero, 100);
-        return s;
+        Texture2D texture = LoadTexturePNG(filename, TextureFormat.ARGB32, true);
+        if (texture == null) return null;
+        Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero, 100);
+        return sprite;
     }
 
     public static byte[] LoadBytes(string path) {
@@ -56,9 +56,9 @@ public class SplashPlayer : MonoBehaviour {
     public static Texture2D LoadTexturePNG(string path, TextureFormat format = TextureFormat.ARGB32, bool isRepeat = true, bool isMipMap = false, bool compressed = false, int maxsize = -1) {
         Debug.Log("Load Splash Texture: " + path);
         byte[] bytes = BetterStreamingAssets.ReadAllBytes(path);
-        Texture2D t = new Texture2D(1, 1, format, isMipMap);
-        t.wrapMode = isRepeat ? TextureWrapMode.Repeat : TextureWrapMode.Clamp;
-        t.LoadImage(bytes);
-        return t;
+        Texture2D texture = new Texture2D(1, 1, format, isMipMap);
+        texture.wrapMode = isRepeat ? TextureWrapMode.Repeat : TextureWrapMode.Clamp;
+        texture.LoadImage(bytes);
+        return texture;
     }
 }

@@ -10,7 +10,7 @@ public class TraderFlagComponent : MonoBehaviour
     public GameObject bigFlag;
     public GameObject smallFlag;
     
-    private List<Resource.eType> typesRequare = new List<Resource.eType>()
+    private List<Resource.eType> spriteTypes = new List<Resource.eType>()
     {
         Resource.eType.FOOD,
         Resource.eType.MATERIALS,
@@ -23,36 +23,36 @@ public class TraderFlagComponent : MonoBehaviour
         smallFlag.SetActive(false);
     }
 
-    public void SetupFlag(Resource[] requare, Resource[] produce)
+    public void SetupFlag(Resource[] require, Resource[] produce)
     {
         if (bigFlag == null || smallFlag == null || resourceSprites == null ||
-            resourceSprites.Length != 3 || requare == null || produce == null ||
-            requare.Length == 0 || produce.Length == 0)
+            resourceSprites.Length != 3 || require == null || produce == null ||
+            require.Length == 0 || produce.Length == 0)
         {
             return;
         }
 
-        switch (requare.Length)
+        switch (require.Length)
         {
             case 1:
 
                 smallFlag.SetActive(true);
-                SpriteRenderer spriteRequare1 = smallFlag.transform.Find("requare_0").GetComponent<SpriteRenderer>();
-                SpriteRenderer spriteProduce1 = smallFlag.transform.Find("produce_0").GetComponent<SpriteRenderer>();
+                SpriteRenderer smallRequire = smallFlag.transform.Find("requare_0").GetComponent<SpriteRenderer>();
+                SpriteRenderer smallProduce = smallFlag.transform.Find("produce_0").GetComponent<SpriteRenderer>();
 
-                spriteRequare1.sprite = resourceSprites[typesRequare.IndexOf(requare[0].Type)];
-                spriteProduce1.sprite = resourceSprites[typesRequare.IndexOf(produce[0].Type)];
+                smallRequire.sprite = resourceSprites[spriteTypes.IndexOf(require[0].Type)];
+                smallProduce.sprite = resourceSprites[spriteTypes.IndexOf(produce[0].Type)];
                 break;
             case 2:
 
                 bigFlag.SetActive(true);
-                SpriteRenderer spriteRequare2 = bigFlag.transform.Find("requare_0").GetComponent<SpriteRenderer>();
-                SpriteRenderer spriteRequare3 = bigFlag.transform.Find("requare_1").GetComponent<SpriteRenderer>();
-                SpriteRenderer spriteProduce2 = bigFlag.transform.Find("produce_0").GetComponent<SpriteRenderer>();
+                SpriteRenderer bigRequire0 = bigFlag.transform.Find("requare_0").GetComponent<SpriteRenderer>();
+                SpriteRenderer bigRequire1 = bigFlag.transform.Find("requare_1").GetComponent<SpriteRenderer>();
+                SpriteRenderer bigProduce = bigFlag.transform.Find("produce_0").GetComponent<SpriteRenderer>();
 
-                spriteRequare2.sprite = resourceSprites[typesRequare.IndexOf(requare[0].Type)];
-                spriteRequare3.sprite = resourceSprites[typesRequare.IndexOf(requare[1].Type)];
-                spriteProduce2.sprite = resourceSprites[typesRequare.IndexOf(produce[0].Type)];
+                bigRequire0.sprite = resourceSprites[spriteTypes.IndexOf(require[0].Type)];
+                bigRequire1.sprite = resourceSprites[spriteTypes.IndexOf(require[1].Type)];
+                bigProduce.sprite = resourceSprites[spriteTypes.IndexOf(produce[0].Type)];
                 break;
             default:
                 bigFlag.SetActive(false);
