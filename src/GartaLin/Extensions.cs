@@ -13,13 +13,13 @@ namespace GartaLin
     {  
         public static void AnimateShaderHighlight(this MonoBehaviour self)
         {
-            var srs = self.gameObject.GetComponentsInChildren<SpriteRenderer>();
-            Material[] mats = new Material[srs.Length];
-            for (int i = 0; i < mats.Length; i++)
+            var spriteRenderers = self.gameObject.GetComponentsInChildren<SpriteRenderer>();
+            Material[] materials = new Material[spriteRenderers.Length];
+            for (int i = 0; i < materials.Length; i++)
             {
-                mats[i] = srs[i].material;
+                materials[i] = spriteRenderers[i].material;
             }
-            self.StartCoroutine(_AnimateShaderHighlight(mats));
+            self.StartCoroutine(_AnimateShaderHighlight(materials));
         }
 
         public static IEnumerator _AnimateShaderHighlight(Material[] materials)
@@ -77,11 +77,11 @@ namespace GartaLin
             return false;
         }
 
-        public static void ToggleComponents<T> (this GameObject gameObject, bool flag) where T : Renderer
+        public static void ToggleComponents<T> (this GameObject gameObject, bool enabled) where T : Renderer
         {
             var renderers = gameObject.GetComponentsInChildren<T>();
             for (int i = 0; i < renderers.Length; i++)
-                renderers[i].enabled = flag;
+                renderers[i].enabled = enabled;
         }
     }
 }

@@ -121,8 +121,8 @@ namespace GartaLin
         {
             if (uFrameKernel.IsKernelLoaded && Input.touches.Length > 0 && frameStack.Count == 0)
             {
-                var ev = Input.touches[0];
-                if (ev.phase == TouchPhase.Began)
+                var touch = Input.touches[0];
+                if (touch.phase == TouchPhase.Began)
                 {
                     _touchProcessed = false;
                     _touchTime = Time.time;
@@ -134,7 +134,7 @@ namespace GartaLin
                     }
                 }
 
-                if (ev.phase == TouchPhase.Ended || ev.phase == TouchPhase.Canceled)
+                if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
                 {
                     if (Time.time - _touchTime <= 0.5f)
                     {
@@ -159,9 +159,9 @@ namespace GartaLin
                         }
                     }
                 }
-                else if (ev.phase != TouchPhase.Moved)
+                else if (touch.phase != TouchPhase.Moved)
                 {
-                    if (ev.phase != TouchPhase.Began)
+                    if (touch.phase != TouchPhase.Began)
                     {
                         if (Time.time - _touchTime >= 0.5f && _touchProcessed == false)
                         {
@@ -202,10 +202,10 @@ namespace GartaLin
                 var raycastHit = Physics2D.Raycast(position, Vector2.zero, 0.0f);
                 if (raycastHit != null && raycastHit.transform != null)
                 {
-                    var block = raycastHit.transform.gameObject.GetComponent<ProxyCollider>();
-                    if (block != null)
+                    var proxy = raycastHit.transform.gameObject.GetComponent<ProxyCollider>();
+                    if (proxy != null)
                     {
-                        return block.parent;
+                        return proxy.parent;
                     }
                     else
                     {
@@ -244,10 +244,10 @@ namespace GartaLin
                 var raycastHit = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(Input.mousePosition), Vector2.zero, 0.0f);
                 if (raycastHit != null && raycastHit.transform != null)
                 {
-                    var block = raycastHit.transform.gameObject.GetComponent<ProxyCollider>();
-                    if (block != null)
+                    var proxy = raycastHit.transform.gameObject.GetComponent<ProxyCollider>();
+                    if (proxy != null)
                     {
-                        return block.parent;
+                        return proxy.parent;
                     }
                     else
                     {
@@ -258,10 +258,10 @@ namespace GartaLin
                 raycastHit = Physics2D.CircleCast(Camera.main.ScreenToWorldPoint(mousePosition), 0.5f, Vector2.zero, 0.0f);
                 if (raycastHit != null && raycastHit.transform != null)
                 {
-                    var block = raycastHit.transform.gameObject.GetComponent<ProxyCollider>();
-                    if (block != null)
+                    var proxy = raycastHit.transform.gameObject.GetComponent<ProxyCollider>();
+                    if (proxy != null)
                     {
-                        return block.parent;
+                        return proxy.parent;
                     }
                     else
                     {

@@ -44,9 +44,9 @@ namespace GartaLin
             }
         }
 
-        public void ToggleAutoalign(bool flag)
+        public void ToggleAutoalign(bool autoalign)
         {
-            this.isNeedAutoalign = flag;
+            this.isNeedAutoalign = autoalign;
         }
 
 
@@ -65,9 +65,9 @@ namespace GartaLin
 
         public void SetupZ()
         {
-            Vector3 v = transform.position;
-            v.z = -100f + v.y - (int)this.sortingLayer * c_layer_size;
-            transform.position = v;
+            Vector3 position = transform.position;
+            position.z = -100f + position.y - (int)this.sortingLayer * c_layer_size;
+            transform.position = position;
         }
 
         public virtual void OnInputEnter()

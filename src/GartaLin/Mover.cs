@@ -79,12 +79,12 @@ namespace GartaLin
 		/// <summary>
 		/// Completes the path point.
 		/// </summary>
-		/// <param name="p">P.</param>
-		public void CompletePathPoint(PathPoint p)
+		/// <param name="point">Point.</param>
+		public void CompletePathPoint(PathPoint point)
 		{
 			// Passes the path point's sorting layer id to the character, so Awake must already
 			// have found an IMoveableCharacter.
-			character.SetMapLayer(p.sortingLayerId);
+			character.SetMapLayer(point.sortingLayerId);
 		}
 
 		/// <summary>
@@ -358,13 +358,13 @@ namespace GartaLin
 		/// Nexts the point is.
 		/// </summary>
 		/// <returns><c>true</c>, if point is was nexted, <c>false</c> otherwise.</returns>
-		/// <param name="p">P.</param>
-		public virtual bool NextPointIs(PathPoint p)
+		/// <param name="point">Point.</param>
+		public virtual bool NextPointIs(PathPoint point)
 		{
 			MoverTarget[] points = targetQueue.ToArray();
 			if (points.Length > 1)
 			{
-				if (Vector2.Distance(points[1].GetPosition(), p.transform.position) < 0.01f)
+				if (Vector2.Distance(points[1].GetPosition(), point.transform.position) < 0.01f)
 				{
 					return true;
 				}
@@ -375,11 +375,11 @@ namespace GartaLin
 		/// <summary>
 		/// Toggles the pause.
 		/// </summary>
-		/// <param name="flag">If set to <c>true</c> flag.</param>
-		public virtual void TogglePause(bool flag)
+		/// <param name="paused">If set to <c>true</c> paused.</param>
+		public virtual void TogglePause(bool paused)
 		{
-			// Sets the pause state to flag rather than flipping it.
-			isPaused = flag;
+			// Sets the pause state to paused rather than flipping it.
+			isPaused = paused;
 		}
 
 		/// <summary>

@@ -30,7 +30,7 @@ namespace GartaLin
             this.OnEvent<LevelSettingsServiceLoadedEvent>().Subscribe(OnLevelSettingsLoaded);
             this.OnEvent<EventResourcesChanged>().Subscribe(OnResourceChanged);
             this.OnEvent<EventMaxResourcesReached>().Subscribe(OnResourcesMaxReached);
-            this.OnEvent<UIResourceManagerShowFXEvent>().Subscribe((mevent) =>
+            this.OnEvent<UIResourceManagerShowFXEvent>().Subscribe(x =>
             {
                 ShowFx();
             });

@@ -54,7 +54,7 @@ namespace GartaLin {
 			}
 		}
 
-		public void PunchColor(Color c)
+		public void PunchColor(Color color)
 		{
 			iTween.PunchScale (this.gameObject, iTween.Hash ("amount", Vector3.one * 0.2f));
 
@@ -62,14 +62,14 @@ namespace GartaLin {
 				"onupdate", "OnColorTween",
 				"time", 0.3f,
 				"from", defaultColor,
-				"to", c
+				"to", color
 			));
 
 			iTween.ValueTo (this.gameObject, iTween.Hash (
 				"delay", 0.3f,
 				"onupdate", "OnColorTween",
 				"time", 0.3f,
-				"from", c,
+				"from", color,
 				"to", defaultColor
 			));
 		}
