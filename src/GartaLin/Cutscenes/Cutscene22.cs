@@ -24,14 +24,14 @@ namespace GartaLin.Cutscenes
             uFrameKernel.Container.Resolve<InputService>().Push( "cutscene" );
             WorkerManager workerManager	= uFrameKernel.Container.Resolve< WorkerManager >();
 			var workers = workerManager.GetAllWorkers();
-			int idx = 0;
+			int slotIdx = 0;
 			foreach (var worker in workers)
 			{
 				if (worker.workerType == WorkerEntity.eWorkerType.MAINHERO || worker.workerType == WorkerEntity.eWorkerType.TMERIC)
 				{
 					worker.ResetBrain();
 					worker.workerStatus = WorkerEntity.eWorkerStatus.BUSY;
-					worker.brain.PushTask(new Classes.CharacterActions.CharacterTaskMoveTo(this.deerSledge, idx++));
+					worker.brain.PushTask(new Classes.CharacterActions.CharacterTaskMoveTo(this.deerSledge, slotIdx++));
 				}
 			}
 

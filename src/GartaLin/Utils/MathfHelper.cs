@@ -11,14 +11,14 @@ namespace GartaLin.Utils {
 	    }
 
         public static int SelectIndexByPriorities(float[] priorities) {
-		    float duration = 0;
+		    float weight = 0;
 		    for (int i = 0; i < priorities.Length; i++) {
-			    duration += priorities[i];
+			    weight += priorities[i];
 		    }
-		    duration = Random.Range(0f, duration);
+		    weight = Random.Range(0f, weight);
 		    int index = 0;
-		    while (duration > 0) {
-			    duration -= priorities[index];
+		    while (weight > 0) {
+			    weight -= priorities[index];
 			    index++;
 		    }
 		    return index > 0 ? index - 1 : 0;

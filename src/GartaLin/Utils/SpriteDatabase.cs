@@ -14,10 +14,10 @@ namespace GartaLin.Utils {
 				return sprites[0];
 			}
 
-			Texture2D t = Resources.Load(path) as Texture2D;
+			Texture2D texture = Resources.Load(path) as Texture2D;
 			Sprite sprite = null;
-			if (t != null) {
-				sprite = Sprite.Create(t, new Rect(0, 0, t.width, t.height), Vector2.one * 0.5f);
+			if (texture != null) {
+				sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.one * 0.5f);
 			}
 			
 			cache.Add(path, sprite);

@@ -59,9 +59,9 @@ namespace Assets.Game.Classes {
         }
         IEnumerator Moving() {
             trail.StartEmission();
-            var ui = GameObject.Find("Kernel/UICanvas/ui-spell-panel/spell-bar/fill-bar").GetComponent<Image>();
+            var fillBar = GameObject.Find("Kernel/UICanvas/ui-spell-panel/spell-bar/fill-bar").GetComponent<Image>();
             var corners = new Vector3[4];
-            ui.rectTransform.GetWorldCorners(corners);
+            fillBar.rectTransform.GetWorldCorners(corners);
 
 
             for (int i = 0; i < corners.Length; i++) {
@@ -71,9 +71,9 @@ namespace Assets.Game.Classes {
 
             var distance = Vector2.Distance(corners[0], corners[3]);
 
-            var w = Mathf.Lerp(0, distance, ui.fillAmount);
+            var fillWidth = Mathf.Lerp(0, distance, fillBar.fillAmount);
 
-            var mpos = new Vector3(corners[0].x + w, (corners[0].y + corners[1].y) / 2f, 0);
+            var mpos = new Vector3(corners[0].x + fillWidth, (corners[0].y + corners[1].y) / 2f, 0);
 
 
             var position = mpos;
@@ -82,11 +82,11 @@ namespace Assets.Game.Classes {
 
             bool moving = true;
 
-            var timeout = 0f;
+            var elapsed = 0f;
 
             while (moving) {
-                timeout += Time.deltaTime;
-                trail.transform.position = Vector3.Lerp(beginPosition, position, timeout);
+                elapsed += Time.deltaTime;
+                trail.transform.position = Vector3.Lerp(beginPosition, position, elapsed);
                 yield return null;
 
                 if ((trail.transform.position - position).sqrMagnitude < 0.05f) {
