@@ -189,8 +189,7 @@ public class PathData : MonoBehaviour
 		pathBuffer.Reverse();
 		pathBuffer.RemoveAt(pathBuffer.Count - 1);
 
-		bool result = IsValidAndNonBlocked(pathBuffer);
-		return result;
+		return IsValidAndNonBlocked(pathBuffer);
 	}
 
 	private bool IsValidAndNonBlocked(List<PathPoint> pathList)

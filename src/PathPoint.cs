@@ -32,7 +32,7 @@ public class PathPoint : MonoBehaviour
 		int count = 0;
 		foreach (GameObject linked in objectLinks)
 		{
-			if (!(linked == null))
+			if (linked != null)
 			{
 				count++;
 			}
@@ -45,7 +45,7 @@ public class PathPoint : MonoBehaviour
 		List<GameObject> list = new List<GameObject>();
 		foreach (GameObject linked in objectLinks)
 		{
-			if (!(linked == null))
+			if (linked != null)
 			{
 				list.Add(linked);
 			}
@@ -69,7 +69,7 @@ public class PathPoint : MonoBehaviour
 	{
 		links = (from p in links
 		where p != point
-		select p).ToArray<PathPoint>();
+		select p).ToArray();
 	}
 
 	public bool HaveLink(PathPoint point)
@@ -102,7 +102,7 @@ public class PathPoint : MonoBehaviour
 	{
 		objectLinks = (from p in objectLinks
 		where p != target
-		select p).ToArray<GameObject>();
+		select p).ToArray();
 	}
 
 	public void CreateObjectWeakLink(GameObject target)
@@ -118,7 +118,7 @@ public class PathPoint : MonoBehaviour
 	{
 		objectWeakLinks = (from p in objectWeakLinks
 		where p != target
-		select p).ToArray<GameObject>();
+		select p).ToArray();
 	}
 
 	public bool HaveObjectWeakLink(GameObject target)

@@ -95,8 +95,7 @@ public class PromoService : MonoBehaviour
             {
                 // Joins name, link and pngUrl with no separator, so changing any of them gives a
                 // new cache file name.
-                string result = GetMd5Hash(md5Hash, name + link + pngUrl);
-                return result;
+                return GetMd5Hash(md5Hash, name + link + pngUrl);
             }
         }
     };

@@ -40,8 +40,7 @@ public class SplashPlayer : MonoBehaviour {
     public static Sprite GetSprite(string filename) {
         Texture2D texture = LoadTexturePNG(filename, TextureFormat.ARGB32, true);
         if (texture == null) return null;
-        Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero, 100);
-        return sprite;
+        return Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero, 100);
     }
 
     public static byte[] LoadBytes(string path) {

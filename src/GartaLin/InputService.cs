@@ -165,7 +165,7 @@ namespace GartaLin
                     {
                         if (Time.time - _touchTime >= 0.5f && _touchProcessed == false)
                         {
-                            var go = (GameObject)null;
+                            GameObject go = null;
 
                             if (frameStack.Count == 0) go = GetObjectUnderMouse();
 

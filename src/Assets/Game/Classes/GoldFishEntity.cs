@@ -73,10 +73,7 @@ namespace Assets.Game.Classes {
 
             var fillWidth = Mathf.Lerp(0, distance, fillBar.fillAmount);
 
-            var mpos = new Vector3(corners[0].x + fillWidth, (corners[0].y + corners[1].y) / 2f, 0);
-
-
-            var position = mpos;
+            var position = new Vector3(corners[0].x + fillWidth, (corners[0].y + corners[1].y) / 2f, 0);
 
             var beginPosition = trail.transform.position;
 
