@@ -50,9 +50,9 @@ namespace GartaLin
 		/// </summary>
 		private Vector3 previousOrientation = Vector2.one;
 		/// <summary>
-		/// The sound clip.
+		/// The audio source.
 		/// </summary>
-		protected AudioSource soundClip;
+		protected AudioSource audioSource;
 		/// <summary>
 		/// The is paused.
 		/// </summary>
@@ -73,7 +73,7 @@ namespace GartaLin
 			// when no animator is found.
 			animator = GetComponentInChildren<Animator>();
 			character = GetComponentInChildren<Interfaces.IMoveableCharacter>();
-			soundClip = GetComponent<AudioSource>();
+			audioSource = GetComponent<AudioSource>();
 		}
 
 		/// <summary>
@@ -112,9 +112,9 @@ namespace GartaLin
 			// parameter agree on whether the mover advances this frame.
 			if (IsHaveTarget() && !isPaused && CanMove())
 			{
-				if (soundClip != null && !soundClip.isPlaying)
+				if (audioSource != null && !audioSource.isPlaying)
 				{
-					soundClip.Play();
+					audioSource.Play();
 				}
 				MoverTarget target = targetQueue.Peek();
 				SetOrientation(this.transform.position, target.GetPosition());
@@ -130,9 +130,9 @@ namespace GartaLin
 			}
 			else
 			{
-				if (soundClip != null && soundClip.isPlaying)
+				if (audioSource != null && audioSource.isPlaying)
 				{
-					soundClip.Stop();
+					audioSource.Stop();
 				}
 			}
 			SetSpeed();
