@@ -80,7 +80,7 @@ public class LevelTests : GameTest
         InputService service = input.AddComponent<InputService>();
         Engine.Frame();
         var flags = new List<bool>();
-        uFrameKernel.EventAggregator.GetEvent<PauseEvent>().Subscribe(e => flags.Add(e.flag));
+        uFrameKernel.EventAggregator.GetEvent<PauseEvent>().Subscribe(e => flags.Add(e.isPaused));
 
         service.Push("pause");
         service.Push("options");

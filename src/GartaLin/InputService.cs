@@ -17,7 +17,7 @@ namespace GartaLin
 {
     public class PauseEvent
     {
-        public bool flag;
+        public bool isPaused;
     }
 
     public class InputHitEmptyEvent
@@ -63,7 +63,7 @@ namespace GartaLin
 
             if (frame != "ui-win" && frame != "ui-win-panel" && frame != null)
             {
-                uFrameKernel.Instance.Publish(new PauseEvent() { flag = true });
+                uFrameKernel.Instance.Publish(new PauseEvent() { isPaused = true });
             }
         }
 
@@ -74,7 +74,7 @@ namespace GartaLin
 
             if (GetCurrentFrame() == null || GetCurrentFrame() == "ui-win" || GetCurrentFrame() == "ui-win-panel")
             {
-                uFrameKernel.Instance.Publish(new PauseEvent() { flag = false });
+                uFrameKernel.Instance.Publish(new PauseEvent() { isPaused = false });
             }
         }
 

@@ -21,7 +21,7 @@ namespace GartaLin.Classes
 			{
 				if (animator != null)
 				{
-					if (x.flag)
+					if (x.isPaused)
 					{
 						animator.speed = 0.0f;
 					}

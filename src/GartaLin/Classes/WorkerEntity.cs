@@ -85,7 +85,7 @@ public class WorkerEntity : CharacterEntity
         this.OnEvent<PauseEvent>().Subscribe(x => {
             if (animator != null)
             {
-                if (x.flag)
+                if (x.isPaused)
                 {
                     animator.speed = 0f;
                 }
