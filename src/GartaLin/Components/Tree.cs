@@ -25,7 +25,7 @@ namespace GartaLin.Components
 		public override void Awake ()
 		{
 			base.Awake();
-			base.enabled = false;
+			enabled = false;
 		}
 
 		public override void Update ()

@@ -20,7 +20,7 @@ namespace GartaLin.Components
 			this.fitter = this.GetComponent<AspectRatioFitter>();
 			if(this.fitter == null)
 			{
-				base.enabled = false;
+				enabled = false;
 			}
 		}
 

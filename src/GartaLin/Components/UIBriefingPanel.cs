@@ -23,12 +23,12 @@ namespace GartaLin.Components
 		{
 			base.KernelLoaded();
 			inputService = uFrameKernel.Container.Resolve<InputService>();
-			base.gameObject.SetActive(false);
+			gameObject.SetActive(false);
 		}
 
 		public override void Show ()
 		{
-			base.gameObject.SetActive(true);
+			gameObject.SetActive(true);
 			group.alpha = 0f;
 			iTween.ValueTo(gameObject,iTween.Hash("from",0,"to",1,"onupdate","OnAlphaUpdate","time",0.2f));
 			group.interactable = true;
@@ -38,9 +38,9 @@ namespace GartaLin.Components
 
 		public void ShowWithCallback(Action callback, string header, string description, string[] goals){
 			closeCallback = callback;
-			base.transform.Find("main_container/header_text").GetComponentInChildren<Text>(true).text = header;
-			base.transform.Find("main_container/container/discription").GetComponentInChildren<Text>(true).text = description;
-			Transform goalsContainer = base.transform.Find("main_container/container/goals");
+			transform.Find("main_container/header_text").GetComponentInChildren<Text>(true).text = header;
+			transform.Find("main_container/container/discription").GetComponentInChildren<Text>(true).text = description;
+			Transform goalsContainer = transform.Find("main_container/container/goals");
 			for (int i = 0; i < goalsContainer.childCount; i++)
 			{
 				if(i < goals.Length){
