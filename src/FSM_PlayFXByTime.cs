@@ -45,12 +45,12 @@ public class FSM_PlayFXByTime : FsmStateAction
 
         if (left < 0f)
         {
-            Vector3 fx = fxPosition.Value.sqrMagnitude > 0 ? fxPosition.Value : entity.transform.position;
+            Vector3 spawnPosition = fxPosition.Value.sqrMagnitude > 0 ? fxPosition.Value : entity.transform.position;
             entity.Publish(new PlayFXCmd()
             {
                 owner = entity,
                 fxName = fxName.Value,
-                position = fx
+                position = spawnPosition
             });
 
             Finish();

@@ -282,11 +282,11 @@ public class IniDataAcessor
         // Random.Range(1.5, 3), where the float overload can return either end. A lone leading
         // minus, as in "-2", leaves one entry, so the value falls through to float.Parse and gives
         // -2.
-        string[] splitParse = val.Split(new string[] { "-" }, StringSplitOptions.RemoveEmptyEntries);
+        string[] bounds = val.Split(new string[] { "-" }, StringSplitOptions.RemoveEmptyEntries);
 
-        if (splitParse.Length == 2)
+        if (bounds.Length == 2)
         {
-            return UnityEngine.Random.Range(float.Parse(splitParse[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(splitParse[1], System.Globalization.CultureInfo.InvariantCulture));
+            return UnityEngine.Random.Range(float.Parse(bounds[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(bounds[1], System.Globalization.CultureInfo.InvariantCulture));
         }
 
         return float.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
@@ -480,9 +480,7 @@ public class IniDataAcessor
         string str = GetString(section, key, "255,255,255");
         string[] split = str.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
-        Color color = new Color(int.Parse(split[0]) / 255f, int.Parse(split[1]) / 255f, int.Parse(split[2]) / 255f, split.Length > 3 ? int.Parse(split[3]) / 255f : 1);
-
-        return color;
+        return new Color(int.Parse(split[0]) / 255f, int.Parse(split[1]) / 255f, int.Parse(split[2]) / 255f, split.Length > 3 ? int.Parse(split[3]) / 255f : 1);
     }
 
     /// <summary>

@@ -337,8 +337,7 @@ public class PromoService : MonoBehaviour
 
     private bool CheckTextureCache(string key)
     {
-        string cache = GetCachePath(key);
-        return System.IO.File.Exists(cache);
+        return System.IO.File.Exists(GetCachePath(key));
     }
 
     private void UpdateTextureCache(string key, Texture2D texture)
