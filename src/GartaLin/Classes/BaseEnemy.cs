@@ -8,7 +8,7 @@ namespace GartaLin.Classes {
 		private float idleTimeoutMin;
 		private float idleTimeoutMax;
 
-		private float time = 0;
+		private float actionSoundTimeout = 0;
 
 		protected Animator animator;
 
@@ -48,9 +48,9 @@ namespace GartaLin.Classes {
 				}
 			}
 			if (currentStatus == Task.eTaskStatus.RUNNING) {
-				time -= Time.deltaTime;
-				if (time < 0) {
-					time = 0.6f;
+				actionSoundTimeout -= Time.deltaTime;
+				if (actionSoundTimeout < 0) {
+					actionSoundTimeout = 0.6f;
 					if (onActionSounds != null && onActionSounds.Length > 0) {
 						var sound = onActionSounds[Random.Range(0, onActionSounds.Length)];
 						SoundManager.GetInstance().PlaySound(transform.position, sound);

@@ -16,7 +16,7 @@ namespace GartaLin.Classes {
 
         public override void OnPathLoaded() {
             base.OnPathLoaded();
-            var path = uFrameKernel.Container.Resolve<PathService>();
+            var pathService = uFrameKernel.Container.Resolve<PathService>();
 
             var request = new RequestAnnouncedPointsCmd {
                 target = gameObject

@@ -162,12 +162,12 @@ namespace GartaLin.Classes
 		{
 			get
 			{
-				string str = UserProfileManager.GetStorageString("Resolution");
-				if (String.IsNullOrEmpty(str))
+				string resolution = UserProfileManager.GetStorageString("Resolution");
+				if (String.IsNullOrEmpty(resolution))
 				{
-					str = Screen.width + "x" + Screen.height;
+					resolution = Screen.width + "x" + Screen.height;
 				}
-				return str;
+				return resolution;
 			}
 
 			set

@@ -35,7 +35,7 @@ namespace GartaLin.Classes
 			this.target = target;
 			UpdateSprite();
 			Vector3 scale = transform.localScale;
-			scale.x = Mathf.Abs(scale.x) * Mathf.Sign(((target as MonoBehaviour).transform.localScale.x));
+			scale.x = Mathf.Abs(scale.x) * Mathf.Sign((target as MonoBehaviour).transform.localScale.x);
 			transform.localScale = scale;
 			originalScale = transform.localScale.x;
 		}

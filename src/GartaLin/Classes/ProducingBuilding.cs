@@ -112,9 +112,9 @@ namespace GartaLin.Classes
 
             fastResourcesOutputMultiplier = ConfigDatabase.instance.GetSection("globalsettings", "global").GetFloat("spell.fast_resources_output.multiplier", 1.0f);
 
-            this.OnEvent<GartaLin.Services.OnSpellStartedEvent>().Subscribe(mEvent =>
+            this.OnEvent<GartaLin.Services.OnSpellStartedEvent>().Subscribe(startedEvent =>
             {
-                if (mEvent.spellType == GartaLin.Services.eSpellType.FAST_RESOURCES_OUTPUT)
+                if (startedEvent.spellType == GartaLin.Services.eSpellType.FAST_RESOURCES_OUTPUT)
                 {
                     Publish(new GartaLin.Services.PlayFXCmd()
                     {
@@ -126,9 +126,9 @@ namespace GartaLin.Classes
                 }
             });
 
-            this.OnEvent<GartaLin.Services.OnSpellStoppedEvent>().Subscribe(mEvent =>
+            this.OnEvent<GartaLin.Services.OnSpellStoppedEvent>().Subscribe(stoppedEvent =>
             {
-                if (mEvent.spellType == GartaLin.Services.eSpellType.FAST_RESOURCES_OUTPUT)
+                if (stoppedEvent.spellType == GartaLin.Services.eSpellType.FAST_RESOURCES_OUTPUT)
                 {
                     Publish(new GartaLin.Services.StopFxCmd()
                     {

@@ -111,18 +111,18 @@ namespace GartaLin.Classes
             gameObject.AddComponent<Highlighter>();
             // Subscribe to requirements
             this.OnEvent<EventResourcesChanged>().Subscribe(x => OnResourcesChanged());
-            this.OnEvent<EventPathLoaded>().Subscribe((x => OnPathLoaded()));
+            this.OnEvent<EventPathLoaded>().Subscribe(x => OnPathLoaded());
 
             if (arrowHighlight)
             {
-                this.OnEvent<EventPathChanged>().Subscribe((x =>
+                this.OnEvent<EventPathChanged>().Subscribe(x =>
                 {
                     TaskService taskService = uFrameKernel.Container.Resolve<TaskService>();
                     if (taskService.IsAvailable(this) && taskService.GetTaskForTarget(this) == null)
                     {
                         uFrameKernel.Container.Resolve<HelperService>().ShowArrow(this.guid, this);
                     }
-                }));
+                });
             }
 
             this.OnEvent<SetEnableEvent>().Subscribe(x =>

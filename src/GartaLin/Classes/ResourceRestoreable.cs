@@ -57,9 +57,9 @@ namespace GartaLin.Classes
         public override void KernelLoaded()
         {
             base.KernelLoaded();
-            this.OnEvent<OnSpellStartedEvent>().Subscribe(mEvent =>
+            this.OnEvent<OnSpellStartedEvent>().Subscribe(startedEvent =>
             {
-                if (mEvent.spellType == eSpellType.INSTANT_RESTORE)
+                if (startedEvent.spellType == eSpellType.INSTANT_RESTORE)
                 {
                     Publish(new PlayFXCmd
                     {
@@ -128,9 +128,9 @@ namespace GartaLin.Classes
 
                 for (int i = 0; i < stateTransforms.Length; i++)
                 {
-                    bool value = i == stateIndex;
-                    if (stateTransforms[i].gameObject.activeSelf != value)
-                        stateTransforms[i].gameObject.SetActive(value);
+                    bool isActive = i == stateIndex;
+                    if (stateTransforms[i].gameObject.activeSelf != isActive)
+                        stateTransforms[i].gameObject.SetActive(isActive);
                 }
 
                 if (stateIndex == 1)

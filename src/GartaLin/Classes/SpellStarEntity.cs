@@ -40,12 +40,12 @@ namespace GartaLin.Classes
 
             bool moving = true;
 
-            float timeout = 0;
+            float progress = 0;
 
             while (moving)
             {
-                timeout += Time.deltaTime;
-                trail.transform.position = Vector3.Lerp(beginPosition, position, timeout);
+                progress += Time.deltaTime;
+                trail.transform.position = Vector3.Lerp(beginPosition, position, progress);
                 yield return null;
 
                 if ((trail.transform.position - position).sqrMagnitude < 0.05f)

@@ -10,7 +10,7 @@ namespace GartaLin.Classes {
 
 		public  void Awake()
 		{
-			int loadedLevel = Int32.Parse((Application.loadedLevelName.Split (new[]{'_'})[1]));
+			int loadedLevel = Int32.Parse(Application.loadedLevelName.Split (new[]{'_'})[1]);
 			textMesh.text = TR._ ("puzzle_name_" + loadedLevel);
 		}
 

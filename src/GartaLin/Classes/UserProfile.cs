@@ -24,9 +24,9 @@ namespace GartaLin.Classes
             return "NO_PREFIX" + key;
         }
 
-        public void SetMoveMapForward(bool flag)
+        public void SetMoveMapForward(bool moveForward)
         {
-            storage["move_map_forward"] = flag;
+            storage["move_map_forward"] = moveForward;
         }
 
         public bool GetMoveMapForward()

@@ -47,7 +47,7 @@ public class WorkerEntity : CharacterEntity
 
     //max footstep sound can play only once at itme
     private const float footstepSoundTimeoutMax = 8f;
-    static float footstepSoundTimeout = 0;
+    static float lastFootstepSoundTime = 0;
     private float spellRunFastMultiplier = 1.5f;
     private float spellWorkFastMultiplier = 2;
     private float slowDownFactor = 1;
@@ -659,9 +659,9 @@ public class WorkerEntity : CharacterEntity
             {
                 //no footstep sound yet or timeout footstep sound pass
                 var now = Time.realtimeSinceStartup;
-                if (now - footstepSoundTimeout > footstepSoundTimeoutMax)
+                if (now - lastFootstepSoundTime > footstepSoundTimeoutMax)
                 {
-                    footstepSoundTimeout = Time.realtimeSinceStartup;
+                    lastFootstepSoundTime = Time.realtimeSinceStartup;
                     SoundManager.GetInstance().PlaySound("footsteps", false);
                 }
             }
