@@ -29,9 +29,9 @@ namespace GartaLin.Components
 		/// <summary>
 		/// The game object to which the hole should point.
 		/// </summary>
-		public GameObject obj;
+		public GameObject target;
 		/// <summary>
-		/// The position to which the hole should point (only used when obj is null).
+		/// The position to which the hole should point (only used when target is null).
 		/// </summary>
 		public Vector3 position;
 	}
@@ -97,11 +97,11 @@ namespace GartaLin.Components
 
 				Vector3 position = Vector3.zero;
 				// A ResourceMapEntity supplies its FX position and other objects use their
-				// transform; the command's position is used only when obj is null.
-				if(x.obj != null) {
-					position = x.obj.GetComponent<ResourceMapEntity>() != null ?
-						x.obj.GetComponent<ResourceMapEntity>().GetFXPosition() :
-						x.obj.transform.position;
+				// transform; the command's position is used only when target is null.
+				if(x.target != null) {
+					position = x.target.GetComponent<ResourceMapEntity>() != null ?
+						x.target.GetComponent<ResourceMapEntity>().GetFXPosition() :
+						x.target.transform.position;
 				} else {
 					position = x.position;
 				}

@@ -42,9 +42,9 @@ namespace GartaLin.Services
         {
         }
         
-        public virtual bool IsInput(GameObject obj)
+        public virtual bool IsInput(GameObject hitObject)
         {
-            return (obj == this.GetTargetGameObject());
+            return (hitObject == this.GetTargetGameObject());
         }
         
         public virtual void SetupWindow(RectTransform tutorialWindow)
@@ -117,7 +117,7 @@ namespace GartaLin.Services
             base.Start();
             uFrameKernel.Container.Resolve<InputService>().filter = target.gameObject;
             uFrameKernel.Container.Resolve<HelperService>().ShowArrow(target.GetGuid(), target);
-            uFrameKernel.Instance.Publish(new ShowHoleCmd{obj = target.gameObject});
+            uFrameKernel.Instance.Publish(new ShowHoleCmd{target = target.gameObject});
         }
         
         public override void Stop()
@@ -212,13 +212,13 @@ namespace GartaLin.Services
             tutorialWindow.gameObject.SetActive(false);
         }
         
-        public void OnInputEmptyEvent(InputHitEmptyEvent x)
+        public void OnInputEmptyEvent(InputHitEmptyEvent inputEvent)
         {
             if ((this.currentTarget == null))
             {
                 return;
             }
-            if (((x.inputType == eInputType.NORMAL) && (this.currentTarget != null)))
+            if (((inputEvent.inputType == eInputType.NORMAL) && (this.currentTarget != null)))
             {
 				if (currentType == eTutorialType.ANYKEY)
 				{
@@ -228,15 +228,15 @@ namespace GartaLin.Services
             }
         }
         
-        public void OnInputEvent(InputHitObjectEvent x)
+        public void OnInputEvent(InputHitObjectEvent inputEvent)
         {
             if ((this.currentTarget == null))
             {
                 return;
             }
-            if (((x.inputType == eInputType.NORMAL) && (this.currentTarget != null)))
+            if (((inputEvent.inputType == eInputType.NORMAL) && (this.currentTarget != null)))
             {
-                if ((this.currentTarget.IsInput(x.gameObject) && (this.currentType == eTutorialType.OBJECT)))
+                if ((this.currentTarget.IsInput(inputEvent.gameObject) && (this.currentType == eTutorialType.OBJECT)))
                 {
                     this.StopTutorial();
                 }
