@@ -42,13 +42,13 @@ namespace GartaLin.Services
 
             public bool Increase(int count = 1)
             {
-                bool res = false;
+                bool reachedMax = false;
                 if (currentCount < maxCount && currentCount + count >= maxCount)
                 {
-                    res = true;
+                    reachedMax = true;
                 }
                 currentCount += count;
-                return res;
+                return reachedMax;
             }
         }
 
@@ -59,7 +59,7 @@ namespace GartaLin.Services
             var table = ConfigDatabase.instance.GetTable("achievements");
             foreach (string section in table.GetSectionNames())
             {
-                sAchievement ach = new sAchievement() 
+                sAchievement achievement = new sAchievement() 
                 {
                     name = section,
                     ev = table.GetString(section, "event", string.Empty),
@@ -67,11 +67,11 @@ namespace GartaLin.Services
                     currentCount = currentProfile.GetCounter(table.GetString(section, "event", string.Empty))
                 };
                     
-                if (!achievements.ContainsKey(ach.ev))
+                if (!achievements.ContainsKey(achievement.ev))
                 {
-                    achievements.Add(ach.ev, new List<sAchievement>());
+                    achievements.Add(achievement.ev, new List<sAchievement>());
                 }
-                achievements[ach.ev].Add(ach);
+                achievements[achievement.ev].Add(achievement);
             }
 
             OnEvent<AchievementCounterEvent>().Subscribe(x =>

@@ -119,16 +119,15 @@ namespace GartaLin.Services
 
         private ResourceMapEntity GetEntityByPosition(Vector3 position)
         {
-            ResourceMapEntity[] array = FindObjectsOfType<ResourceMapEntity>();
-            return array
+            ResourceMapEntity[] entities = FindObjectsOfType<ResourceMapEntity>();
+            return entities
                 .OrderBy(x => Vector2.Distance(x.transform.position, position))
                 .First();
         }
 
         public void HideUIElement(string elem)
         {
-            GameObject uiElement = GameObject.Find(elem);
-            HideUIElement(uiElement);
+            HideUIElement(GameObject.Find(elem));
         }
 
         public void HideUIElement(GameObject element)
@@ -177,10 +176,10 @@ namespace GartaLin.Services
             {
                 if (Input.GetMouseButtonDown(0))
                 {
-                    GameObject obj = inputService.GetObjectUnderMouse();
-                    if (obj != null)
+                    GameObject clickedObject = inputService.GetObjectUnderMouse();
+                    if (clickedObject != null)
                     {
-                        ResourceMapEntity entity = obj.GetComponent<ResourceMapEntity>();
+                        ResourceMapEntity entity = clickedObject.GetComponent<ResourceMapEntity>();
                         if (entity != null)
                         {
                             if (taskMarkers.HaveMarker(entity))
@@ -272,13 +271,13 @@ namespace GartaLin.Services
                         Vector3 currentInput = Input.mousePosition;
                         Vector3 currentPosition = Camera.main.ScreenToWorldPoint(currentInput);
 
-                        float sx = Mathf.Min(startPosition.x, currentPosition.x);
-                        float sy = Mathf.Max(startPosition.y, currentPosition.y);
+                        float left = Mathf.Min(startPosition.x, currentPosition.x);
+                        float top = Mathf.Max(startPosition.y, currentPosition.y);
 
                         float width = Mathf.Abs(startInput.x - currentInput.x);
                         float height = Mathf.Abs(startInput.y - currentInput.y);
 
-                        rect.position = new Vector3(sx, sy, rect.position.z);
+                        rect.position = new Vector3(left, top, rect.position.z);
 
                         rect.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
                         rect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, height);

@@ -162,10 +162,10 @@ namespace GartaLin.Services
         {
             isFinishAnimationComplete = false;
 
-            var scene = GameObject.FindObjectOfType<Cutscene>();
-            if (scene != null)
+            var cutscene = GameObject.FindObjectOfType<Cutscene>();
+            if (cutscene != null)
             {
-                yield return StartCoroutine(scene.RunSceneFinal()); 
+                yield return StartCoroutine(cutscene.RunSceneFinal()); 
             }else
             {
                 yield return new WaitForSeconds(1.0f);
@@ -194,14 +194,14 @@ namespace GartaLin.Services
 
             yield return new WaitForSeconds(1.0f);
 
-            var t = 8f;
+            var waitLeft = 8f;
 
-            while (t > 0.0f)
+            while (waitLeft > 0.0f)
             {
-                t -= Time.deltaTime;
+                waitLeft -= Time.deltaTime;
                 if (isFinishAnimationComplete)
                 {
-                    t = -1.0f;
+                    waitLeft = -1.0f;
                 }
                 yield return null;
             }
